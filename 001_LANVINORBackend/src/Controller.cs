@@ -141,7 +141,7 @@ namespace LANVINOR.Backend
 		internal static Dictionary<int, DateTime?> LastWebPointSettingsUpdate { get { lock (m_lastWebPointSettingsUpdateLock) { return m_lastWebPointSettingsUpdate; } } }
 		internal static Dictionary<int, Dictionary<string, DateTime?>> LastWebPointsUpdate { get { lock (m_lastWebPointsUpdateLock) { return m_lastWebPointsUpdate; } } }
 
-		internal static Dictionary<int, DateTime?> LastWebTransformedValueSettingsUpdate { get { lock (m_lastWebPointSettingsUpdateLock) { return m_lastWebTransformedValueSettingsUpdate; } } }
+		internal static Dictionary<int, DateTime?> LastWebTransformedValueSettingsUpdate { get { lock (m_lastWebTransformedValueSettingsUpdateLock) { return m_lastWebTransformedValueSettingsUpdate; } } }
 		internal static Dictionary<int, Dictionary<string, DateTime?>> LastWebTransformedValuesUpdate { get { lock (m_lastWebTransformedValuesUpdateLock) { return m_lastWebTransformedValuesUpdate; } } }
 
 		internal static Dictionary<int, DateTime?> LastWebQuickGraphSettingsUpdate { get { lock (m_lastWebQuickGraphSettingsUpdateLock) { return m_lastWebQuickGraphSettingsUpdate; } } }
@@ -2329,8 +2329,8 @@ namespace LANVINOR.Backend
 									foreach (JObject itm in (obj_Response["widgets"].Children<JObject>()))
 									{
 										Widget tempWidget = Widget.FromJSON(itm);
-										// Widgets of type Undefined are left out.
-										if (tempWidget != null && tempWidget.Type != WidgetType.Undefined)
+										// Widgets of type Unknown are left out.
+										if (tempWidget != null && tempWidget.Type != enWidgetType.Unknown)
 										{
 											widgets.Add(tempWidget);
 										}
@@ -2380,7 +2380,7 @@ namespace LANVINOR.Backend
 									foreach (JObject itm in (obj_Response["web_points"].Children<JObject>()))
 									{
 										WebPointSettings tempWebPoint = WebPointSettings.FromJSON(itm);
-										if (tempWebPoint != null && tempWebPoint.ID > 0 && tempWebPoint.Type != WebPointDataType.Undefined)
+										if (tempWebPoint != null && tempWebPoint.ID > 0 && tempWebPoint.Type != enWebPointType.Unknown)
 										{
 											webpoints.Add(tempWebPoint.ID, tempWebPoint);
 										}
@@ -2432,7 +2432,7 @@ namespace LANVINOR.Backend
 										WebPoint tempWebPoint = WebPoint.FromJSON(itm);
 										// Duplicate ids in the response are skipped, so the first
 										// occurrence wins and nothing throws.
-										if (tempWebPoint != null && tempWebPoint.ID > 0 && tempWebPoint.Type != WebPointDataType.Undefined && webpoints.ContainsKey(tempWebPoint.ID) == false)
+										if (tempWebPoint != null && tempWebPoint.ID > 0 && tempWebPoint.Type != enWebPointType.Unknown && webpoints.ContainsKey(tempWebPoint.ID) == false)
 										{
 											webpoints.Add(tempWebPoint.ID, tempWebPoint);
 										}
@@ -2482,7 +2482,7 @@ namespace LANVINOR.Backend
 									foreach (JObject itm in (obj_Response["web_transformed_values"].Children<JObject>()))
 									{
 										WebTransformedValueSettings tempWebTransformedValue = WebTransformedValueSettings.FromJSON(itm);
-										if (tempWebTransformedValue != null && tempWebTransformedValue.ID > 0 && tempWebTransformedValue.Type != WebPointDataType.Undefined)
+										if (tempWebTransformedValue != null && tempWebTransformedValue.ID > 0 && tempWebTransformedValue.Type != enWebTransformedValueType.Unknown)
 										{
 											webtransformedvalues.Add(tempWebTransformedValue.ID, tempWebTransformedValue);
 										}
@@ -2532,7 +2532,7 @@ namespace LANVINOR.Backend
 									foreach (JObject itm in (obj_Response["web_transformed_values"].Children<JObject>()))
 									{
 										WebTransformedValue tempWebTransformedValue = WebTransformedValue.FromJSON(itm);
-										if (tempWebTransformedValue != null && tempWebTransformedValue.ID > 0 && tempWebTransformedValue.Type != WebPointDataType.Undefined && webtransformedvalues.ContainsKey(tempWebTransformedValue.ID) == false)
+										if (tempWebTransformedValue != null && tempWebTransformedValue.ID > 0 && tempWebTransformedValue.Type != enWebTransformedValueType.Unknown && webtransformedvalues.ContainsKey(tempWebTransformedValue.ID) == false)
 										{
 											webtransformedvalues.Add(tempWebTransformedValue.ID, tempWebTransformedValue);
 										}
@@ -2582,7 +2582,7 @@ namespace LANVINOR.Backend
 									foreach (JObject itm in (obj_Response["web_quick_graphs"].Children<JObject>()))
 									{
 										WebQuickGraphSettings tempWebQuickGraph = WebQuickGraphSettings.FromJSON(itm);
-										if (tempWebQuickGraph != null && tempWebQuickGraph.ID > 0 && tempWebQuickGraph.Type != WebPointDataType.Undefined)
+										if (tempWebQuickGraph != null && tempWebQuickGraph.ID > 0 && tempWebQuickGraph.Type != enWebQuickGraphType.Unknown)
 										{
 											webquickgraphs.Add(tempWebQuickGraph.ID, tempWebQuickGraph);
 										}
@@ -2732,7 +2732,7 @@ namespace LANVINOR.Backend
 										if (itm.Value != null && itm.Value is JObject)
 										{
 											ReadPoint tempPoint = ReadPoint.FromJSON(itm.Value as JObject);
-											if (tempPoint != null && tempPoint.ID > 0 && tempPoint.ValueType != ReadPointDataType.Undefined && readpoints.ContainsKey(tempPoint.ID) == false)
+											if (tempPoint != null && tempPoint.ID > 0 && tempPoint.ValueType != enPointValueType.Unknown && readpoints.ContainsKey(tempPoint.ID) == false)
 											{
 												readpoints.Add(tempPoint.ID, tempPoint);
 											}
@@ -2742,7 +2742,7 @@ namespace LANVINOR.Backend
 								else if (obj_Response["point"] != null && obj_Response["point"] is JObject)
 								{
 									ReadPoint tempPoint = ReadPoint.FromJSON(obj_Response["point"] as JObject);
-									if (tempPoint != null && tempPoint.ID > 0 && tempPoint.ValueType != ReadPointDataType.Undefined && readpoints.ContainsKey(tempPoint.ID) == false)
+									if (tempPoint != null && tempPoint.ID > 0 && tempPoint.ValueType != enPointValueType.Unknown && readpoints.ContainsKey(tempPoint.ID) == false)
 									{
 										readpoints.Add(tempPoint.ID, tempPoint);
 									}
