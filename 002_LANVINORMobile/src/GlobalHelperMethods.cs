@@ -308,7 +308,7 @@ namespace LANVINOR.Mobile
 		{
 			switch (settings.Type)
 			{
-				case Backend.enWebQuickGraphType.Streaming:
+				case Backend.enWebQuickGraphType.Line:
 					{
 						switch (spanType)
 						{
@@ -338,7 +338,7 @@ namespace LANVINOR.Mobile
 					}
 				// Collection graphs snap the result to a boundary after stepping: to the hour for
 				// span 1, to midnight for spans 2 to 5, and to the first of the month for span 6.
-				case Backend.enWebQuickGraphType.Collection:
+				case Backend.enWebQuickGraphType.Column:
 					{
 						switch (spanType)
 						{
@@ -385,7 +385,7 @@ namespace LANVINOR.Mobile
 		{
 			switch (settings.Type)
 			{
-				case Backend.enWebQuickGraphType.Streaming:
+				case Backend.enWebQuickGraphType.Line:
 					{
 						switch (spanType)
 						{
@@ -410,7 +410,7 @@ namespace LANVINOR.Mobile
 						}
 						break;
 					}
-				case Backend.enWebQuickGraphType.Collection:
+				case Backend.enWebQuickGraphType.Column:
 					{
 						switch (spanType)
 						{

@@ -46,7 +46,7 @@ namespace LANVINOR.Mobile.Droid.Helpers
 
 		/// <summary>
 		/// Builds a non-cancelable dialog for a backend result. Returns null for
-		/// CLIENT_NO_INTERNET, so callers must check before Show.
+		/// SessionNotReadyOrActive, so callers must check before Show.
 		/// </summary>
 		public static AlertDialog CreateEnResultErrorDialog(Activity context, LANVINOR.Backend.enResult error)
 		{
@@ -55,41 +55,41 @@ namespace LANVINOR.Mobile.Droid.Helpers
 
 			switch (error)
             {
-				case enResult.ER_BAD_REQUEST:
+				case enResult.BadRequest:
 					dialog.SetMessage("Error 400 Bad Request. Unable to process your request.");
 					dialog.SetPositiveButton("Ok", (s, arg) => { });
 					break;
-				case enResult.ER_CLIENT_ERROR:
+				case enResult.ClientError:
 					dialog.SetMessage("Error 4xx Client Error.");
 					dialog.SetPositiveButton("Ok", (s, arg) => { });
 					break;
-				case enResult.ER_CLIENT_NO_INTERNET:
+				case enResult.ConnectivityError:
 					dialog.SetMessage("Unable to Connect to the LANVINOR servers. Please check your Internet Connection and Try Again.");
 					dialog.SetPositiveButton("Ok", (s, arg) => { });
 					break;
-				case enResult.ER_FORBIDDEN:
+				case enResult.Forbidden:
 					dialog.SetMessage("Forbidden. You do not have permission to send this request.");
 					dialog.SetPositiveButton("Ok", (s, arg) => { });
 					break;
-				case enResult.ER_GENERAL:
+				case enResult.GeneralFailure:
 					dialog.SetMessage("General Failure. Please try again.");
 					dialog.SetPositiveButton("Ok", (s, arg) => { });
 					break;
-				case enResult.ER_NOT_FOUND:
+				case enResult.NotFound:
 					dialog.SetMessage("Error 404 Not Found. The requested resource was not found.");
 					dialog.SetPositiveButton("Ok", (s, arg) => { });
 					break;
-				case enResult.ER_SERVER_ERROR:
+				case enResult.ServerError:
 					dialog.SetMessage("Server Error. The LANVINOR server was unable to process your request");
 					dialog.SetPositiveButton("Ok", (s, arg) => { });
 					break;
-				case enResult.ER_SERVER_NO_INTERNET:
+				case enResult.ServerUnavailable:
 					dialog.SetMessage("Server Unavailable. The LANVINOR server is currently unavailable");
 					dialog.SetPositiveButton("Ok", (s, arg) => { });
 					break;
 				// Restarts at the splash screen at once and finishes this activity instead of
 				// showing a dialog.
-				case enResult.CLIENT_NO_INTERNET:
+				case enResult.SessionNotReadyOrActive:
 					{
 						Intent intent = new Intent(context, typeof(SplashActivity));
 						intent.SetFlags(ActivityFlags.ClearTop | ActivityFlags.NewTask);
@@ -97,16 +97,16 @@ namespace LANVINOR.Mobile.Droid.Helpers
 						context.Finish();
 						return null;
 					}
-				case enResult.OK:
+				case enResult.Success:
 					dialog.SetMessage("Success. The request completed successfully.");
 					dialog.SetPositiveButton("Ok", (s, arg) => { });
 					break;
-				case enResult.ER_NOT_AUTH:
+				case enResult.Unauthorized:
 					dialog.SetMessage("You are not authorized to view this page. You will now be taken back to the Login screen.");
 					// The button starts a server logout before going back to login.
 					dialog.SetPositiveButton("Ok", (s, arg) => { Logout(context); });
 					break;
-				case enResult.ER_TIMEOUT:
+				case enResult.UnauthorizedSessionLocked:
 					dialog.SetMessage("For security reasons your session has been timed out. Please unlock the application again.");
 					// Session timeout only restarts at the splash screen; the stored login state
 					// is kept.
@@ -116,11 +116,11 @@ namespace LANVINOR.Mobile.Droid.Helpers
 						context.Finish();
 					});
 					break;
-				case enResult.LOGIN_EXPIRED:
+				case enResult.UnauthorizedInvalidSession:
 					dialog.SetMessage("Your Login has expired. You will now be taken back to the Login screen.");
 					dialog.SetPositiveButton("Ok", (s, arg) => { Logout(context); });
 					break;
-				case enResult.ER_UNKNOWN:
+				case enResult.Unknown:
 					dialog.SetMessage("An unknown error has occured");
 					dialog.SetPositiveButton("Ok", (s, arg) => { });
 					break;
@@ -148,7 +148,7 @@ namespace LANVINOR.Mobile.Droid.Helpers
 			.ContinueWith(task =>
 			{
 				dialog.Dismiss();
-				if (task.Result == enResult.OK)
+				if (task.Result == enResult.Success)
 				{
 					// Uses the fixed "login_prefs" name; readers of the login state must use the
 					// same name.
@@ -162,7 +162,7 @@ namespace LANVINOR.Mobile.Droid.Helpers
 				{
 					context.RunOnUiThread(() =>
 					{
-						// A failed logout can return ER_NOT_AUTH or LOGIN_EXPIRED, whose dialogs
+						// A failed logout can return Unauthorized or UnauthorizedInvalidSession, whose dialogs
 						// call Logout again.
 						var alert = CreateEnResultErrorDialog(context, task.Result);
 						if (alert != null)

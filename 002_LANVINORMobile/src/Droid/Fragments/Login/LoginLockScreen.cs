@@ -155,7 +155,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
                     {
                         progress.Dismiss();
 
-                        if (task.Result == enResult.OK)
+                        if (task.Result == enResult.Success)
                         {
                             //Start Main Activity
                             Intent intent = new Intent(this.Activity, typeof(MainActivity));
@@ -165,7 +165,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
                             intent.PutExtra("destination", m_destination);
                             this.StartActivity(intent);
                         }
-                        else if (task.Result == enResult.InvalidPassword)
+                        else if (task.Result == enResult.UnauthorizedIncorrectPinCode)
                         {
                             //Incorrect Password
                             ResetPinNumber();
@@ -241,7 +241,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
             {
                 progress.Dismiss();
 
-                if (task.Result == enResult.OK)
+                if (task.Result == enResult.Success)
                 {
                     HelperMethods.SetLoginStatusInPreferences(Activity, LOGIN_PREFS, false, "", "");
                     Intent intent = new Intent(this.Activity, typeof(LoginActivity));

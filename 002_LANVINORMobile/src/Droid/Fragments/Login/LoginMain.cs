@@ -23,7 +23,6 @@ using LANVINOR.Mobile.Droid.Helpers.Adapters;
 using LANVINOR.Mobile.Droid.Activities;
 
 using Android.Text;
-using LANVINOR.Mobile.Droid.Helpers.EventArgs;
 
 namespace LANVINOR.Mobile.Droid.Fragments.Login
 {
@@ -141,7 +140,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
                     dialog.Dismiss();
 
                     // Check for success
-                    if (task.Result == enResult.SUCCESS)
+                    if (task.Result == enResult.Success)
                     {
                         // Check if PIN is enabled
                         if ((Controller.User != null) && (!Controller.User.HasPinCode))
@@ -166,7 +165,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
                             StartActivity(intent);
                         }
                     }
-                    else if (task.Result == enResult.PASSFAIL)
+                    else if (task.Result == enResult.UnauthorizedIncorrectLogin)
                     {
                         // Username password combination is incorrect
                         Android.Support.V7.App.AlertDialog.Builder adb = new Android.Support.V7.App.AlertDialog.Builder(Activity);

@@ -21,7 +21,6 @@ using LANVINOR.Backend;
 using LANVINOR.Mobile.Droid.Helpers;
 using LANVINOR.Mobile.Droid.Helpers.Adapters;
 using LANVINOR.Mobile.Droid.Activities;
-using LANVINOR.Mobile.Droid.Helpers.Adapters.HomeLayoutsAdapters.Promotion;
 using Android.Text;
 
 namespace LANVINOR.Mobile.Droid.Fragments.Login
@@ -289,7 +288,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
                         Animation anim = AnimationUtils.LoadAnimation(Activity, Resource.Animation.pinGone);
                         m_view.FindViewById<LinearLayout>(Resource.Id.wrapBubbles).StartAnimation(anim);
                     }
-                    else if (task.Result.Value == enResult.SUCCESS)
+                    else if (task.Result.Value == enResult.Success)
                     {
                         // Save login details
                         HelperMethods.SetLoginStatusInPreferences(Activity, LOGIN_PREFS, true, Controller.SessionID, Controller.UserID);

@@ -17,7 +17,6 @@ using LANVINOR.Backend;
 using LANVINOR.Mobile.Droid.Helpers;
 using LANVINOR.Mobile.Droid.Helpers.Adapters;
 using LANVINOR.Mobile.Droid.Activities;
-using LANVINOR.Mobile.Droid.Helpers.Adapters.HomeLayoutsAdapters.Promotion;
 
 namespace LANVINOR.Mobile.Droid.Fragments.Login
 {
