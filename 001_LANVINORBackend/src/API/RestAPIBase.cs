@@ -12,6 +12,8 @@ namespace LANVINOR.Backend.API
         {
             get
             {
+                if (OverrideUri != null) { return OverrideUri.Scheme + "://"; }
+
                 return "https://";
             }
         }
@@ -20,7 +22,23 @@ namespace LANVINOR.Backend.API
         {
             get
             {
+                if (OverrideUri != null) { return OverrideUri.Authority; }
+
                 return "api.service.example";
+            }
+        }
+
+        /// <summary>
+        /// The address in the LANVINOR_API_URL environment variable (e.g. "http://127.0.0.1:5080"),
+        /// or null when it is not set; Scheme and Server then keep their own values.
+        /// </summary>
+        private static Uri OverrideUri
+        {
+            get
+            {
+                string url = Environment.GetEnvironmentVariable("LANVINOR_API_URL");
+
+                return string.IsNullOrEmpty(url) ? null : new Uri(url);
             }
         }
 

@@ -1,0 +1,221 @@
+// Stand-in for the Android platform (cannot run here): widgets keep text, images and state;
+// toasts and notices appear on the phone's screen as text. No drawing.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Graphics;
+using Android.Runtime;
+using Android.Text;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public class TextView : View
+    {
+        string text = "";
+        public TextView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+
+        public event EventHandler<TextChangedEventArgs> TextChanged;
+        public event EventHandler<EditorActionEventArgs> EditorAction;
+
+        /// <summary>Setting the text raises TextChanged, as a phone does for every change.</summary>
+        public string Text
+        {
+            get => text;
+            set
+            {
+                var before = text.Length;
+                text = value ?? "";
+                TextChanged?.Invoke(this, new TextChangedEventArgs(text, 0, before, text.Length));
+            }
+        }
+
+        public Java.Lang.ICharSequence TextFormatted { get => new SpannedString(Text); set => Text = value?.ToString(); }
+        public string Hint { get; set; }
+        public Color CurrentTextColor { get; private set; } = Color.Black;
+        public void SetTextColor(Color c) => CurrentTextColor = c;
+        public void SetAllCaps(bool caps) { }
+        public void Append(string s) => Text += s;
+
+        /// <summary>The IME action key on this field (Done, Send...).</summary>
+        public bool OnEditorAction(int actionId)
+        {
+            var e = new EditorActionEventArgs(actionId);
+            EditorAction?.Invoke(this, e);
+            return e.Handled;
+        }
+
+        internal override void Init(AttributeSet a)
+        {
+            base.Init(a);
+            Text = Res.Text(a["text"]);
+            Hint = Res.Text(a["hint"]);
+        }
+
+        public class EditorActionEventArgs : EventArgs
+        {
+            internal EditorActionEventArgs(int actionId) { ActionId = actionId; }
+            public int ActionId { get; }
+            public bool Handled { get; set; }
+        }
+    }
+
+    public class EditText : TextView
+    {
+        public EditText(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        public int SelectionStart { get; private set; }
+        public void SetSelection(int index) => SelectionStart = index;
+    }
+
+    public class Button : TextView
+    {
+        public Button(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+    }
+
+    public class ImageView : View
+    {
+        public ImageView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        internal int ImageResource;
+        public void SetImageResource(int resId) => ImageResource = resId;
+        internal override void Init(AttributeSet a) { base.Init(a); ImageResource = Res.Ref(a["src"]); }
+    }
+
+    public class ImageButton : ImageView
+    {
+        public ImageButton(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+    }
+
+    public class ProgressBar : View
+    {
+        public ProgressBar(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        public bool Indeterminate { get; set; }
+        public int Progress { get; set; }
+        public int Max { get; set; } = 100;
+        internal override void Init(AttributeSet a)
+        {
+            base.Init(a);
+            Indeterminate = a["indeterminate"] == "true" || a["style"]?.Contains("Horizontal") != true;
+            int.TryParse(a["progress"], out var p);
+            Progress = p;
+        }
+    }
+
+    public class FrameLayout : ViewGroup
+    {
+        public FrameLayout(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        internal override ViewGroup.LayoutParams MakeParams(int w, int h) => new LayoutParams(w, h);
+        public new class LayoutParams : MarginLayoutParams { public LayoutParams(int w, int h) : base(w, h) { } }
+    }
+
+    public class LinearLayout : ViewGroup
+    {
+        public LinearLayout(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        internal override ViewGroup.LayoutParams MakeParams(int w, int h) => new LayoutParams(w, h);
+        public new class LayoutParams : MarginLayoutParams { public LayoutParams(int w, int h) : base(w, h) { } }
+    }
+
+    public class RelativeLayout : ViewGroup
+    {
+        public RelativeLayout(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        internal override ViewGroup.LayoutParams MakeParams(int w, int h) => new LayoutParams(w, h);
+        public new class LayoutParams : MarginLayoutParams { public LayoutParams(int w, int h) : base(w, h) { } }
+    }
+
+    public class ScrollView : FrameLayout
+    {
+        public ScrollView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        public void SmoothScrollBy(int dx, int dy) { }
+    }
+
+    public enum ToastLength { Short = 0, Long = 1 }
+
+    public class Toast : Java.Lang.Object
+    {
+        readonly string text;
+        readonly ToastLength length;
+        Toast(string text, ToastLength length) { this.text = text; this.length = length; }
+        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text, duration);
+        public void Show() { Device.Note("toast: " + text); Device.Show(new Notice("toast: " + text, length == ToastLength.Short ? 2000 : 3500)); }
+    }
+
+    /// <summary>A line of text on the screen for a while: a toast, or an intent no activity handles.</summary>
+    internal sealed class Notice : IOverlay
+    {
+        readonly string text;
+        readonly long until;
+        internal Notice(string text, long ms) { this.text = text; until = Environment.TickCount64 + ms; }
+        public string Describe() => text;
+        public List<(string, Action)> Buttons => new List<(string, Action)>();
+        public View Content => null;
+        public bool Alive => Environment.TickCount64 < until;
+    }
+}
+
+namespace Android.Text
+{
+    public interface ISpanned : Java.Lang.ICharSequence { }
+
+    public class SpannedString : Java.Lang.Object, ISpanned
+    {
+        readonly string text;
+        public SpannedString(string text) { this.text = text ?? ""; }
+        public override string ToString() => text;
+    }
+
+    public enum FromHtmlOptions { ModeLegacy = 0, ModeCompact = 63 }
+
+    public static class Html
+    {
+        /// <summary>The text without its tags; line breaks for br and p, entities decoded.</summary>
+        public static ISpanned FromHtml(string html) => FromHtml(html, FromHtmlOptions.ModeLegacy);
+        public static ISpanned FromHtml(string html, FromHtmlOptions flags)
+        {
+            var s = System.Text.RegularExpressions.Regex.Replace(html ?? "", @"<\s*(br|/p)\s*/?>", "\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            s = System.Text.RegularExpressions.Regex.Replace(s, "<[^>]*>", "");
+            return new SpannedString(System.Net.WebUtility.HtmlDecode(s).Trim());
+        }
+    }
+
+    public class TextChangedEventArgs : EventArgs
+    {
+        public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after) { Text = text; Start = start; BeforeCount = before; AfterCount = after; }
+        public IEnumerable<char> Text { get; }
+        public int Start { get; }
+        public int BeforeCount { get; }
+        public int AfterCount { get; }
+    }
+}
+
+namespace Android.Graphics
+{
+    public struct Color
+    {
+        public byte A, R, G, B;
+        public Color(int r, int g, int b, int a = 255) { R = (byte)r; G = (byte)g; B = (byte)b; A = (byte)a; }
+        public static Color Black => new Color(0, 0, 0);
+        public static Color White => new Color(255, 255, 255);
+        public static Color Transparent => new Color(0, 0, 0, 0);
+        public static Color Rgb(int r, int g, int b) => new Color(r, g, b);
+        public static Color Argb(int a, int r, int g, int b) => new Color(r, g, b, a);
+        public int ToArgb() => A << 24 | R << 16 | G << 8 | B;
+
+        /// <summary>"#RRGGBB" or "#AARRGGBB".</summary>
+        public static Color ParseColor(string s)
+        {
+            var v = Convert.ToUInt32(s.TrimStart('#'), 16);
+            return new Color((int)(v >> 16 & 255), (int)(v >> 8 & 255), (int)(v & 255), s.Length == 9 ? (int)(v >> 24) : 255);
+        }
+        public override string ToString() => "#" + ToArgb().ToString("X8");
+    }
+}
+
+namespace Android.Graphics.Drawables
+{
+    public class Drawable : Java.Lang.Object { }
+    public class ColorDrawable : Drawable
+    {
+        public ColorDrawable(Color c) { Color = c; }
+        public Color Color { get; set; }
+    }
+}
