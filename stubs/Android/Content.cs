@@ -207,7 +207,7 @@ namespace Android.Content.PM
     {
         internal XElement Manifest
         {
-            get { using var s = Res.Manifest(); return s == null ? null : XDocument.Load(s).Root; }
+            get { using var s = Runtime.Res.Manifest(); return s == null ? null : XDocument.Load(s).Root; }
         }
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)

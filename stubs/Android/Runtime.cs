@@ -290,11 +290,11 @@ namespace Android.Runtime
         {
             if (!names.TryGetValue(id, out var n) || !folders.TryGetValue(n.kind, out var dir))
                 throw new Content.Res.Resources.NotFoundException("no XML resource 0x" + id.ToString("x"));
-            var s = App?.GetManifestResourceStream(dir + "/" + n.name + ".xml")
+            var s = Device.App?.GetManifestResourceStream(dir + "/" + n.name + ".xml")
                 ?? throw new Content.Res.Resources.NotFoundException(dir + "/" + n.name + ".xml is not embedded");
             using (s) return XDocument.Load(s);
         }
 
-        internal static Stream Manifest() => App?.GetManifestResourceStream("AndroidManifest.xml");
+        internal static Stream Manifest() => Device.App?.GetManifestResourceStream("AndroidManifest.xml");
     }
 }

@@ -108,6 +108,50 @@ namespace Android.Support.V7.App
 
 namespace Android.Support.V7.Widget
 {
+    /// <summary>A list that binds every item through its adapter, and binds them all again on Notify*.</summary>
+    public class RecyclerView : global::Android.Views.ViewGroup
+    {
+        Adapter adapter;
+        public RecyclerView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        public RecyclerView(Context context, IAttributeSet attrs, int style) : base(context, attrs) { }
+        public void SetAdapter(Adapter a) { adapter?.Views.Remove(this); adapter = a; a?.Views.Add(this); Bind(); }
+        public Adapter GetAdapter() => adapter;
+
+        internal void Bind()
+        {
+            RemoveAllViews();
+            for (int i = 0; adapter != null && i < adapter.ItemCount; i++)
+            {
+                var h = adapter.OnCreateViewHolder(this, adapter.GetItemViewType(i));
+                h.AdapterPosition = i;
+                adapter.OnBindViewHolder(h, i);
+                if (h.ItemView.Parent == null) AddView(h.ItemView);
+            }
+        }
+
+        public abstract class Adapter : Java.Lang.Object
+        {
+            internal readonly List<RecyclerView> Views = new List<RecyclerView>();
+            public abstract int ItemCount { get; }
+            public abstract void OnBindViewHolder(ViewHolder holder, int position);
+            public abstract ViewHolder OnCreateViewHolder(global::Android.Views.ViewGroup parent, int viewType);
+            public virtual int GetItemViewType(int position) => 0;
+            public virtual long GetItemId(int position) => -1;
+            public void NotifyDataSetChanged() => Device.Run(() => Views.ForEach(v => v.Bind()));
+            public void NotifyItemChanged(int position) => NotifyDataSetChanged();
+            public void NotifyItemInserted(int position) => NotifyDataSetChanged();
+            public void NotifyItemRemoved(int position) => NotifyDataSetChanged();
+            public void NotifyItemRangeInserted(int start, int count) => NotifyDataSetChanged();
+        }
+
+        public abstract class ViewHolder : Java.Lang.Object
+        {
+            protected ViewHolder(global::Android.Views.View itemView) { ItemView = itemView; }
+            public global::Android.Views.View ItemView { get; }
+            public int AdapterPosition { get; internal set; } = -1;
+        }
+    }
+
     public class Toolbar : global::Android.Views.ViewGroup
     {
         public Toolbar(Context context, IAttributeSet attrs = null) : base(context, attrs) { }

@@ -1,0 +1,51 @@
+// Stand-in phone (cannot run Android here): console front end of Phone. Reads commands from
+// standard input and prints the screen after each one.
+using System;
+using System.IO;
+
+namespace AndroidDevice
+{
+    static class Program
+    {
+        const string Help = "commands: tap ID [N] | type ID TEXT | menu ID | back | dialog BUTTON|N | wait [MS] | screen | quit";
+
+        static int Main(string[] args)
+        {
+            string data = null;
+            for (int i = 0; i < args.Length; i++)
+                if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else { Console.Error.WriteLine("usage: AndroidDevice [--data DIR]   (preferences folder; default $LANVINOR_PHONE_DATA or ~/.lanvinor-phone)\n" + Help); return 2; }
+            using var phone = new Phone(data);
+            Console.WriteLine(Help);
+            Console.Write(phone.Screen());
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                var p = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                if (p.Length == 0) continue;
+                try
+                {
+                    switch (p[0])
+                    {
+                        case "tap": if (!phone.Tap(p[1], p.Length > 2 ? int.Parse(p[2]) : 0)) Console.WriteLine("(nothing happened)"); break;
+                        case "type": phone.Type(p[1], p.Length > 2 ? p[2] : ""); break;
+                        case "menu": phone.Menu(p[1]); break;
+                        case "back": phone.Back(); break;
+                        case "dialog": phone.Dialog(line.Trim().Substring(6).Trim()); break;
+                        case "wait": phone.Wait(p.Length > 1 ? int.Parse(p[1]) : 500); break;
+                        case "screen": break;
+                        case "quit": return 0;
+                        default: Console.WriteLine(Help); continue;
+                    }
+                }
+                catch (Exception e) when (e is InvalidOperationException || e is IndexOutOfRangeException || e is FormatException)
+                {
+                    Console.WriteLine("error: " + (e is IndexOutOfRangeException ? "missing argument; " + Help : e.Message));
+                }
+                Console.WriteLine("----");
+                Console.Write(phone.Screen());
+            }
+            return 0;
+        }
+    }
+}
