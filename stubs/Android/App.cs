@@ -39,7 +39,6 @@ namespace Android.App
         }
 
         public Intent Intent { get; set; }
-        public bool IsFinishing { get; private set; }
         public View CurrentFocus { get; internal set; }
         public LayoutInflater LayoutInflater => inflater ??= new LayoutInflater(this);
         public virtual MenuInflater MenuInflater => new MenuInflater(this);
@@ -56,17 +55,11 @@ namespace Android.App
         internal virtual void OnTitleChanged(string t) { }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
-        protected virtual void OnStart() { }
         protected virtual void OnResume() { }
-        protected virtual void OnPause() { }
-        protected virtual void OnStop() { }
-        protected virtual void OnDestroy() { }
-        public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
-        public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 
         /// <summary>Back: pops a fragment back stack (support first), else finishes.</summary>
-        public virtual void OnBackPressed()
+        internal void OnBackPressed()
         {
             if (!(SupportFrags?.Pop() ?? false) && !(frags?.Pop() ?? false)) Finish();
         }
@@ -74,10 +67,10 @@ namespace Android.App
         public void SetContentView(int layoutResId) { content.RemoveAllViews(); LayoutInflater.Inflate(layoutResId, content, true); }
         public void SetContentView(View view) { content.RemoveAllViews(); content.AddView(view); }
         public T FindViewById<T>(int id) where T : View => content.FindViewById<T>(id);
-        public void Finish() { IsFinishing = true; Device.Finish(this); }
+        public void Finish() => Device.Finish(this);
         public void RunOnUiThread(Action action) => Device.Run(action);
 
-        public void InvalidateOptionsMenu()
+        internal void InvalidateOptionsMenu()
         {
             menuDirty = true;
             Device.Run(() => Device.Ui.Post(BuildMenu));
@@ -91,31 +84,28 @@ namespace Android.App
             if (!menuDirty || !Resumed) return;
             menuDirty = false;
             var m = new Menu();
-            bool show = OnCreateOptionsMenu(m);
             foreach (var f in Fragments().Where(f => f.HasOptionsMenu)) f.OnCreateOptionsMenu(m, MenuInflater);
-            OnPrepareOptionsMenu(m);
-            Menu = show ? m : null;
+            Menu = m;
         }
 
         internal bool SelectMenu(IMenuItem item) =>
             OnOptionsItemSelected(item) || Fragments().Any(f => f.HasOptionsMenu && f.OnOptionsItemSelected(item));
 
-        internal void DoCreate() { OnCreate(null); OnStart(); }
+        internal void DoCreate() => OnCreate(null);
         internal void DoResume()
         {
-            if (stopped) { stopped = false; OnStart(); }
+            stopped = false;
             Resumed = true;
             OnResume();
             foreach (var f in Fragments()) f.OnResume();
             InvalidateOptionsMenu();
         }
-        internal void DoPause() { foreach (var f in Fragments()) f.OnPause(); OnPause(); Resumed = false; }
-        internal void DoStop() { foreach (var f in Fragments()) f.OnStop(); stopped = true; OnStop(); }
+        internal void DoPause() { foreach (var f in Fragments()) f.OnPause(); Resumed = false; }
+        internal void DoStop() { foreach (var f in Fragments()) f.OnStop(); stopped = true; }
         internal void DoDestroy()
         {
             if (!stopped) DoStop();
             foreach (var f in Fragments()) { f.OnDestroyView(); f.OnDestroy(); }
-            OnDestroy();
         }
     }
 
@@ -131,10 +121,6 @@ namespace Android.App
         internal FragmentManager(FragmentEngine e) { engine = e; }
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(engine);
         public void PopBackStack() => Device.Ui.Post(() => engine.Pop());
-        public bool PopBackStackImmediate() => engine.Pop();
-        public int BackStackEntryCount => engine.Stack.Count;
-        public Fragment FindFragmentByTag(string tag) => engine.Added.LastOrDefault(f => f.Tag == tag) as Fragment;
-        public Fragment FindFragmentById(int id) => engine.Added.LastOrDefault(f => f.Id == id) as Fragment;
     }
 
     public class FragmentTransaction : Java.Lang.Object
@@ -142,15 +128,11 @@ namespace Android.App
         readonly FragmentEngine engine;
         readonly FragmentEngine.Record record = new FragmentEngine.Record();
         internal FragmentTransaction(FragmentEngine e) { engine = e; }
-        public FragmentTransaction Add(int containerId, Fragment f) => Add(containerId, f, null);
-        public FragmentTransaction Add(int containerId, Fragment f, string tag) { record.Add('a', containerId, f, tag); return this; }
         public FragmentTransaction Replace(int containerId, Fragment f) => Replace(containerId, f, null);
-        public FragmentTransaction Replace(int containerId, Fragment f, string tag) { record.Add('r', containerId, f, tag); return this; }
-        public FragmentTransaction Remove(Fragment f) { record.Add('d', f.Id, f, null); return this; }
+        public FragmentTransaction Replace(int containerId, Fragment f, string tag) { record.Add(containerId, f, tag); return this; }
         public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
         public FragmentTransaction AddToBackStack(string name) { record.Back = true; return this; }
         public int Commit() => engine.Commit(record);
-        public int CommitAllowingStateLoss() => Commit();
     }
 
     /// <summary>Base of all dialogs: title, message, content view, buttons and list items.</summary>
@@ -169,9 +151,7 @@ namespace Android.App
 
         public Dialog(Context context) { Context = context; Owner = context as Activity; }
         public Context Context { get; }
-        public bool IsShowing => Showing;
         public event EventHandler CancelEvent;
-        public event EventHandler DismissEvent;
 
         public virtual void Show() { Showing = true; Device.Show(this); }
         public void Dismiss()
@@ -179,7 +159,6 @@ namespace Android.App
             if (!Showing) return;
             Showing = false;
             Device.Hide(this);
-            DismissEvent?.Invoke(this, EventArgs.Empty);
         }
         public void Cancel() { CancelEvent?.Invoke(this, EventArgs.Empty); Dismiss(); }
         public void SetTitle(string title) => TitleText = title;
@@ -237,7 +216,6 @@ namespace Android.App
             public Builder SetCancelable(bool c) { d.Cancelable = c; return this; }
             public Builder SetPositiveButton(string t, EventHandler<DialogClickEventArgs> h) { d.SetButtonView(-1, t, h); return this; }
             public Builder SetNegativeButton(string t, EventHandler<DialogClickEventArgs> h) { d.SetButtonView(-2, t, h); return this; }
-            public Builder SetNeutralButton(string t, EventHandler<DialogClickEventArgs> h) { d.SetButtonView(-3, t, h); return this; }
             public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> h) { d.Items = items; d.ItemClick = h; return this; }
             public AlertDialog Create() => d;
             public AlertDialog Show() { d.Show(); return d; }
@@ -278,25 +256,18 @@ namespace Android.Runtime
         public View View { get; internal set; }
         public Bundle Arguments { get; set; }
         public bool HasOptionsMenu { get; set; }
-        public bool IsAdded => Host != null;
         public Context Context => Host;
         public Content.Res.Resources Resources => Host?.Resources;
-        public void SetHasOptionsMenu(bool has) => HasOptionsMenu = has;
         public void StartActivity(Intent intent) => Device.StartActivity(intent);
 
-        public virtual void OnAttach(Context context) { }
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
-        public virtual void OnActivityCreated(Bundle savedInstanceState) { }
         public virtual void OnViewStateRestored(Bundle savedInstanceState) { }
-        public virtual void OnStart() { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
         public virtual void OnStop() { }
         public virtual void OnDestroyView() { }
         public virtual void OnDestroy() { }
-        public virtual void OnDetach() { }
         public virtual void OnSaveInstanceState(Bundle outState) { }
         public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
@@ -307,9 +278,9 @@ namespace Android.Runtime
     {
         internal sealed class Record
         {
-            internal readonly List<(char cmd, int container, FragmentBase f, string tag, List<FragmentBase> removed)> Ops = new List<(char, int, FragmentBase, string, List<FragmentBase>)>();
+            internal readonly List<(int container, FragmentBase f, string tag, List<FragmentBase> removed)> Ops = new List<(int, FragmentBase, string, List<FragmentBase>)>();
             internal bool Back;
-            internal void Add(char cmd, int c, FragmentBase f, string tag) => Ops.Add((cmd, c, f, tag, new List<FragmentBase>()));
+            internal void Add(int c, FragmentBase f, string tag) => Ops.Add((c, f, tag, new List<FragmentBase>()));
         }
 
         readonly App.Activity act;
@@ -325,10 +296,8 @@ namespace Android.Runtime
         {
             foreach (var op in r.Ops)
             {
-                if (op.cmd == 'r')
-                    foreach (var old in Added.Where(x => x.Id == op.container && x != op.f).ToList()) { op.removed.Add(old); Detach(old, r.Back); }
-                if (op.cmd == 'd') Detach(op.f, r.Back);
-                else Attach(op.f, op.container, op.tag);
+                foreach (var old in Added.Where(x => x.Id == op.container && x != op.f).ToList()) { op.removed.Add(old); Detach(old, r.Back); }
+                Attach(op.f, op.container, op.tag);
             }
             if (r.Back) Stack.Add(r);
             act.InvalidateOptionsMenu();
@@ -341,8 +310,7 @@ namespace Android.Runtime
             Stack.RemoveAt(Stack.Count - 1);
             foreach (var op in Enumerable.Reverse(r.Ops))
             {
-                if (op.cmd == 'd') Attach(op.f, op.container, op.f.Tag);
-                else Detach(op.f, false);
+                Detach(op.f, false);
                 foreach (var old in op.removed) Attach(old, op.container, old.Tag);
             }
             act.InvalidateOptionsMenu();
@@ -357,12 +325,10 @@ namespace Android.Runtime
             f.Id = container;
             f.Tag = tag ?? f.Tag;
             Added.Add(f);
-            if (!f.Created) { f.Created = true; f.OnAttach(act); f.OnCreate(null); }
+            if (!f.Created) { f.Created = true; f.OnCreate(null); }
             f.View = f.OnCreateView(act.LayoutInflater, parent, null);
-            if (f.View != null) { parent.AddView(f.View); f.OnViewCreated(f.View, null); }
-            f.OnActivityCreated(null);
+            if (f.View != null) parent.AddView(f.View);
             f.OnViewStateRestored(null);
-            f.OnStart();
             if (act.Resumed) f.OnResume();
         }
 
@@ -376,7 +342,6 @@ namespace Android.Runtime
             f.View = null;
             if (keep) return;
             f.OnDestroy();
-            f.OnDetach();
             f.Created = false;
             f.Host = null;
         }

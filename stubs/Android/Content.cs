@@ -25,7 +25,6 @@ namespace Android.Content
     {
         public const string InputMethodService = "input_method";
         public const string SearchService = "search";
-        public const string LayoutInflaterService = "layout_inflater";
 
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
         {
@@ -39,7 +38,6 @@ namespace Android.Content
         public virtual Java.Lang.Object GetSystemService(string name) => name switch
         {
             InputMethodService => new Views.InputMethods.InputMethodManager(),
-            LayoutInflaterService => new Views.LayoutInflater(this),
             _ => null
         };
 
@@ -68,13 +66,8 @@ namespace Android.Content
         public Intent PutExtra(string k, long v) { Extras.Put(k, v); return this; }
         public Intent PutExtra(string k, float v) { Extras.Put(k, v); return this; }
         public Intent PutExtra(string k, double v) { Extras.Put(k, v); return this; }
-        public bool HasExtra(string k) => Extras.ContainsKey(k);
         public bool GetBooleanExtra(string k, bool d) => Extras.GetBoolean(k, d);
-        public int GetIntExtra(string k, int d) => Extras.GetInt(k, d);
-        public float GetFloatExtra(string k, float d) => Extras.GetFloat(k, d);
-        public string GetStringExtra(string k) => Extras.GetString(k);
         public Intent SetFlags(ActivityFlags f) { Flags = f; return this; }
-        public Intent AddFlags(ActivityFlags f) { Flags |= f; return this; }
         public Intent SetType(string t) { Type = t; return this; }
         public static Intent CreateChooser(Intent target, string title) => target;
     }
@@ -98,9 +91,8 @@ namespace Android.Content
 
     public class ComponentName : Java.Lang.Object
     {
-        public ComponentName(string package, string cls) { PackageName = package; ClassName = cls; }
+        public ComponentName(string package, string cls) { PackageName = package; }
         public string PackageName { get; }
-        public string ClassName { get; }
     }
 
     public interface ISharedPreferences
@@ -108,7 +100,6 @@ namespace Android.Content
         string GetString(string key, string defValue);
         bool GetBoolean(string key, bool defValue);
         int GetInt(string key, int defValue);
-        long GetLong(string key, long defValue);
         float GetFloat(string key, float defValue);
         bool Contains(string key);
         ISharedPreferencesEditor Edit();
@@ -119,12 +110,10 @@ namespace Android.Content
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor PutLong(string key, long value);
         ISharedPreferencesEditor PutFloat(string key, float value);
         ISharedPreferencesEditor Remove(string key);
         ISharedPreferencesEditor Clear();
         bool Commit();
-        void Apply();
     }
 
     /// <summary>Preferences kept in DataDir/shared_prefs/NAME.json, so a restarted phone sees them.</summary>
@@ -144,7 +133,6 @@ namespace Android.Content
         public string GetString(string k, string d) => Get(k) is JsonElement e && e.ValueKind == JsonValueKind.String ? e.GetString() : d;
         public bool GetBoolean(string k, bool d) => Get(k) is JsonElement e && (e.ValueKind == JsonValueKind.True || e.ValueKind == JsonValueKind.False) ? e.GetBoolean() : d;
         public int GetInt(string k, int d) => Get(k) is JsonElement e && e.ValueKind == JsonValueKind.Number ? e.GetInt32() : d;
-        public long GetLong(string k, long d) => Get(k) is JsonElement e && e.ValueKind == JsonValueKind.Number ? e.GetInt64() : d;
         public float GetFloat(string k, float d) => Get(k) is JsonElement e && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : d;
         public bool Contains(string k) => Get(k) != null;
         public ISharedPreferencesEditor Edit() => new Editor(this);
@@ -159,11 +147,9 @@ namespace Android.Content
             public ISharedPreferencesEditor PutString(string k, string v) => Put(k, v);
             public ISharedPreferencesEditor PutBoolean(string k, bool v) => Put(k, v);
             public ISharedPreferencesEditor PutInt(string k, int v) => Put(k, v);
-            public ISharedPreferencesEditor PutLong(string k, long v) => Put(k, v);
             public ISharedPreferencesEditor PutFloat(string k, float v) => Put(k, v);
             public ISharedPreferencesEditor Remove(string k) => Put(k, null);
             public ISharedPreferencesEditor Clear() { clear = true; return this; }
-            public void Apply() => Commit();
 
             public bool Commit()
             {
@@ -199,7 +185,6 @@ namespace Android.Content.PM
     {
         public string PackageName { get; internal set; }
         public string VersionName { get; internal set; }
-        public int VersionCode { get; internal set; }
     }
 
     /// <summary>Answers from the app's AndroidManifest.xml, embedded in the app assembly.</summary>
@@ -215,8 +200,7 @@ namespace Android.Content.PM
             var m = Manifest;
             if (m == null || m.Attribute("package")?.Value != packageName) throw new NameNotFoundException(packageName);
             XNamespace a = "http://schemas.android.com/apk/res/android";
-            int.TryParse(m.Attribute(a + "versionCode")?.Value, out var code);
-            return new PackageInfo { PackageName = packageName, VersionName = m.Attribute(a + "versionName")?.Value, VersionCode = code };
+            return new PackageInfo { PackageName = packageName, VersionName = m.Attribute(a + "versionName")?.Value };
         }
 
         public class NameNotFoundException : System.Exception { public NameNotFoundException(string m) : base(m) { } }

@@ -26,7 +26,7 @@ namespace Android.OS
     /// <summary>The UI thread: a queue of (due time, action) run one at a time on its own thread.</summary>
     public sealed class Looper
     {
-        public static Looper MainLooper => Runtime.Device.Ui;
+        internal static Looper MainLooper => Runtime.Device.Ui;
         readonly object gate = new object();
         readonly List<(long due, long seq, Action run)> queue = new List<(long, long, Action)>();
         readonly Thread thread;

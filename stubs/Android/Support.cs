@@ -29,11 +29,6 @@ namespace Android.Support.V4.App
         readonly FragmentEngine engine;
         internal FragmentManager(FragmentEngine e) { engine = e; }
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(engine);
-        public void PopBackStack() => Device.Ui.Post(() => engine.Pop());
-        public bool PopBackStackImmediate() => engine.Pop();
-        public int BackStackEntryCount => engine.Stack.Count;
-        public Fragment FindFragmentByTag(string tag) => engine.Added.LastOrDefault(f => f.Tag == tag) as Fragment;
-        public Fragment FindFragmentById(int id) => engine.Added.LastOrDefault(f => f.Id == id) as Fragment;
     }
 
     public class FragmentTransaction : Java.Lang.Object
@@ -41,15 +36,9 @@ namespace Android.Support.V4.App
         readonly FragmentEngine engine;
         readonly FragmentEngine.Record record = new FragmentEngine.Record();
         internal FragmentTransaction(FragmentEngine e) { engine = e; }
-        public FragmentTransaction Add(int containerId, Fragment f) => Add(containerId, f, null);
-        public FragmentTransaction Add(int containerId, Fragment f, string tag) { record.Add('a', containerId, f, tag); return this; }
-        public FragmentTransaction Replace(int containerId, Fragment f) => Replace(containerId, f, null);
-        public FragmentTransaction Replace(int containerId, Fragment f, string tag) { record.Add('r', containerId, f, tag); return this; }
-        public FragmentTransaction Remove(Fragment f) { record.Add('d', f.Id, f, null); return this; }
-        public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
+        public FragmentTransaction Replace(int containerId, Fragment f, string tag) { record.Add(containerId, f, tag); return this; }
         public FragmentTransaction AddToBackStack(string name) { record.Back = true; return this; }
         public int Commit() => engine.Commit(record);
-        public int CommitAllowingStateLoss() => Commit();
     }
 }
 
@@ -71,7 +60,6 @@ namespace Android.Support.V7.App
         internal readonly V7.Widget.Toolbar Toolbar;
         internal ActionBar(V7.Widget.Toolbar t) { Toolbar = t; }
         public string Title { get => Toolbar.Title; set => Toolbar.Title = value; }
-        public bool IsShowing => Toolbar.Visibility == Android.Views.ViewStates.Visible;
         internal bool HomeAsUp;
         public void SetDisplayHomeAsUpEnabled(bool on) => HomeAsUp = on;
         public void SetDisplayShowHomeEnabled(bool on) { }
@@ -96,7 +84,6 @@ namespace Android.Support.V7.App
             public Builder SetCancelable(bool c) { d.Cancelable = c; return this; }
             public Builder SetPositiveButton(string t, EventHandler<DialogClickEventArgs> h) { d.SetButtonView(-1, t, h); return this; }
             public Builder SetNegativeButton(string t, EventHandler<DialogClickEventArgs> h) { d.SetButtonView(-2, t, h); return this; }
-            public Builder SetNeutralButton(string t, EventHandler<DialogClickEventArgs> h) { d.SetButtonView(-3, t, h); return this; }
             public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> h) { d.Items = items; d.ItemClick = h; return this; }
             public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> h) { d.Items = items; d.Choice = checkedItem; d.ItemClick = h; return this; }
             public Builder SetMultiChoiceItems(string[] items, bool[] checkedItems, EventHandler<DialogMultiChoiceClickEventArgs> h) { d.Items = items; d.Checked = checkedItems ?? new bool[items.Length]; d.MultiClick = h; return this; }
@@ -195,7 +182,6 @@ namespace Android.Support.Design.Widget
         public static Snackbar Make(global::Android.Views.View view, string text, int duration) => new Snackbar(view, text, duration);
         public Snackbar SetAction(string text, Action<global::Android.Views.View> click) { action = text; onAction = click; return this; }
         public Snackbar SetActionTextColor(Android.Graphics.Color c) => this;
-        public bool IsShown => ((IOverlay)this).Alive;
 
         public void Show()
         {

@@ -28,7 +28,6 @@ namespace Android.Views
         public ViewStates Visibility { get; set; }
         public virtual bool Enabled { get; set; } = true;
         public bool Clickable { get; set; }
-        public bool Focusable { get; set; } = true;
         public float Alpha { get; set; } = 1;
         public Drawable Background { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
@@ -41,13 +40,11 @@ namespace Android.Views
         public event EventHandler Click;
 
         public void SetBackgroundResource(int id) { BackgroundResource = id; Background = new Drawable(); }
-        public void SetBackgroundColor(Color c) { BackgroundResource = 0; Background = new ColorDrawable(c); }
+        public void SetBackgroundColor(Color c) { BackgroundResource = 0; Background = new Drawable(); }
         public void BringToFront() => Parent?.MoveToFront(this);
         public void RequestLayout() { }
-        public void Invalidate() { }
         public bool RequestFocus() { if (Context is App.Activity a) a.CurrentFocus = this; return true; }
         public void StartAnimation(Animation a) { Animation = a; }
-        public void ClearAnimation() { Animation = null; }
         public bool Post(Action a) { Device.Run(() => Device.Ui.Post(a)); return true; }
 
         /// <summary>What a tap does: raises Click when the view is enabled.</summary>
@@ -84,7 +81,6 @@ namespace Android.Views
         public ViewGroup(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
 
         public int ChildCount => children.Count;
-        public View GetChildAt(int i) => i >= 0 && i < children.Count ? children[i] : null;
         internal IReadOnlyList<View> Children => children;
 
         public virtual void AddView(View v) => AddView(v, -1);
@@ -96,7 +92,7 @@ namespace Android.Views
             children.Insert(index < 0 ? children.Count : index, v);
         }
         public void AddView(View v, LayoutParams p) { v.LayoutParameters = p; AddView(v); }
-        public virtual void RemoveView(View v) { if (children.Remove(v)) v.Parent = null; }
+        internal void RemoveView(View v) { if (children.Remove(v)) v.Parent = null; }
         public virtual void RemoveAllViews() { foreach (var c in children) c.Parent = null; children.Clear(); }
         internal void MoveToFront(View v) { if (children.Remove(v)) children.Add(v); }
 
@@ -121,11 +117,8 @@ namespace Android.Views
         public class MarginLayoutParams : LayoutParams
         {
             public MarginLayoutParams(int width, int height) : base(width, height) { }
-            public int LeftMargin { get; set; }
-            public int TopMargin { get; set; }
-            public int RightMargin { get; set; }
             public int BottomMargin { get; set; }
-            public void SetMargins(int l, int t, int r, int b) { LeftMargin = l; TopMargin = t; RightMargin = r; BottomMargin = b; }
+            public void SetMargins(int l, int t, int r, int b) { BottomMargin = b; }
         }
     }
 
@@ -195,8 +188,6 @@ namespace Android.Views
         IMenuItem Add(string title);
         IMenuItem Add(int groupId, int itemId, int order, string title);
         IMenuItem FindItem(int id);
-        IMenuItem GetItem(int index);
-        int Size();
         void Clear();
     }
 
@@ -229,8 +220,6 @@ namespace Android.Views
         public IMenuItem Add(string title) => Add(0, 0, 0, title);
         public IMenuItem Add(int g, int id, int order, string title) { var i = new MenuItem { ItemId = id, TitleFormatted = title }; Items.Add(i); return i; }
         public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
-        public IMenuItem GetItem(int index) => Items[index];
-        public int Size() => Items.Count;
         public void Clear() => Items.Clear();
     }
 
@@ -274,11 +263,7 @@ namespace Android.Views
 
 namespace Android.Util
 {
-    public interface IAttributeSet
-    {
-        int AttributeCount { get; }
-        string GetAttributeValue(string ns, string name);
-    }
+    public interface IAttributeSet { }
 
     /// <summary>The attributes of one layout XML element, by local name.</summary>
     internal sealed class AttributeSet : Java.Lang.Object, IAttributeSet
@@ -286,15 +271,12 @@ namespace Android.Util
         readonly XElement e;
         internal AttributeSet(XElement e) { this.e = e; }
         internal string this[string name] => e.Attributes().FirstOrDefault(a => a.Name.LocalName == name)?.Value;
-        public int AttributeCount => e.Attributes().Count();
-        public string GetAttributeValue(string ns, string name) => this[name];
     }
 
     public class DisplayMetrics : Java.Lang.Object
     {
         public int WidthPixels { get; set; } = 1080;
         public int HeightPixels { get; set; } = 1920;
-        public float Density { get; set; } = 2.625f;
         public float ScaledDensity { get; set; } = 2.625f;
     }
 }
@@ -303,7 +285,6 @@ namespace Android.Views.Animations
 {
     public class Animation : Java.Lang.Object
     {
-        public long Duration { get; set; }
         internal string Name;
     }
 
@@ -311,9 +292,8 @@ namespace Android.Views.Animations
     {
         public static Animation LoadAnimation(Context context, int id)
         {
-            var root = Res.Xml(id).Root;
-            long.TryParse(root.Attributes().FirstOrDefault(a => a.Name.LocalName == "duration")?.Value, out var d);
-            return new Animation { Name = Res.Name(id), Duration = d };
+            Res.Xml(id);
+            return new Animation { Name = Res.Name(id) };
         }
     }
 }

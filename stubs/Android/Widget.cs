@@ -32,31 +32,18 @@ namespace Android.Widget
         }
 
         public Java.Lang.ICharSequence TextFormatted { get => new SpannedString(Text); set => Text = value?.ToString(); }
-        public string Hint { get; set; }
-        public Color CurrentTextColor { get; private set; } = Color.Black;
-        public void SetTextColor(Color c) => CurrentTextColor = c;
+        public void SetTextColor(Color c) { }
         public void SetAllCaps(bool caps) { }
-        public void Append(string s) => Text += s;
-
-        /// <summary>The IME action key on this field (Done, Send...).</summary>
-        public bool OnEditorAction(int actionId)
-        {
-            var e = new EditorActionEventArgs(actionId);
-            EditorAction?.Invoke(this, e);
-            return e.Handled;
-        }
 
         internal override void Init(AttributeSet a)
         {
             base.Init(a);
             Text = Res.Text(a["text"]);
-            Hint = Res.Text(a["hint"]);
         }
 
         public class EditorActionEventArgs : EventArgs
         {
-            internal EditorActionEventArgs(int actionId) { ActionId = actionId; }
-            public int ActionId { get; }
+            internal EditorActionEventArgs() { }
             public bool Handled { get; set; }
         }
     }
@@ -64,8 +51,7 @@ namespace Android.Widget
     public class EditText : TextView
     {
         public EditText(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
-        public int SelectionStart { get; private set; }
-        public void SetSelection(int index) => SelectionStart = index;
+        public void SetSelection(int index) { }
     }
 
     public class Button : TextView
@@ -179,11 +165,9 @@ namespace Android.Text
 
     public class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after) { Text = text; Start = start; BeforeCount = before; AfterCount = after; }
+        public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after) { Text = text; Start = start; }
         public IEnumerable<char> Text { get; }
         public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
     }
 }
 
@@ -197,8 +181,7 @@ namespace Android.Graphics
         public static Color White => new Color(255, 255, 255);
         public static Color Transparent => new Color(0, 0, 0, 0);
         public static Color Rgb(int r, int g, int b) => new Color(r, g, b);
-        public static Color Argb(int a, int r, int g, int b) => new Color(r, g, b, a);
-        public int ToArgb() => A << 24 | R << 16 | G << 8 | B;
+        internal int ToArgb() => A << 24 | R << 16 | G << 8 | B;
 
         /// <summary>"#RRGGBB" or "#AARRGGBB".</summary>
         public static Color ParseColor(string s)
@@ -213,9 +196,4 @@ namespace Android.Graphics
 namespace Android.Graphics.Drawables
 {
     public class Drawable : Java.Lang.Object { }
-    public class ColorDrawable : Drawable
-    {
-        public ColorDrawable(Color c) { Color = c; }
-        public Color Color { get; set; }
-    }
 }
