@@ -201,40 +201,28 @@ namespace Android.App
     {
         public AlertDialog(Context context) : base(context) { }
         public void SetMessage(string message) => Message = message;
-        public void SetView(View view) => View = view;
         public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => SetButtonView(whichButton, text, handler);
         public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButtonView(-1, text, handler);
-        public Button GetButton(int whichButton) => ButtonView(whichButton);
 
         public class Builder : Java.Lang.Object
         {
             readonly AlertDialog d;
             public Builder(Context context) { d = new AlertDialog(context); }
-            public Builder SetTitle(string t) { d.TitleText = t; return this; }
-            public Builder SetMessage(string m) { d.Message = m; return this; }
             public Builder SetView(View v) { d.View = v; return this; }
-            public Builder SetCancelable(bool c) { d.Cancelable = c; return this; }
-            public Builder SetPositiveButton(string t, EventHandler<DialogClickEventArgs> h) { d.SetButtonView(-1, t, h); return this; }
-            public Builder SetNegativeButton(string t, EventHandler<DialogClickEventArgs> h) { d.SetButtonView(-2, t, h); return this; }
-            public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> h) { d.Items = items; d.ItemClick = h; return this; }
             public AlertDialog Create() => d;
-            public AlertDialog Show() { d.Show(); return d; }
         }
     }
 
     public class ProgressDialog : AlertDialog
     {
         public ProgressDialog(Context context) : base(context) { }
-        public bool Indeterminate { get; set; }
-        public int Progress { get; set; }
-        public int Max { get; set; } = 100;
 
         public static ProgressDialog Show(Context context, string title, string message, bool indeterminate) =>
             Show(context, title, message, indeterminate, false);
 
         public static ProgressDialog Show(Context context, string title, string message, bool indeterminate, bool cancelable)
         {
-            var d = new ProgressDialog(context) { Indeterminate = indeterminate };
+            var d = new ProgressDialog(context);
             d.SetTitle(title);
             d.SetMessage(message);
             d.SetCancelable(cancelable);

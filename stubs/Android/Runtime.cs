@@ -150,7 +150,6 @@ namespace Android.Runtime
         internal static Looper Ui = new Looper();
         internal static readonly List<Activity> Stack = new List<Activity>();
         internal static readonly List<IOverlay> Overlays = new List<IOverlay>();
-        internal static readonly List<string> Log = new List<string>();
         internal static readonly Dictionary<string, Content.SharedPreferences> Prefs = new Dictionary<string, Content.SharedPreferences>();
 
         internal static Activity Top => Stack.LastOrDefault();
@@ -163,7 +162,6 @@ namespace Android.Runtime
             if (dataDir != null) DataDir = dataDir;
             Stack.Clear();
             lock (Overlays) Overlays.Clear();
-            lock (Log) Log.Clear();
             lock (Prefs) Prefs.Clear();
             Res.Load(app);
         }
@@ -171,7 +169,6 @@ namespace Android.Runtime
         internal static void Show(IOverlay o) { lock (Overlays) { Overlays.Remove(o); Overlays.Add(o); } }
         internal static void Hide(IOverlay o) { lock (Overlays) Overlays.Remove(o); }
         internal static List<IOverlay> Visible() { lock (Overlays) { Overlays.RemoveAll(o => !o.Alive); return Overlays.ToList(); } }
-        internal static void Note(string s) { lock (Log) Log.Add(s); }
 
         internal static void Run(Action a) { if (Ui.IsCurrent) a(); else Ui.Post(a); }
 

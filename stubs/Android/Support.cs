@@ -84,11 +84,9 @@ namespace Android.Support.V7.App
             public Builder SetCancelable(bool c) { d.Cancelable = c; return this; }
             public Builder SetPositiveButton(string t, EventHandler<DialogClickEventArgs> h) { d.SetButtonView(-1, t, h); return this; }
             public Builder SetNegativeButton(string t, EventHandler<DialogClickEventArgs> h) { d.SetButtonView(-2, t, h); return this; }
-            public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> h) { d.Items = items; d.ItemClick = h; return this; }
             public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> h) { d.Items = items; d.Choice = checkedItem; d.ItemClick = h; return this; }
             public Builder SetMultiChoiceItems(string[] items, bool[] checkedItems, EventHandler<DialogMultiChoiceClickEventArgs> h) { d.Items = items; d.Checked = checkedItems ?? new bool[items.Length]; d.MultiClick = h; return this; }
             public AlertDialog Create() => d;
-            public AlertDialog Show() { d.Show(); return d; }
         }
     }
 }
@@ -187,7 +185,6 @@ namespace Android.Support.Design.Widget
         {
             shown = true;
             until = Environment.TickCount64 + (duration == LengthShort ? 1500 : duration == LengthLong ? 2750 : duration > 0 ? duration : 0);
-            Device.Note("snackbar: " + text);
             Device.Show(this);
         }
         public void Dismiss() { shown = false; Device.Hide(this); }

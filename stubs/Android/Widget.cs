@@ -77,7 +77,6 @@ namespace Android.Widget
         public ProgressBar(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
         public bool Indeterminate { get; set; }
         public int Progress { get; set; }
-        public int Max { get; set; } = 100;
         internal override void Init(AttributeSet a)
         {
             base.Init(a);
@@ -122,7 +121,7 @@ namespace Android.Widget
         readonly ToastLength length;
         Toast(string text, ToastLength length) { this.text = text; this.length = length; }
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text, duration);
-        public void Show() { Device.Note("toast: " + text); Device.Show(new Notice("toast: " + text, length == ToastLength.Short ? 2000 : 3500)); }
+        public void Show() { Device.Show(new Notice("toast: " + text, length == ToastLength.Short ? 2000 : 3500)); }
     }
 
     /// <summary>A line of text on the screen for a while: a toast, or an intent no activity handles.</summary>
@@ -149,7 +148,7 @@ namespace Android.Text
         public override string ToString() => text;
     }
 
-    public enum FromHtmlOptions { ModeLegacy = 0, ModeCompact = 63 }
+    public enum FromHtmlOptions { ModeLegacy = 0 }
 
     public static class Html
     {
@@ -178,7 +177,6 @@ namespace Android.Graphics
         public byte A, R, G, B;
         public Color(int r, int g, int b, int a = 255) { R = (byte)r; G = (byte)g; B = (byte)b; A = (byte)a; }
         public static Color Black => new Color(0, 0, 0);
-        public static Color White => new Color(255, 255, 255);
         public static Color Transparent => new Color(0, 0, 0, 0);
         public static Color Rgb(int r, int g, int b) => new Color(r, g, b);
         internal int ToArgb() => A << 24 | R << 16 | G << 8 | B;

@@ -33,16 +33,10 @@ namespace AndroidDevice
 
         /// <summary>How long a command waits for the UI thread and background tasks to settle.</summary>
         public int SettleTimeoutMs { get; set; } = 15000;
-        public string DataDir => Device.DataDir;
         public Activity CurrentActivity => Ui(() => Device.Top);
-        /// <summary>Every toast and snackbar text shown so far, oldest first.</summary>
-        public IReadOnlyList<string> Messages { get { lock (Device.Log) return Device.Log.ToList(); } }
 
         /// <summary>Runs f on the UI thread and returns its result.</summary>
         public T Ui<T>(Func<T> f) { T r = default; Device.Ui.Send(() => r = f()); return r; }
-
-        /// <summary>The index-th visible view with this id name, in an open dialog first, else in the activity.</summary>
-        public View Find(string id, int index = 0) => Ui(() => Visible().Where(v => v.Id != 0 && Name(v.Id) == id).Skip(index).FirstOrDefault());
 
         /// <summary>Taps the view (raises its Click when enabled). False when disabled or without a handler.</summary>
         public bool Tap(string id, int index = 0) => Command(() => Need(id, index).PerformClick());
