@@ -83,9 +83,10 @@ namespace Android.App
         {
             if (!menuDirty || !Resumed) return;
             menuDirty = false;
-            var m = new Menu();
-            foreach (var f in Fragments().Where(f => f.HasOptionsMenu)) f.OnCreateOptionsMenu(m, MenuInflater);
-            Menu = m;
+            // One menu for the activity's life, cleared and made again, as on a phone.
+            Menu ??= new Menu();
+            Menu.Clear();
+            foreach (var f in Fragments().Where(f => f.HasOptionsMenu)) f.OnCreateOptionsMenu(Menu, MenuInflater);
         }
 
         internal bool SelectMenu(IMenuItem item) =>
@@ -151,6 +152,7 @@ namespace Android.App
 
         public Dialog(Context context) { Context = context; Owner = context as Activity; }
         public Context Context { get; }
+        public Window Window { get; } = new Window();
         public event EventHandler CancelEvent;
 
         public virtual void Show() { Showing = true; Device.Show(this); }
@@ -213,6 +215,39 @@ namespace Android.App
         }
     }
 
+    /// <summary>A time dialog: its TimePicker starts at the given time; OK reports the picker's time.</summary>
+    public class TimePickerDialog : AlertDialog
+    {
+        public TimePickerDialog(Context context, IOnTimeSetListener listener, int hourOfDay, int minute, bool is24HourView) : base(context)
+        {
+            var picker = new TimePicker(context) { Hour = hourOfDay, Minute = minute };
+            View = picker;
+            SetButtonView(-1, "OK", (s, e) => listener.OnTimeSet(picker, picker.Hour, picker.Minute));
+        }
+
+        public interface IOnTimeSetListener { void OnTimeSet(TimePicker view, int hourOfDay, int minute); }
+    }
+
+    /// <summary>A date dialog (zero-based month, as on a phone): OK reports the picker's date.</summary>
+    public class DatePickerDialog : AlertDialog
+    {
+        public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int month, int dayOfMonth) : base(context)
+        {
+            var picker = new DatePicker(context) { Year = year, Month = month, DayOfMonth = dayOfMonth };
+            View = picker;
+            SetButtonView(-1, "OK", (s, e) => listener.OnDateSet(picker, picker.Year, picker.Month, picker.DayOfMonth));
+        }
+
+        public interface IOnDateSetListener { void OnDateSet(DatePicker view, int year, int month, int dayOfMonth); }
+    }
+
+    public class SearchableInfo : Java.Lang.Object { }
+
+    public class SearchManager : Java.Lang.Object
+    {
+        public SearchableInfo GetSearchableInfo(ComponentName componentName) => new SearchableInfo();
+    }
+
     public class ProgressDialog : AlertDialog
     {
         public ProgressDialog(Context context) : base(context) { }
@@ -272,6 +307,7 @@ namespace Android.Runtime
         }
 
         readonly App.Activity act;
+        internal App.Activity Activity => act;
         internal readonly List<FragmentBase> Added = new List<FragmentBase>();
         internal readonly List<Record> Stack = new List<Record>();
         int commits;

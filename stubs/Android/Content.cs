@@ -38,12 +38,15 @@ namespace Android.Content
         public virtual Java.Lang.Object GetSystemService(string name) => name switch
         {
             InputMethodService => new Views.InputMethods.InputMethodManager(),
+            SearchService => new App.SearchManager(),
             _ => null
         };
 
         public virtual void StartActivity(Intent intent) => Device.StartActivity(intent);
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
         public virtual Res.Resources Resources { get; } = new Res.Resources();
+        public Res.Resources.Theme Theme { get; } = new Res.Resources.Theme();
+        public Res.TypedArray ObtainStyledAttributes(Util.IAttributeSet set, int[] attrs) => new Res.TypedArray(this, set, attrs);
         public PackageManager PackageManager { get; } = new PackageManager();
         public string PackageName => PackageManager.Manifest?.Attribute("package")?.Value;
     }
@@ -173,7 +176,36 @@ namespace Android.Content.Res
     public class Resources : Java.Lang.Object
     {
         public Util.DisplayMetrics DisplayMetrics { get; } = new Util.DisplayMetrics();
+
+        public class Theme : Java.Lang.Object
+        {
+            public bool ResolveAttribute(int resid, Util.TypedValue outValue, bool resolveRefs) => false;
+        }
+
         public class NotFoundException : System.Exception { public NotFoundException(string m) : base(m) { } }
+    }
+}
+
+namespace Android.Content.Res
+{
+    /// <summary>The values of the asked attributes from a layout element, by their framework names.</summary>
+    public class TypedArray : Java.Lang.Object
+    {
+        readonly Context context;
+        readonly Util.IAttributeSet set;
+        readonly int[] attrs;
+        internal TypedArray(Context context, Util.IAttributeSet set, int[] attrs) { this.context = context; this.set = set; this.attrs = attrs; }
+
+        /// <summary>"120dp" → pixels; the default when the attribute is absent.</summary>
+        public int GetDimensionPixelSize(int index, int defValue)
+        {
+            var name = Runtime.Res.Name(attrs[index]);
+            var v = (set as Util.AttributeSet)?[char.ToLower(name[0]) + name.Substring(1)];
+            if (v == null || !float.TryParse(new string(v.TakeWhile(c => char.IsDigit(c) || c == '.').ToArray()), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var n)) return defValue;
+            return (int)(v.EndsWith("px") ? n : n * (v.EndsWith("sp") ? context.Resources.DisplayMetrics.ScaledDensity : context.Resources.DisplayMetrics.Density));
+        }
+
+        public void Recycle() { }
     }
 }
 

@@ -8,7 +8,19 @@ using Android.Runtime;
 using Android.Util;
 using Android.Widget;
 
-namespace Android.Support.V4.Widget { internal class Placeholder { } }
+namespace Android.Support.V4.Widget
+{
+    public class SwipeRefreshLayout : global::Android.Views.ViewGroup
+    {
+        public SwipeRefreshLayout(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        public bool Refreshing { get; set; }
+        public event EventHandler Refresh;
+        public void SetColorSchemeResources(params int[] colorResIds) { }
+
+        /// <summary>What a pull does: shows the spinner and raises Refresh.</summary>
+        internal void Pull() { Refreshing = true; Refresh?.Invoke(this, EventArgs.Empty); }
+    }
+}
 
 namespace Android.Support.V4.App
 {
@@ -24,11 +36,23 @@ namespace Android.Support.V4.App
         public FragmentManager FragmentManager => Activity?.SupportFragmentManager;
     }
 
+    /// <summary>A fragment that shows the dialog OnCreateDialog makes.</summary>
+    public class DialogFragment : Fragment
+    {
+        public virtual Android.App.Dialog OnCreateDialog(Android.OS.Bundle savedInstanceState) => null;
+        public void Show(FragmentManager manager, string tag)
+        {
+            Host = manager.Engine.Activity;
+            Tag = tag;
+            Device.Run(() => OnCreateDialog(null)?.Show());
+        }
+    }
+
     public class FragmentManager : Java.Lang.Object
     {
-        readonly FragmentEngine engine;
-        internal FragmentManager(FragmentEngine e) { engine = e; }
-        public FragmentTransaction BeginTransaction() => new FragmentTransaction(engine);
+        internal readonly FragmentEngine Engine;
+        internal FragmentManager(FragmentEngine e) { Engine = e; }
+        public FragmentTransaction BeginTransaction() => new FragmentTransaction(Engine);
     }
 
     public class FragmentTransaction : Java.Lang.Object
@@ -96,11 +120,50 @@ namespace Android.Support.V7.Widget
     /// <summary>A list that binds every item through its adapter, and binds them all again on Notify*.</summary>
     public class RecyclerView : global::Android.Views.ViewGroup
     {
+        public const int ScrollStateIdle = 0, ScrollStateDragging = 1, ScrollStateSettling = 2;
         Adapter adapter;
+        LayoutManager layout;
+        readonly ItemAnimator animator = new SimpleItemAnimator();
+        internal readonly List<OnScrollListener> ScrollListeners = new List<OnScrollListener>();
         public RecyclerView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
         public RecyclerView(Context context, IAttributeSet attrs, int style) : base(context, attrs) { }
-        public void SetAdapter(Adapter a) { adapter?.Views.Remove(this); adapter = a; a?.Views.Add(this); Bind(); }
+        public void SetAdapter(Adapter a) { adapter?.Views.Remove(this); adapter = a; a?.Views.Add(this); RequestBind(); }
         public Adapter GetAdapter() => adapter;
+        public void SetLayoutManager(LayoutManager l) => layout = l;
+        public LayoutManager GetLayoutManager() => layout;
+        public ItemAnimator GetItemAnimator() => animator;
+        public void AddOnScrollListener(OnScrollListener l) => ScrollListeners.Add(l);
+        public bool HasFixedSize { get; set; }
+        public void ScrollToPosition(int position) { }
+        public void SmoothScrollToPosition(int position) { }
+        public int ComputeHorizontalScrollOffset() => 0;
+
+        /// <summary>What a drag to the end does: the listeners see dragging, the scroll, then idle.</summary>
+        internal void ScrollToEnd()
+        {
+            foreach (var l in ScrollListeners.ToList()) l.OnScrollStateChanged(this, ScrollStateDragging);
+            foreach (var l in ScrollListeners.ToList()) l.OnScrolled(this, 0, 1);
+            foreach (var l in ScrollListeners.ToList()) l.OnScrollStateChanged(this, ScrollStateIdle);
+        }
+
+        public abstract class LayoutManager : Java.Lang.Object { }
+        public abstract class ItemAnimator : Java.Lang.Object { }
+
+        public abstract class OnScrollListener : Java.Lang.Object
+        {
+            public virtual void OnScrolled(RecyclerView recyclerView, int dx, int dy) { }
+            public virtual void OnScrollStateChanged(RecyclerView recyclerView, int newState) { }
+        }
+
+        bool bindPending;
+
+        /// <summary>Binds on the next UI turn, as a layout pass does, once however many changes come first.</summary>
+        internal void RequestBind()
+        {
+            if (bindPending) return;
+            bindPending = true;
+            Device.Ui.Post(() => { bindPending = false; Bind(); });
+        }
 
         internal void Bind()
         {
@@ -122,7 +185,7 @@ namespace Android.Support.V7.Widget
             public abstract ViewHolder OnCreateViewHolder(global::Android.Views.ViewGroup parent, int viewType);
             public virtual int GetItemViewType(int position) => 0;
             public virtual long GetItemId(int position) => -1;
-            public void NotifyDataSetChanged() => Device.Run(() => Views.ForEach(v => v.Bind()));
+            public void NotifyDataSetChanged() => Device.Run(() => Views.ForEach(v => v.RequestBind()));
             public void NotifyItemChanged(int position) => NotifyDataSetChanged();
             public void NotifyItemInserted(int position) => NotifyDataSetChanged();
             public void NotifyItemRemoved(int position) => NotifyDataSetChanged();
@@ -137,6 +200,95 @@ namespace Android.Support.V7.Widget
         }
     }
 
+    public class SimpleItemAnimator : RecyclerView.ItemAnimator
+    {
+        public bool SupportsChangeAnimations { get; set; } = true;
+    }
+
+    public class LinearLayoutManager : RecyclerView.LayoutManager
+    {
+        public const int Horizontal = 0, Vertical = 1;
+        public LinearLayoutManager(Context context) { }
+        public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { }
+        public int FindFirstVisibleItemPosition() => 0;
+    }
+
+    public class GridLayoutManager : LinearLayoutManager
+    {
+        public GridLayoutManager(Context context, int spanCount) : base(context) { SpanCount = spanCount; }
+        public int SpanCount { get; set; }
+    }
+
+    public class StaggeredGridLayoutManager : RecyclerView.LayoutManager
+    {
+        public StaggeredGridLayoutManager(int spanCount, int orientation) { SpanCount = spanCount; }
+        public int SpanCount { get; set; }
+        public class LayoutParams : global::Android.Views.ViewGroup.MarginLayoutParams
+        {
+            public LayoutParams(int w, int h) : base(w, h) { }
+            public bool FullSpan { get; set; }
+        }
+    }
+
+    /// <summary>The toolbar's search field: the phone types a query into it and may submit it.</summary>
+    public class SearchView : global::Android.Views.ViewGroup
+    {
+        public SearchView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        public string QueryHint { get; set; }
+        internal string Query = "";
+        public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
+        public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
+        public void SetSearchableInfo(Android.App.SearchableInfo info) { }
+        public void ClearFocus() { }
+
+        internal void SetQuery(string query, bool submit)
+        {
+            Query = query ?? "";
+            QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(Query));
+            if (submit) QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(Query));
+        }
+
+        public class QueryTextSubmitEventArgs : EventArgs
+        {
+            internal QueryTextSubmitEventArgs(string q) { NewText = Query = q; }
+            public string NewText { get; }
+            public string Query { get; }
+            public bool Handled { get; set; }
+        }
+
+        public class QueryTextChangeEventArgs : EventArgs
+        {
+            internal QueryTextChangeEventArgs(string q) { NewText = q; }
+            public string NewText { get; }
+            public bool Handled { get; set; }
+        }
+    }
+
+    /// <summary>A menu over a view; its items appear on the phone's screen to be pressed.</summary>
+    public class PopupMenu : Java.Lang.Object, IOverlay
+    {
+        readonly Context context;
+        bool shown;
+        public PopupMenu(Context context, global::Android.Views.View anchor) { this.context = context; }
+        public global::Android.Views.IMenu Menu { get; } = new global::Android.Views.Menu();
+        public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
+        public void Inflate(int menuRes) => new global::Android.Views.MenuInflater(context).Inflate(menuRes, Menu);
+        public void Show() { shown = true; Device.Show(this); }
+
+        string IOverlay.Describe() => "popup menu";
+        global::Android.Views.View IOverlay.Content => null;
+        bool IOverlay.Alive => shown;
+        List<(string, Action)> IOverlay.Buttons => ((global::Android.Views.Menu)Menu).Items.Where(i => i.IsVisible)
+            .Select(i => (i.TitleFormatted + (i.IsChecked ? " (checked)" : ""), (Action)(() => { shown = false; Device.Hide(this); MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(i)); }))).ToList();
+
+        public class MenuItemClickEventArgs : EventArgs
+        {
+            internal MenuItemClickEventArgs(global::Android.Views.IMenuItem item) { Item = item; }
+            public global::Android.Views.IMenuItem Item { get; }
+            public bool Handled { get; set; }
+        }
+    }
+
     public class Toolbar : global::Android.Views.ViewGroup
     {
         public Toolbar(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
@@ -145,6 +297,8 @@ namespace Android.Support.V7.Widget
         internal override void Init(AttributeSet a) { base.Init(a); Title = Res.Text(a["title"]); }
     }
 }
+
+namespace Android.Support.V7.Widget.Helper { internal class Placeholder { } }
 
 namespace Android.Support.Design.Widget
 {

@@ -38,6 +38,49 @@ namespace Android.Views
         internal int BackgroundResource;
 
         public event EventHandler Click;
+        public event EventHandler<TouchEventArgs> Touch;
+        IOnTouchListener touchListener;
+
+        public int MeasuredWidth { get; private set; }
+        public int MeasuredHeight { get; private set; }
+        public int Left => 0;
+        public int Top => 0;
+        public int Right => MeasuredWidth;
+        public int Bottom => MeasuredHeight;
+        public int ScrollX => 0;
+        public bool VerticalScrollBarEnabled { get; set; }
+        public bool HorizontalScrollBarEnabled { get; set; }
+        public bool NestedScrollingEnabled { get; set; }
+        public void SetOnTouchListener(IOnTouchListener l) => touchListener = l;
+
+        /// <summary>No layout pass: a view measures as its fixed size, else as the screen's width and no height.</summary>
+        public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
+        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            MeasuredWidth = LayoutParameters?.Width > 0 ? LayoutParameters.Width : Context.Resources.DisplayMetrics.WidthPixels;
+            MeasuredHeight = Math.Max(0, LayoutParameters?.Height ?? 0);
+        }
+
+        /// <summary>What a touch does: the listener first, else the Touch event.</summary>
+        internal bool DispatchTouch(MotionEvent e)
+        {
+            if (touchListener != null && touchListener.OnTouch(this, e)) return true;
+            var args = new TouchEventArgs(true, e);
+            Touch?.Invoke(this, args);
+            return Touch != null && args.Handled;
+        }
+
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
+            public bool Handled { get; set; }
+            public MotionEvent Event { get; }
+        }
+
+        public interface IOnTouchListener
+        {
+            bool OnTouch(View v, MotionEvent e);
+        }
 
         public void SetBackgroundResource(int id) { BackgroundResource = id; Background = new Drawable(); }
         public void SetBackgroundColor(Color c) { BackgroundResource = 0; Background = new Drawable(); }
@@ -73,6 +116,31 @@ namespace Android.Views
             if (float.TryParse(a["alpha"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var al)) Alpha = al;
             if (Res.Ref(a["background"]) is int b && b != 0) SetBackgroundResource(b);
         }
+    }
+
+    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
+
+    public class MotionEvent : Java.Lang.Object
+    {
+        readonly float x, y;
+        internal MotionEvent(MotionEventActions action, float x, float y) { Action = action; this.x = x; this.y = y; }
+        public MotionEventActions Action { get; }
+        public float GetX() => x;
+        public float GetY() => y;
+        public int HistorySize => 0;
+        public float GetHistoricalY(int pos) => y;
+    }
+
+    public class Window : Java.Lang.Object
+    {
+        public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
+    }
+
+    public class WindowManagerLayoutParams : ViewGroup.LayoutParams
+    {
+        public WindowManagerLayoutParams() : base(MatchParent, MatchParent) { }
+        public int WindowAnimations { get; set; }
+        public int CopyFrom(WindowManagerLayoutParams o) { Width = o.Width; Height = o.Height; WindowAnimations = o.WindowAnimations; return 0; }
     }
 
     public class ViewGroup : View
@@ -255,7 +323,7 @@ namespace Android.Views
                 var item = (MenuItem)menu.Add(0, Res.Ref(a["id"]), 0, Res.Text(a["title"]));
                 item.SetVisible(a["visible"] != "false").SetChecked(a["checked"] == "true").SetEnabled(a["enabled"] != "false");
                 if (a["actionViewClass"] != null)
-                    item.ActionView = (View)Activator.CreateInstance(LayoutInflater.ViewType(a["actionViewClass"]), context);
+                    item.ActionView = (View)Activator.CreateInstance(LayoutInflater.ViewType(a["actionViewClass"]), context, null);
             }
         }
     }
@@ -273,11 +341,21 @@ namespace Android.Util
         internal string this[string name] => e.Attributes().FirstOrDefault(a => a.Name.LocalName == name)?.Value;
     }
 
+    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
+
+    public class TypedValue : Java.Lang.Object
+    {
+        public int ResourceId { get; set; }
+        public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics) =>
+            unit == ComplexUnitType.Px ? value : value * (unit == ComplexUnitType.Sp ? metrics.ScaledDensity : metrics.Density);
+    }
+
     public class DisplayMetrics : Java.Lang.Object
     {
         public int WidthPixels { get; set; } = 1080;
         public int HeightPixels { get; set; } = 1920;
         public float ScaledDensity { get; set; } = 2.625f;
+        public float Density { get; set; } = 2.625f;
     }
 }
 
@@ -286,6 +364,17 @@ namespace Android.Views.Animations
     public class Animation : Java.Lang.Object
     {
         internal string Name;
+        protected virtual void ApplyTransformation(float interpolatedTime, Transformation t) { }
+    }
+
+    public class Transformation : Java.Lang.Object { }
+    public enum Dimension { Absolute = 0, RelativeToSelf = 1, RelativeToParent = 2 }
+
+    public class ScaleAnimation : Animation
+    {
+        public ScaleAnimation(float fromX, float toX, float fromY, float toY) { }
+        public ScaleAnimation(float fromX, float toX, float fromY, float toY, float pivotX, float pivotY) { }
+        public ScaleAnimation(float fromX, float toX, float fromY, float toY, Dimension pivotXType, float pivotXValue, Dimension pivotYType, float pivotYValue) { }
     }
 
     public static class AnimationUtils

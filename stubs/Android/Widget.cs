@@ -34,6 +34,7 @@ namespace Android.Widget
         public Java.Lang.ICharSequence TextFormatted { get => new SpannedString(Text); set => Text = value?.ToString(); }
         public void SetTextColor(Color c) { }
         public void SetAllCaps(bool caps) { }
+        public void SetTypeface(Typeface tf, TypefaceStyle style) { }
 
         internal override void Init(AttributeSet a)
         {
@@ -63,7 +64,10 @@ namespace Android.Widget
     {
         public ImageView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
         internal int ImageResource;
-        public void SetImageResource(int resId) => ImageResource = resId;
+        public void SetImageResource(int resId) { ImageResource = resId; Bitmap = null; }
+        /// <summary>The bitmap shown, for the phone's screen.</summary>
+        internal Bitmap Bitmap;
+        public void SetImageBitmap(Bitmap bm) { Bitmap = bm; ImageResource = 0; }
         internal override void Init(AttributeSet a) { base.Init(a); ImageResource = Res.Ref(a["src"]); }
     }
 
@@ -111,6 +115,23 @@ namespace Android.Widget
     {
         public ScrollView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
         public void SmoothScrollBy(int dx, int dy) { }
+    }
+
+    /// <summary>The picker's time, which the phone sets.</summary>
+    public class TimePicker : FrameLayout
+    {
+        public TimePicker(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        public int Hour { get; set; }
+        public int Minute { get; set; }
+    }
+
+    /// <summary>The picker's date (zero-based month), which the phone sets.</summary>
+    public class DatePicker : FrameLayout
+    {
+        public DatePicker(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        public int Year { get; set; }
+        public int Month { get; set; }
+        public int DayOfMonth { get; set; }
     }
 
     public enum ToastLength { Short = 0, Long = 1 }
@@ -191,7 +212,71 @@ namespace Android.Graphics
     }
 }
 
+namespace Android.Graphics
+{
+    public enum TypefaceStyle { Normal = 0, Bold = 1, Italic = 2 }
+
+    public class Typeface : Java.Lang.Object
+    {
+        public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface();
+    }
+
+    /// <summary>An image's size only: no pixels are kept.</summary>
+    public class Bitmap : Java.Lang.Object
+    {
+        internal Bitmap(int width, int height) { Width = width; Height = height; }
+        public int Width { get; }
+        public int Height { get; }
+        public void Recycle() { }
+        public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight);
+    }
+
+    public static class BitmapFactory
+    {
+        /// <summary>Reads the width and height of PNG or JPEG bytes; null when they are neither.</summary>
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
+        {
+            var d = new ArraySegment<byte>(data, offset, length);
+            int Be(int i, int n) { int v = 0; for (int k = 0; k < n; k++) v = v << 8 | d[i + k]; return v; }
+            if (d.Count >= 24 && d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G') return new Bitmap(Be(16, 4), Be(20, 4));
+            if (d.Count < 4 || d[0] != 0xFF || d[1] != 0xD8) return null;
+            for (int i = 2; i + 9 < d.Count && d[i] == 0xFF;)
+            {
+                int marker = d[i + 1];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC) return new Bitmap(Be(i + 7, 2), Be(i + 5, 2));
+                i += 2 + Be(i + 2, 2);
+            }
+            return null;
+        }
+    }
+
+    public class PathEffect : Java.Lang.Object { }
+    public class DashPathEffect : PathEffect { public DashPathEffect(float[] intervals, float phase) { } }
+
+    public class Paint : Java.Lang.Object
+    {
+        public enum Style { Fill, Stroke, FillAndStroke }
+        public Color Color { get; set; }
+        public float StrokeWidth { get; set; }
+        public void SetStyle(Style style) { }
+        public PathEffect SetPathEffect(PathEffect effect) => effect;
+        public void SetARGB(int a, int r, int g, int b) => Color = new Color(r, g, b, a);
+    }
+}
+
 namespace Android.Graphics.Drawables
 {
     public class Drawable : Java.Lang.Object { }
+
+    public class ShapeDrawable : Drawable
+    {
+        public ShapeDrawable(Shapes.Shape s) { }
+        public Paint Paint { get; } = new Paint();
+    }
+}
+
+namespace Android.Graphics.Drawables.Shapes
+{
+    public class Shape : Java.Lang.Object { }
+    public class RectShape : Shape { }
 }

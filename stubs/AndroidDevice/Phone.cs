@@ -41,6 +41,33 @@ namespace AndroidDevice
         /// <summary>Taps the view (raises its Click when enabled). False when disabled or without a handler.</summary>
         public bool Tap(string id, int index = 0) => Command(() => Need(id, index).PerformClick());
 
+        /// <summary>Taps row N of a list (its first view that takes a tap), or the view childId inside that row.</summary>
+        public bool TapRow(string listId, int row, string childId = null) => Command(() =>
+        {
+            if (!(Need(listId, 0) is ViewGroup list) || row < 0 || row >= list.ChildCount)
+                throw new InvalidOperationException("no row " + row + " in " + listId);
+            var item = list.Children[row];
+            var target = childId == null ? item.Find(v => v.Visibility == ViewStates.Visible && v.HasClick) ?? item
+                : item.Find(v => v.Visibility == ViewStates.Visible && v.Id != 0 && Name(v.Id) == childId)
+                ?? throw new InvalidOperationException("no view " + childId + " in row " + row + " of " + listId);
+            return target.PerformClick();
+        });
+
+        /// <summary>True when the visible view id is a list (its rows can be tapped).</summary>
+        public bool IsList(string id) => Ui(() => Visible().Any(v => v.Id != 0 && Name(v.Id) == id && v is Android.Support.V7.Widget.RecyclerView));
+
+        /// <summary>Opens the toolbar's search view and types the query into it; submit presses search.</summary>
+        public void Search(string query, bool submit = false) => Command(() =>
+        {
+            var a = Device.Top ?? throw new InvalidOperationException("no activity");
+            a.BuildMenu();
+            var item = a.Menu?.Items.FirstOrDefault(i => i.IsVisible && i.ActionView is Android.Support.V7.Widget.SearchView)
+                ?? throw new InvalidOperationException("no search in the menu");
+            item.ExpandActionView();
+            ((Android.Support.V7.Widget.SearchView)item.ActionView).SetQuery(query, submit);
+            return true;
+        });
+
         /// <summary>Types into a text field key by key, replacing its text; each key raises TextChanged.</summary>
         public void Type(string id, string text) => Command(() =>
         {
@@ -160,7 +187,15 @@ namespace AndroidDevice
             list?.Add(v);
             var line = Line(v);
             if (sb != null && line != null) sb.Append(' ', 2 + depth * 2).AppendLine(line);
-            if (v is ViewGroup g) foreach (var c in g.Children) Walk(c, line != null ? depth + 1 : depth, list, sb);
+            if (sb != null && v is Com.Syncfusion.Charts.SfChart chart)
+                foreach (var d in chart.Describe()) sb.Append(' ', 4 + depth * 2).AppendLine(d);
+            if (!(v is ViewGroup g)) return;
+            for (int i = 0; i < g.Children.Count; i++)
+            {
+                if (sb != null && v is Android.Support.V7.Widget.RecyclerView && g.Children[i].Visibility == ViewStates.Visible)
+                    sb.Append(' ', 4 + depth * 2).Append("row ").Append(i).AppendLine(":");
+                Walk(g.Children[i], line != null || v is Android.Support.V7.Widget.RecyclerView ? depth + 1 : depth, list, sb);
+            }
         }
 
         /// <summary>One view on the screen: "id Type "text" [flags]"; views with neither id nor text are left out.</summary>
@@ -172,6 +207,8 @@ namespace AndroidDevice
             s.Append(v.Id != 0 ? Name(v.Id) ?? "0x" + v.Id.ToString("x") : "-").Append(' ').Append(v.GetType().Name);
             if (text != null) s.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
             if (v is ImageView i && i.ImageResource != 0) s.Append(" src=").Append(Name(i.ImageResource));
+            if (v is ImageView b && b.Bitmap != null) s.Append(" bitmap ").Append(b.Bitmap.Width).Append('x').Append(b.Bitmap.Height);
+            if (v is Android.Webkit.WebView w) s.Append(" url=").Append(w.Url);
             if (v.BackgroundResource != 0) s.Append(" bg=").Append(Name(v.BackgroundResource));
             if (v is ProgressBar p) s.Append(p.Indeterminate ? " (busy)" : " " + p.Progress + "%");
             if (!v.Enabled) s.Append(" (disabled)");

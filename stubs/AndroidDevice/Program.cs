@@ -7,7 +7,7 @@ namespace AndroidDevice
 {
     static class Program
     {
-        const string Help = "commands: tap ID [N] | type ID TEXT | menu ID | back | dialog BUTTON|N | wait [MS] | screen | quit";
+        const string Help = "commands: tap ID [N] | tap LISTID N [CHILDID] | type ID TEXT | search TEXT | submit TEXT | menu ID | back | dialog BUTTON|N | wait [MS] | screen | quit";
 
         static int Main(string[] args)
         {
@@ -27,7 +27,13 @@ namespace AndroidDevice
                 {
                     switch (p[0])
                     {
-                        case "tap": if (!phone.Tap(p[1], p.Length > 2 ? int.Parse(p[2]) : 0)) Console.WriteLine("(nothing happened)"); break;
+                        case "tap":
+                            var r = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                            bool tapped = r.Length > 2 && phone.IsList(r[1]) ? phone.TapRow(r[1], int.Parse(r[2]), r.Length > 3 ? r[3] : null) : phone.Tap(r[1], r.Length > 2 ? int.Parse(r[2]) : 0);
+                            if (!tapped) Console.WriteLine("(nothing happened)");
+                            break;
+                        case "search": phone.Search(line.Trim().Substring(6).Trim()); break;
+                        case "submit": phone.Search(line.Trim().Substring(6).Trim(), true); break;
                         case "type": phone.Type(p[1], p.Length > 2 ? p[2] : ""); break;
                         case "menu": phone.Menu(p[1]); break;
                         case "back": phone.Back(); break;

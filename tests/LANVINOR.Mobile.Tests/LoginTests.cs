@@ -13,9 +13,9 @@ namespace LANVINOR.Mobile.Tests
     [Collection(ApiServerFixture.Collection)]
     public class LoginTests
     {
-        private static string NewDataDir() => Path.Combine(Path.GetTempPath(), "lanvinor-phone-" + Guid.NewGuid().ToString("N"));
+        internal static string NewDataDir() => Path.Combine(Path.GetTempPath(), "lanvinor-phone-" + Guid.NewGuid().ToString("N"));
 
-        private static void LogIn(Phone phone, string email, string password)
+        internal static void LogIn(Phone phone, string email, string password)
         {
             phone.Type("textEnterEmail", email);
             phone.Type("textEnterPassword", password);

@@ -6,6 +6,7 @@ using Android.Support.V7.App;
 using Android.Views;
 using Android.Widget;
 using LANVINOR.Backend;
+using LANVINOR.Mobile.Droid.Fragments.Sites;
 
 namespace LANVINOR.Mobile.Droid.Activities
 {
@@ -35,6 +36,16 @@ namespace LANVINOR.Mobile.Droid.Activities
             Coord = FindViewById<CoordinatorLayout>(Resource.Id.main_coordinator);
             m_homeUnreadCounter = FindViewById<TextView>(Resource.Id.home_unread_counter);
             m_notificationUnreadCounter = FindViewById<TextView>(Resource.Id.notification_unread_counter);
+
+            FindViewById<View>(Resource.Id.tab_sites).Click += (s, e) => ShowTab(new SitesMainList());
+        }
+
+        /// <summary>
+        /// Shows a tab's fragment in main_content in place of the one shown.
+        /// </summary>
+        private void ShowTab(Android.Support.V4.App.Fragment tab)
+        {
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.main_content, tab, "tab").Commit();
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using LANVINOR.Backend;
 using LANVINOR.Backend.Objects.WebQuickGraphs;
 using LANVINOR.Mobile.Droid.Activities;
 using LANVINOR.Mobile.Droid.Helpers;
-using LANVINOR.Mobile.Droid.Listeners;
 using Android.Support.V4.App;
 using Android.Support.V7.Widget;
 using Android.Graphics;
@@ -301,12 +300,12 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                     graphContent.RemoveAllViews();
                 });
 
-                enResult result = enResult.Fail;
+                enResult result = enResult.GeneralFailure;
 
                 WebQuickGraphData webQuickGraphData;
                 result = Controller.GetWebQuickGraphData(siteID, quickGraphSettings.ID, 500, startTimeStamp, endTimeStamp, out webQuickGraphData);
 
-                if (result == enResult.OK)
+                if (result == enResult.Success)
                 {
                     // The window is taken from the returned data, not from the request, so later
                     // back and forward steps follow what the server actually sent.
@@ -419,12 +418,12 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                     ShowUpdateLoading();
                 });
 
-                enResult result = enResult.Fail;
+                enResult result = enResult.GeneralFailure;
 
                 WebQuickGraphData webQuickGraphData;
                 result = Controller.GetWebQuickGraphData(siteID, quickGraphSettings.ID, 500, startTimeStamp, endTimeStamp, out webQuickGraphData);
 
-                if (result == enResult.OK)
+                if (result == enResult.Success)
                 {
                     startTimeSpan = webQuickGraphData.StartTimestamp;
                     endTimeSpan = webQuickGraphData.EndTimestamp;

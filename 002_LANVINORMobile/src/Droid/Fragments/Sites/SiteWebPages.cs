@@ -154,7 +154,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             Task.Factory.StartNew(() => 
             {
                 SiteConnectionStatus siteConnectionStatus = null;
-                LANVINOR.Backend.enResult siteStatusResult = LANVINOR.Backend.Controller.GetSiteConnectionStatus((Activity as SiteActivity).SiteID, ref siteConnectionStatus);
+                LANVINOR.Backend.enResult siteStatusResult = LANVINOR.Backend.Controller.GetSiteConnectionStatus((Activity as SiteActivity).SiteID, out siteConnectionStatus);
 
                 // Menu items can only be changed on the UI thread; a null status leaves the
                 // offline icon as it was.
@@ -254,7 +254,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                 {
                     System.Console.WriteLine("Updating Site Connection Status");
                     SiteConnectionStatus siteConnectionStatus = null;
-                    LANVINOR.Backend.enResult siteStatusResult = LANVINOR.Backend.Controller.GetSiteConnectionStatus((Activity as SiteActivity).SiteID, ref siteConnectionStatus);
+                    LANVINOR.Backend.enResult siteStatusResult = LANVINOR.Backend.Controller.GetSiteConnectionStatus((Activity as SiteActivity).SiteID, out siteConnectionStatus);
                     // Elapsed fires on a thread-pool thread, so the menu change is posted to the
                     // UI thread.
                     Activity.RunOnUiThread(() =>

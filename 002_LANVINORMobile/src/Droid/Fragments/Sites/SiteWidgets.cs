@@ -23,7 +23,6 @@ using Java.Net;
 using System.Timers;
 using System.Threading.Tasks;
 using System.Net;
-using LANVINOR.Mobile.Droid.Helpers.StaticClasses;
 using LANVINOR.Backend.Objects.WebTransformedValues;
 using Android.Support.V4.View;
 using AlertDialog = Android.Support.V7.App.AlertDialog;
@@ -169,7 +168,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
         private void DahuaFixedCameraClick(object sender, int e)
         {
             Widget widget = m_adapter.Items[e];
-            if (widget.Type == LANVINOR.Backend.enWidgetType.CamerasDahuafixedCamera)
+            if (widget.Type == LANVINOR.Backend.enWidgetType.CamerasDahuaFixedCamera)
             {
                 var dahuaWidget = widget as LANVINOR.Backend.Objects.Widgets.CamerasDahuaFixedCameraWidget;
 
@@ -318,40 +317,40 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                 // This also replaces Page and the local widget list that the continuation reads.
                 var resultSiteWidgets = SharedBackend.Instance.GetWebPage(siteID, category, identifier, out Page, out widgets);
 
-                if (resultSiteWidgets != enResult.OK)
+                if (resultSiteWidgets != enResult.Success)
                     return resultSiteWidgets;
 
                 var resultPointSettings = SharedBackend.Instance.GetWebPointSettings(siteID, out webPointSettings);
 
-                if (resultPointSettings != enResult.OK)
+                if (resultPointSettings != enResult.Success)
                     return resultPointSettings;
 
                 var resultWebPoints = SharedBackend.Instance.GetWebPoints(siteID, category, identifier, false, out webPoints);
 
-                if (resultWebPoints != enResult.OK)
+                if (resultWebPoints != enResult.Success)
                     return resultWebPoints;
 
                 var resultWebTransformedValues = SharedBackend.Instance.GetWebTransformedValues(siteID, category, identifier, false, out webTransformedValues);
 
-                if (resultWebTransformedValues != enResult.OK)
+                if (resultWebTransformedValues != enResult.Success)
                     return resultWebTransformedValues;
 
                 var resultWebTransformedValueSettings = SharedBackend.Instance.GetWebTransformedValueSettings(siteID, out webTransformedValueSettings);
 
-                if (resultWebTransformedValueSettings != enResult.OK)
+                if (resultWebTransformedValueSettings != enResult.Success)
                     return resultWebTransformedValueSettings;
 
                 // This call returns a plain Dictionary, so it is copied into a
                 // ConcurrentDictionary to match the other shared fields.
                 var resultWebQuickGraphSettings = Controller.GetWebQuickGraphSettings(siteID, out Dictionary<int, WebQuickGraphSettings> settings);
 
-                if (resultWebQuickGraphSettings != enResult.OK)
+                if (resultWebQuickGraphSettings != enResult.Success)
                     return resultWebQuickGraphSettings;
                 else
                     webQuickGraphSettings = new ConcurrentDictionary<int, WebQuickGraphSettings>(settings);
 
                 SiteConnectionStatus siteConnectionStatus = null;
-                var resultSiteConnectionStatus = Controller.GetSiteConnectionStatus(siteID, ref siteConnectionStatus);
+                var resultSiteConnectionStatus = Controller.GetSiteConnectionStatus(siteID, out siteConnectionStatus);
                 // The menu is created in OnCreateOptionsMenu; a null status, for example when the
                 // status call fails, leaves the offline item as it was.
                 Activity.RunOnUiThread(() =>
@@ -367,17 +366,17 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
 
                 // Every earlier failure has already returned, so by this point all six results are
                 // OK and the first branch always runs.
-                if (resultSiteWidgets == enResult.OK && resultPointSettings == enResult.OK && resultWebPoints == enResult.OK && resultWebTransformedValues == enResult.OK && resultWebTransformedValueSettings == enResult.OK && resultWebQuickGraphSettings == enResult.OK)
-                    return enResult.OK;
-                else if (resultSiteWidgets != enResult.OK)
+                if (resultSiteWidgets == enResult.Success && resultPointSettings == enResult.Success && resultWebPoints == enResult.Success && resultWebTransformedValues == enResult.Success && resultWebTransformedValueSettings == enResult.Success && resultWebQuickGraphSettings == enResult.Success)
+                    return enResult.Success;
+                else if (resultSiteWidgets != enResult.Success)
                     return resultSiteWidgets;
-                else if (resultPointSettings != enResult.OK)
+                else if (resultPointSettings != enResult.Success)
                     return resultPointSettings;
-                else if (resultWebPoints != enResult.OK)
+                else if (resultWebPoints != enResult.Success)
                     return resultWebPoints;
-                else if (resultWebTransformedValues != enResult.OK)
+                else if (resultWebTransformedValues != enResult.Success)
                     return resultWebTransformedValues;
-                else if (resultWebTransformedValueSettings != enResult.OK)
+                else if (resultWebTransformedValueSettings != enResult.Success)
                     return resultWebTransformedValueSettings;
                 else
                     return resultWebQuickGraphSettings;
@@ -387,7 +386,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                 Activity.RunOnUiThread(() =>
                 {
                     HelperMethods.DismissLoading(m_view);
-                    if (task.Result == enResult.OK)
+                    if (task.Result == enResult.Success)
                     {
                         SiteWidgetAdapter adapter = m_recyclerView.GetAdapter() as SiteWidgetAdapter;
                         adapter.Page = Page;
@@ -522,7 +521,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                 {
                     Console.WriteLine("*************UPDATING RECYCLERVIEW ITEMS*************");
                     var resultWebPoints = SharedBackend.Instance.GetWebPoints((Activity as SiteActivity).SiteID, Page.Category, Page.Identifier, false, out webPoints);
-                    var resultWebTransformedValue = enResult.OK;
+                    var resultWebTransformedValue = enResult.Success;
 
                     // Transformed values are fetched only when the first load returned some;
                     // otherwise the dictionary is reset to empty so the adapter never reads a
@@ -540,11 +539,11 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                     }
 
                     SiteConnectionStatus siteConnectionStatus = null;
-                    var resultSiteConnectionStatus = Controller.GetSiteConnectionStatus((Activity as SiteActivity).SiteID, ref siteConnectionStatus);
+                    var resultSiteConnectionStatus = Controller.GetSiteConnectionStatus((Activity as SiteActivity).SiteID, out siteConnectionStatus);
 
                     // Only when both readings succeed is the error streak reset and lastUpdate
                     // moved; the connection status result is not part of this test.
-                    if (resultWebPoints == enResult.OK && resultWebTransformedValue == enResult.OK)
+                    if (resultWebPoints == enResult.Success && resultWebTransformedValue == enResult.Success)
                     {
                         errorCount = 0;
                         Activity.RunOnUiThread(() =>
@@ -563,12 +562,12 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                                 // not reload their streams or snapshots every 3 seconds; null
                                 // entries are skipped because an empty page holds a single null
                                 // placeholder.
-                                if (m_adapter.Items[i] != null && m_adapter.Items[i].Type != LANVINOR.Backend.enWidgetType.DairyFarmUbiquitiCamera && m_adapter.Items[i].Type != LANVINOR.Backend.enWidgetType.CamerasDahuafixedCamera &&
-                                m_adapter.Items[i].Type != LANVINOR.Backend.enWidgetType.GeneralRealView && m_adapter.Items[i].Type != LANVINOR.Backend.enWidgetType.CamerasDahuaPTZCamera && m_adapter.Items[i].Type != LANVINOR.Backend.enWidgetType.VideoWithAudio)
+                                if (m_adapter.Items[i] != null && m_adapter.Items[i].Type != LANVINOR.Backend.enWidgetType.DairyFarmUbiquitiCamera && m_adapter.Items[i].Type != LANVINOR.Backend.enWidgetType.CamerasDahuaFixedCamera &&
+                                m_adapter.Items[i].Type != LANVINOR.Backend.enWidgetType.GeneralRealView && m_adapter.Items[i].Type != LANVINOR.Backend.enWidgetType.CamerasDahuaPTZCamera && m_adapter.Items[i].Type != LANVINOR.Backend.enWidgetType.GeneralQuickGraph)
                                 {
                                     // Repeater widgets get their own update path in the adapter
                                     // instead of a full item rebind.
-                                    if (m_adapter.Items[i].Type == LANVINOR.Backend.enWidgetType.RepeaterSmall || m_adapter.Items[i].Type == LANVINOR.Backend.enWidgetType.RepeaterMedium || m_adapter.Items[i].Type == LANVINOR.Backend.enWidgetType.RepeaterLarge)
+                                    if (m_adapter.Items[i].Type == LANVINOR.Backend.enWidgetType.GeneralSettingsList || m_adapter.Items[i].Type == LANVINOR.Backend.enWidgetType.GeneralConfigurationList || m_adapter.Items[i].Type == LANVINOR.Backend.enWidgetType.GeneralCustomList)
                                         m_adapter.UpdateSettingsListHorizontal(i);
                                     else
                                         m_adapter.NotifyItemChanged(i);

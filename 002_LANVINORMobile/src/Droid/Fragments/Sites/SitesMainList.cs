@@ -21,7 +21,6 @@ using Android.Database;
 using Android.Support.V7.App;
 using Android.Support.V7.View.Menu;
 using System.Timers;
-using LANVINOR.Mobile.Droid.Fragments.Settings;
 using Android.Widget;
 
 namespace LANVINOR.Mobile.Droid.Fragments.Sites
@@ -122,13 +121,13 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             List<SiteListItem> items = new List<SiteListItem>();
             Dictionary<int, SiteConnectionStatus> sitesConnectionStatus = new Dictionary<int, SiteConnectionStatus>();
 
-            // The dictionary is filled through ref inside the task, so it is read only in the
+            // The dictionary is filled through out inside the task, so it is read only in the
             // continuation, after the call has returned.
-            Task.Factory.StartNew(() => Controller.GetSitesConnectionStatus(ref sitesConnectionStatus)).ContinueWith(task =>
+            Task.Factory.StartNew(() => Controller.GetSitesConnectionStatus(out sitesConnectionStatus)).ContinueWith(task =>
             {
                 Activity.RunOnUiThread(() =>
                 {
-                    if (task.Result == enResult.OK)
+                    if (task.Result == enResult.Success)
                     {
                         m_adapter.SiteConnectionItems = sitesConnectionStatus;
                         m_adapter.NotifyDataSetChanged();
@@ -148,7 +147,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             {
                 Activity.RunOnUiThread(() =>
                 {
-                    if (task.Result == enResult.OK)
+                    if (task.Result == enResult.Success)
                     {
                         // allSites keeps the unfiltered list as the source for search; the adapter
                         // may later hold a filtered subset.
@@ -209,10 +208,10 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                     Dictionary<int, SiteConnectionStatus> sitesConnectionStatus = new Dictionary<int, SiteConnectionStatus>();
                     // This call blocks the timer thread; only the adapter update is posted to the
                     // UI thread.
-                    enResult result = Controller.GetSitesConnectionStatus(ref sitesConnectionStatus);
+                    enResult result = Controller.GetSitesConnectionStatus(out sitesConnectionStatus);
                     Activity.RunOnUiThread(() =>
                     {
-                        if (result == enResult.OK)
+                        if (result == enResult.Success)
                         {
                             m_adapter.SiteConnectionItems = sitesConnectionStatus;
                             m_adapter.NotifyDataSetChanged();

@@ -2,7 +2,6 @@ using System;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using LANVINOR.Mobile.Droid.Fragments.Stacks;
 using Android.Graphics;
 using System.Net;
 using Android.Graphics.Drawables;

@@ -8,12 +8,10 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using LANVINOR.Backend;
-using LANVINOR.Backend.Objects.Sites;
 using LANVINOR.Backend.Objects.Widgets;
 using LANVINOR.Backend.Objects.WebPoints;
 using LANVINOR.Backend.Objects.WebQuickGraphs;
 using LANVINOR.Backend.Objects.WebTransformedValues;
-using LANVINOR.Mobile.Droid.Fragments.CompleteForm;
 using LANVINOR.Mobile.Droid.Helpers;
 using LANVINOR.Mobile.Droid.Helpers.Adapters;
 using System;
@@ -198,7 +196,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
 
             switch (columnSettings.XAxisType)
             {
-                case ColumnWebQuickGraphSettings.enXAxisType.DateTime:
+                case ColumnWebQuickGraphSettings.enXAxisType.TimeSeries:
                     //create primary axis
                     DateTimeAxis xAxis = new DateTimeAxis();
 
@@ -409,7 +407,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
 
             switch (lineSettings.XAxisType)
             {
-                case LineWebQuickGraphSettings.enXAxisType.DateTime:
+                case LineWebQuickGraphSettings.enXAxisType.TimeSeries:
                     //create primary axis
                     DateTimeAxis xAxis = new DateTimeAxis();
                     // The line chart uses finer steps than the column chart for the same spanType.
@@ -808,9 +806,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                                 // colour set above.
                                 underlineDraw.Paint.Color = textColor;
 
-                                //blob values don't get the write enabled underline
-                                if (webPoint.Type == enWebPointType.CurLockedBlob
-                                    || webPoint.Type == enWebPointType.TheoLockedBlob || webPoint.Type == enWebPointType.TheUnLockedBlob)
+                                //data table values don't get the write enabled underline
+                                if (webPoint.Type == enWebPointType.JSONDataTable)
                                 {
                                     underlineDraw = null;
                                 }

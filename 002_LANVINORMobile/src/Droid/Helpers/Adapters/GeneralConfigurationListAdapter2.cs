@@ -351,9 +351,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                             // These three types share the button layout; PopulateValueTextViews
                             // and MultipleConfigItemAdapter test the same three types to pick the
                             // bold, all-caps style.
-                            case (int)enWebPointType.Command: // Has a slightly different layout...
-                            case (int)enWebPointType.Pillow_Achieved:
-                            case (int)enWebPointType.RP_Start:
+                            case (int)enWebPointType.SetButton: // Has a slightly different layout...
+                            case (int)enWebPointType.ResetButton:
+                            case (int)enWebPointType.IntegerButton:
                                 {
                                     return new SiteWidgetBasicItemsAdapter.ButtonViewHolder(m_context.LayoutInflater.Inflate(Resource.Layout.list_item_web_point_command_full, parent, false), OnControlItemClick);
                                 }
@@ -557,7 +557,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
                     // Command-like values are bold and all caps in the main and background views;
                     // the white view stays normal here, unlike the scrolling row.
-                    if (wpSettings.Type == enWebPointType.Command || wpSettings.Type == enWebPointType.Pillow_Achieved || wpSettings.Type == enWebPointType.RP_Start)
+                    if (wpSettings.Type == enWebPointType.SetButton || wpSettings.Type == enWebPointType.ResetButton || wpSettings.Type == enWebPointType.IntegerButton)
                     {
                         mainTextView.SetTypeface(Typeface.Create("sans-serif-light", TypefaceStyle.Normal), TypefaceStyle.Bold);
                         mainTextView.SetAllCaps(true);

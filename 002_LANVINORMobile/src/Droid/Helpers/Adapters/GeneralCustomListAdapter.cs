@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Android.Runtime;
 using Android.Views;
 using LANVINOR.Backend.Objects.Widgets;
-using LANVINOR.Mobile.Droid.Activities.Individual;
 using LANVINOR.Mobile.Droid.Fragments.Sites;
 using Object = Java.Lang.Object;
 using Android.Widget;
@@ -17,19 +16,14 @@ using Android.Support.Design.Widget;
 using Android.App;
 using Android.Support.V4.App;
 using Android.Content;
-using LANVINOR.Mobile.Droid.Fragments.MainPages;
 using Android.OS;
 using Android.Text;
 using LANVINOR.Mobile.Droid.Fragments;
-using LANVINOR.Mobile.Droid.Fragments.Sites.Widgets;
-using LANVINOR.Mobile.Droid.Helpers.Interfaces;
 using static LANVINOR.Backend.Objects.Widgets.GeneralCustomListWidget;
-using LANVINOR.Mobile.Droid.Helpers.Events;
 using static Android.Support.V4.Widget.SwipeRefreshLayout;
 using LANVINOR.Backend;
 using LANVINOR.Backend.Objects;
 using LANVINOR.Backend.Objects.WebPoints;
-using LANVINOR.Mobile.Droid.Fragments.Sites.Widgets.Information;
 
 namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 {
@@ -661,9 +655,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     WebPointSettings webpointSetting = siteWidgets.webPointSettings[webpointElement.WebPointID];
                     WebPoint webpoint = siteWidgets.webPoints[webpointElement.WebPointID];
 
-                    // Alarm/event and limit types show in bold capitals. Every branch sets the
+                    // Boolean (alarm/event) points show in bold capitals. Every branch sets the
                     // typeface and caps, because recycled views keep the previous styling.
-                    if (webpointSetting.Type == enWebPointType.AlarmOrEvent || webpointSetting.Type == enWebPointType.HLimit || webpointSetting.Type == enWebPointType.LLimit)
+                    if (webpointSetting.Type == enWebPointType.Boolean)
                     {
                         mainTextView.SetTypeface(Typeface.Create("sans-serif-light", TypefaceStyle.Normal), TypefaceStyle.Bold);
                         mainTextView.SetAllCaps(true);

@@ -361,9 +361,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     var webPointSettings = siteWidgets.webPointSettings[webPointWidgetElement.WebPointID];
                     var webPoint = siteWidgets.webPoints[webPointWidgetElement.WebPointID];
 
-                    if(webPointSettings.Type == Backend.enWebPointType.SPoint_desc ||
-                      webPointSettings.Type == Backend.enWebPointType.SPoint_string ||
-                    webPointSettings.Type == Backend.enWebPointType.MPoint_desc)
+                    if(webPointSettings.Type == Backend.enWebPointType.Boolean ||
+                      webPointSettings.Type == Backend.enWebPointType.String ||
+                    webPointSettings.Type == Backend.enWebPointType.IntegerList)
                     {
                         mainTextView.SetTypeface(Typeface.Create("sans-serif-light", TypefaceStyle.Normal), TypefaceStyle.Bold);
                         mainTextView.SetAllCaps(true);

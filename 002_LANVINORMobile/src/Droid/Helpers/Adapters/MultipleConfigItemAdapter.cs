@@ -76,7 +76,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 WebPoint wp = siteWidgets.webPoints[wpElement.WebPointID];
                 // Unlike the one- and two-value cells, command-like values here are bold and all
                 // caps in the white view as well.
-                if (wpSettings.Type == enWebPointType.Command || wpSettings.Type == enWebPointType.Pillow_Achieved || wpSettings.Type == enWebPointType.RP_Start)
+                if (wpSettings.Type == enWebPointType.SetButton || wpSettings.Type == enWebPointType.ResetButton || wpSettings.Type == enWebPointType.IntegerButton)
                 {
                     vholder.Value.SetTypeface(Typeface.Create("sans-serif-light", TypefaceStyle.Normal), TypefaceStyle.Bold);
                     vholder.Value.SetAllCaps(true);

@@ -9,7 +9,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using LANVINOR.Backend.Objects.Widgets;
-using LANVINOR.Backend.Objects.Widgets.GeneralCustomListWidget;
+using static LANVINOR.Backend.Objects.Widgets.GeneralCustomListWidget;
 using LANVINOR.Mobile.Droid.Fragments.Sites;
 using System;
 using System.Collections.Generic;
@@ -122,9 +122,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 // Description and string point types are shown bold and in capitals; every other
                 // type is reset to normal weight, because recycled views keep the style from their
                 // previous binding.
-                if (webPointSettings.Type == Backend.enWebPointType.SPoint_desc ||
-                  webPointSettings.Type == Backend.enWebPointType.SPoint_string ||
-                webPointSettings.Type == Backend.enWebPointType.MPoint_desc)
+                if (webPointSettings.Type == Backend.enWebPointType.Boolean ||
+                  webPointSettings.Type == Backend.enWebPointType.String ||
+                webPointSettings.Type == Backend.enWebPointType.IntegerList)
                 {
                     viewHolder.Value.SetTypeface(Typeface.Create("sans-serif-light", TypefaceStyle.Normal), TypefaceStyle.Bold);
                     viewHolder.Value.SetAllCaps(true);

@@ -1063,7 +1063,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     {
                         switch (webPoint.Type)
                         {
-                            case enWebPointType.FloatPoint:
+                            case enWebPointType.Float:
 
                                 FloatWebPointSettings floatPointSettings = (FloatWebPointSettings)webPointSettings;
                                 FloatWebPoint floatPoint = (FloatWebPoint)webPoint;
@@ -1072,13 +1072,13 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 // must already hold a value when writing is enabled.
                                 CreateNumberWrite((m_context as SiteActivity).SiteID, pointWidget.WebPointID, title, floatPoint.Value.Value.ToString(), true, floatPointSettings.HasUnits ? floatPointSettings.Units : "");
                                 break;
-                            case enWebPointType.IntegerPoint:
+                            case enWebPointType.Integer:
                                 IntegerWebPointSettings integerPointSettings = (IntegerWebPointSettings)webPointSettings;
                                 IntegerWebPoint integerPoint = (IntegerWebPoint)webPoint;
 
                                 CreateNumberWrite((m_context as SiteActivity).SiteID, pointWidget.WebPointID, title, integerPoint.Value.Value.ToString(), false, integerPointSettings.HasUnits ? integerPointSettings.Units : "");
                                 break;
-                            case enWebPointType.IntegerListPoint:
+                            case enWebPointType.IntegerList:
                                 IntegerListWebPointSettings integerListPointSettings = (IntegerListWebPointSettings)webPointSettings;
                                 IntegerListWebPoint intListPoint = (IntegerListWebPoint)webPoint;
 
@@ -1098,7 +1098,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
                                 CreateSingleSelectWrite((m_context as SiteActivity).SiteID, pointWidget.WebPointID, title, defaultOption, items.ToArray());
                                 break;
-                            case enWebPointType.IntegerTimerPoint:
+                            case enWebPointType.IntegerTimer:
                                 IntegerTimerWebPointSettings integerTimerPointSettings = (IntegerTimerWebPointSettings)webPointSettings;
                                 IntegerTimerWebPoint intTimerPoint = (IntegerTimerWebPoint)webPoint;
 
@@ -1144,7 +1144,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 CreateTimerWrite((m_context as SiteActivity).SiteID, pointWidget.WebPointID, title, integerTimerPointSettings.UseHours, integerTimerPointSettings.UseMinutes, integerTimerPointSettings.UseSeconds, integerTimerPointSettings.UseMilliseconds, hours, minutes, seconds, milliseconds);
 
                                 break;
-                            case enWebPointType.BooleanPoint:
+                            case enWebPointType.Boolean:
                                 BooleanWebPointSettings booleanPointSettings = (BooleanWebPointSettings)webPointSettings;
                                 BooleanWebPoint booleanPoint = (BooleanWebPoint)webPoint;
 
@@ -1157,7 +1157,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 CreateSingleSelectWrite((m_context as SiteActivity).SiteID, pointWidget.WebPointID, title, defaultOption2, items2);
 
                                 break;
-                            case enWebPointType.SetButtonPoint:
+                            case enWebPointType.SetButton:
                                 SetButtonWebPointSettings setPointSettings = (SetButtonWebPointSettings)webPointSettings;
                                 SetButtonWebPoint setPoint = (SetButtonWebPoint)webPoint;                                
 
@@ -1165,20 +1165,20 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 // SetPointValue resumes updates once the write finishes.
                                 SetPointValue((m_context as SiteActivity).SiteID, pointWidget.WebPointID, "set");
                                 break;
-                            case enWebPointType.ResetButtonPoint:
+                            case enWebPointType.ResetButton:
                                 ResetButtonWebPointSettings resetPointSettings = (ResetButtonWebPointSettings)webPointSettings;
                                 ResetButtonWebPoint resetPoint = (ResetButtonWebPoint)webPoint;
 
                                 SetPointValue((m_context as SiteActivity).SiteID, pointWidget.WebPointID, "reset");
                                 break;
-                            case enWebPointType.IntegerButtonPoint:
+                            case enWebPointType.IntegerButton:
                                 IntegerButtonWebPointSettings intButtonPointSettings = (IntegerButtonWebPointSettings)webPointSettings;
                                 IntegerButtonWebPoint intButtonPoint = (IntegerButtonWebPoint)webPoint;
 
                                 SetPointValue((m_context as SiteActivity).SiteID, pointWidget.WebPointID, "clicked");
                                 break;
                             
-                            case enWebPointType.DateStringPoint:
+                            case enWebPointType.DateString:
                                 DateStringWebPointSettings dateStringPointSettings = (DateStringWebPointSettings)webPointSettings;
                                 DateStringWebPoint dateStringPoint = (DateStringWebPoint)webPoint;
 
@@ -1240,7 +1240,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 // real day, such as a stored Day 31 with a month that has 30 days.
                                 CreateDateWrite((m_context as SiteActivity).SiteID, pointWidget.WebPointID, title, new DateTime(year, month, day));
                                 break;
-                            case enWebPointType.TimeStringPoint:
+                            case enWebPointType.TimeString:
                                 TimeStringWebPointSettings timeStringPointSettings = (TimeStringWebPointSettings)webPointSettings;
                                 TimeStringWebPoint timeStringPoint = (TimeStringWebPoint)webPoint;
 
@@ -1764,7 +1764,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             Task.Factory.StartNew(() =>
             {
                 System.Guid requestID = new System.Guid();
-                enResult setPointResult = Controller.SetWebPointValue(siteID, pointID, value, ref requestID);
+                enResult setPointResult = Controller.SetWebPointValue(siteID, pointID, value, out requestID);
 
                 // requestID starts as Guid.Empty, since new Guid() is all zeros, and only the ref
                 // call fills it in. An empty id after a 200 result is treated like a failed write.
@@ -1786,7 +1786,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                             {
                                 Controller.GetWebPointWriteResult(siteID, pointID, requestID, out WebPointWriteResult response);
 
-                                if (response.Status == WebPointWriteResult.enWriteStatus.Success)
+                                if (response.Status == WebPointWriteResult.enWriteStatus.Completed)
                                 {
                                     success = true;
                                     break;

@@ -1,0 +1,87 @@
+using System;
+using AndroidDevice;
+using LANVINOR.Backend;
+using LANVINOR.Tests;
+using Xunit;
+
+namespace LANVINOR.Mobile.Tests
+{
+    /// <summary>
+    /// The Sites tab through the phone against the API stand-in: the sites list and its search,
+    /// a site's pages, and a page's widgets with the server's values.
+    /// </summary>
+    [Collection(ApiServerFixture.Collection)]
+    public class SitesTests
+    {
+        private static Phone OpenSites()
+        {
+            Phone phone = new Phone(LoginTests.NewDataDir());
+            Assert.True(phone.WaitFor("buttonLogin"));
+            LoginTests.LogIn(phone, "anna.walker@example.com", "Milking-2025");
+            Assert.True(phone.WaitFor("tab_sites"));
+            phone.Tap("tab_sites");
+            Assert.True(phone.WaitFor("Te Puke Packhouse"));
+            return phone;
+        }
+
+        [Fact]
+        public void SitesList_ShowsEachSiteUnderItsTypeAndSearchFiltersIt()
+        {
+            using (Phone phone = OpenSites())
+            {
+                string screen = phone.Screen();
+                Assert.Matches("\"Dairy Farm\"[^\"]*\"Riverside Dairy\"[^\"]*\"Online\"", screen);
+                Assert.Matches("\"Kiwifruit Coolstore\"[^\"]*\"Harbour Coolstore\"[^\"]*\"Offline\"", screen);
+                Assert.Contains("\"Hillcrest Orchard\"", screen);
+
+                phone.Search("dair");
+                Assert.True(phone.WaitFor(() => !phone.Screen().Contains("Te Puke Packhouse")));
+                screen = phone.Screen();
+                Assert.Contains("\"Riverside Dairy\"", screen);
+                Assert.DoesNotContain("Kiwifruit", screen);
+
+                phone.Search("no such site");
+                Assert.True(phone.WaitFor(() => !phone.Screen().Contains("Riverside Dairy")));
+                Assert.DoesNotContain("site_type_header", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void Site_ShowsItsPagesByCategory_AndTheOfflineSiteItsDialog()
+        {
+            using (Phone phone = OpenSites())
+            {
+                phone.TapRow("rvSitesMain", 1);
+                Assert.True(phone.WaitFor("Farm Overview"));
+                Assert.Matches("\"Overview\"[^\"]*\"Farm Overview\"[^\"]*\"Graphs\"[^\"]*\"Alarms\"", phone.Screen());
+                Assert.DoesNotContain("siteOfflineAction", phone.Screen());
+                phone.Back();
+
+                phone.TapRow("rvSitesMain", 5);
+                Assert.True(phone.WaitFor("menu: siteOfflineAction"));
+                phone.Menu("siteOfflineAction");
+                Assert.Contains("Site Offline", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void Page_ShowsTheServersValues_AndAChangedValueAfterARefresh()
+        {
+            using (Phone phone = OpenSites())
+            {
+                phone.TapRow("rvSitesMain", 1);
+                Assert.True(phone.WaitFor("Farm Overview"));
+                phone.TapRow("RecyclerView", 1);
+                Assert.True(phone.WaitFor("\"8450L\""));
+                Assert.Contains("\"J. Smith\"", phone.Screen());
+
+                Assert.Equal(enResult.Success, Controller.SetWebPointValue(1, 116, "K. Lee", out Guid request));
+                Assert.True(phone.WaitFor("\"K. Lee\"", 10000));
+                Controller.SetWebPointValue(1, 116, "J. Smith", out request);
+
+                phone.Back();
+                Assert.True(phone.WaitFor(() => phone.CurrentActivity.Title == "Riverside Dairy"));
+            }
+        }
+    }
+}
