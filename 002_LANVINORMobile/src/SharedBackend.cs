@@ -1,4 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using LANVINOR.Backend.API;
+using LANVINOR.Backend.Objects;
+using LANVINOR.Mobile.DataTypes;
 
 namespace LANVINOR.Backend
 {
@@ -75,6 +81,183 @@ namespace LANVINOR.Backend
                 m_lastActivity = DateTime.Now;
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Each report type as a header row (Report null), followed by a row per report of that type.
+        /// </summary>
+        public enResult GetReportsDroid(out List<ReportContainer> reports)
+        {
+            Touch();
+            List<ReportContainer> list = new List<ReportContainer>();
+            reports = list;
+
+            return getFromApi("reports?session_id=" + Controller.SessionID, response =>
+            {
+                foreach (JObject itm in response["report_types"].Children<JObject>())
+                {
+                    ReportType type = new ReportType { Type = (int)itm["type"], Header = (string)itm["header"] };
+                    list.Add(new ReportContainer { ReportType = type });
+
+                    foreach (JObject report in itm["reports"].Children<JObject>())
+                    {
+                        list.Add(new ReportContainer { ReportType = type, Report = new Report((string)report["id"], (string)report["header"], (string)report["url"]) });
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// The events of one type, newest first.
+        /// </summary>
+        public enResult GetEvents(PublicEnums.EventType type, out List<EventItem> items)
+        {
+            Touch();
+            enResult result = getEvents(out List<EventItem> all);
+            items = all.Where(e => e.Type == type).ToList();
+            return result;
+        }
+
+        /// <summary>
+        /// One card per type that has events: its latest event and how many there are.
+        /// </summary>
+        public enResult GetHomePageItems(out List<HomeEventItem> items)
+        {
+            Touch();
+            enResult result = getEvents(out List<EventItem> all);
+            items = all.GroupBy(e => e.Type).Select(g => new HomeEventItem(g.First().Id, g.First().Time, g.Key) { NumberOfEvents = g.Count() }).ToList();
+            return result;
+        }
+
+        /// <summary>
+        /// Up to maxItems timeline items from start back, newest first.
+        /// </summary>
+        public enResult GetTimelineItems(DateTime start, int maxItems, out List<TimelineItem> items)
+        {
+            Touch();
+            List<TimelineItem> list = new List<TimelineItem>();
+            items = list;
+            PublicEnums.TimelineType[] types = { PublicEnums.TimelineType.Efficiency, PublicEnums.TimelineType.Report, PublicEnums.TimelineType.Alarm };
+            // Whole seconds since the Unix epoch in UTC, rounded down, as the Controller sends times.
+            long before = Convert.ToInt64(Math.Floor((start.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds));
+
+            return getFromApi("timeline?session_id=" + Controller.SessionID + "&before=" + before.ToString() + "&max=" + maxItems.ToString(), response =>
+            {
+                foreach (JObject itm in response["items"].Children<JObject>())
+                {
+                    PublicEnums.TimelineType type = types.FirstOrDefault(t => t.Type == (string)itm["type"]);
+                    if (type != null)
+                    {
+                        list.Add(new TimelineItem((int)itm["id"], (string)itm["site"], ((DateTime)itm["timestamp"]).ToLocalTime(), (string)itm["title"], (string)itm["description"], (int)itm["number_of_comments"], type));
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// The comments on a timeline item, oldest first, each as {author, text, time}.
+        /// </summary>
+        public enResult GetCommentsForTimelineId(int timelineId, out List<string[]> comments)
+        {
+            Touch();
+            List<string[]> list = new List<string[]>();
+            comments = list;
+
+            return getFromApi("timeline/" + timelineId.ToString() + "/comments?session_id=" + Controller.SessionID, response =>
+            {
+                foreach (JObject itm in response["comments"].Children<JObject>())
+                {
+                    // The same time format as the comment dialog gives a new comment.
+                    list.Add(new string[] { (string)itm["author"], (string)itm["text"], ((DateTime)itm["timestamp"]).ToLocalTime().ToString("dd MMM hh:mm tt") });
+                }
+            });
+        }
+
+        /// <summary>
+        /// Every event of the sites the user has, newest first, with its Site. Events of other
+        /// sites or of an unknown type are left out.
+        /// </summary>
+        private enResult getEvents(out List<EventItem> items)
+        {
+            List<EventItem> list = new List<EventItem>();
+            items = list;
+
+            enResult result = Controller.GetSites(out Dictionary<int, Site> sites, out Dictionary<int, SiteType> types);
+            if (result != enResult.Success)
+            {
+                return result;
+            }
+
+            result = getFromApi("events?session_id=" + Controller.SessionID, response =>
+            {
+                foreach (JObject itm in response["events"].Children<JObject>())
+                {
+                    PublicEnums.EventType type = (string)itm["type"] == "alarm" ? PublicEnums.EventType.Alarm : (string)itm["type"] == "report" ? PublicEnums.EventType.Report : null;
+                    if (type != null && sites.TryGetValue((int)itm["site_id"], out Site site))
+                    {
+                        list.Add(new EventItem((int)itm["id"], site, ((DateTime)itm["timestamp"]).ToLocalTime(), type, (string)itm["title"], (string)itm["description"]));
+                    }
+                }
+            });
+
+            items = list.OrderByDescending(e => e.Time).ToList();
+            return result;
+        }
+
+        /// <summary>
+        /// Asks the API server for url (with its session id) as the Controller does: the HTTP result
+        /// is passed on, a reply counts only with "success": true, and read then takes its data. An
+        /// exception, in read too, gives ClientError.
+        /// </summary>
+        private enResult getFromApi(string url, Action<JObject> read)
+        {
+            // Controller.IsSessionReadyAndActive is internal: these are the public parts of it.
+            if (!(Controller.IsInitialized && Controller.HasUserID && Controller.HasSessionID && Controller.IsSessionActive))
+            {
+                return enResult.SessionNotReadyOrActive;
+            }
+
+            enResult result;
+
+            try
+            {
+                string temp = HTTP.Get(RestAPIBase.BuildUrl(url), out result);
+
+                if (result == enResult.Success)
+                {
+                    result = enResult.GeneralFailure;
+
+                    JObject obj_Response = JObject.Parse(temp);
+                    if (obj_Response != null && obj_Response.Count > 1 && obj_Response["success"] != null)
+                    {
+                        if (Convert.ToBoolean(((JValue)obj_Response["success"]).Value))
+                        {
+                            read(obj_Response);
+                            result = enResult.Success;
+                        }
+                    }
+                }
+                else if (result == enResult.Unauthorized && temp != null)
+                {
+                    // The Controller's handleUnauthorizedReason is private; the two session
+                    // reasons are narrowed here the same way, so a locked session asks for the PIN.
+                    switch (Convert.ToString(((JValue)JObject.Parse(temp)["reason"])?.Value).ToLower())
+                    {
+                        case "invalidsession":
+                            result = enResult.UnauthorizedInvalidSession; break;
+                        case "sessionlocked":
+                            result = enResult.UnauthorizedSessionLocked; break;
+                        default:
+                            break;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                result = enResult.ClientError;
+            }
+
+            return result;
         }
 
         private void Touch()

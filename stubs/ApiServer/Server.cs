@@ -1,6 +1,6 @@
 // Stand-in for the remote API server, which commands the sites' controllers and cannot be had here.
-// It serves the REST calls of 001_LANVINORBackend's Controller (see docs/api.md) on 127.0.0.1, from
-// memory, seeded from data.json beside it.
+// It serves the REST calls of 001_LANVINORBackend's Controller (see docs/api.md) and the app's own
+// (reports, events, timeline) on 127.0.0.1, from memory, seeded from data.json beside it.
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -192,6 +192,25 @@ namespace LANVINOR.ApiServer
             api.MapGet("site/{s}/packhouse/packing_lines", (int s) => Ok(new JsonObject { ["lines"] = List(s, "packing_lines").DeepClone() }));
             api.MapGet("site/{s}/packhouse/packrun_reports/{id}", (int s, Guid id) =>
                 List(s, "packrun_reports").FirstOrDefault(r => Guid.Parse((string)r["id"]) == id) is JsonNode report ? Ok(new JsonObject { ["packrun_report"] = report.DeepClone() }) : Results.NotFound());
+
+            // The app's own calls (002_LANVINORMobile's SharedBackend): reports, events and the timeline.
+            api.MapGet("reports", () => Ok(new JsonObject { ["report_types"] = data["report_types"].DeepClone() }));
+            api.MapGet("events", () => Ok(new JsonObject { ["events"] = data["events"].DeepClone() }));
+            // The newest items at or before `before` (Unix seconds), newest first, at most `max`.
+            api.MapGet("timeline", (long before, int max) => Ok(new JsonObject { ["items"] = new JsonArray(data["timeline"].AsArray()
+                .Where(t => DateTimeOffset.Parse((string)t["timestamp"]).ToUnixTimeSeconds() <= before)
+                .OrderByDescending(t => DateTimeOffset.Parse((string)t["timestamp"]))
+                .Take(max)
+                .Select(t =>
+                {
+                    JsonObject item = (JsonObject)t.DeepClone();
+                    item["number_of_comments"] = item["comments"]?.AsArray().Count ?? 0;
+                    item.Remove("comments");
+                    return (JsonNode)item;
+                }).ToArray()) }));
+            api.MapGet("timeline/{id}/comments", (int id) => data["timeline"].AsArray().FirstOrDefault(t => (int)t["id"] == id) is JsonNode item
+                ? Ok(new JsonObject { ["comments"] = item["comments"]?.DeepClone() ?? new JsonArray() })
+                : Results.NotFound());
 
             return app;
         }
