@@ -125,6 +125,8 @@ namespace Android.Support.V7.Widget
         LayoutManager layout;
         readonly ItemAnimator animator = new SimpleItemAnimator();
         internal readonly List<OnScrollListener> ScrollListeners = new List<OnScrollListener>();
+        internal readonly List<ViewHolder> Holders = new List<ViewHolder>();
+        internal Helper.ItemTouchHelper Swiper;
         public RecyclerView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
         public RecyclerView(Context context, IAttributeSet attrs, int style) : base(context, attrs) { }
         public void SetAdapter(Adapter a) { adapter?.Views.Remove(this); adapter = a; a?.Views.Add(this); RequestBind(); }
@@ -134,19 +136,20 @@ namespace Android.Support.V7.Widget
         public ItemAnimator GetItemAnimator() => animator;
         public void AddOnScrollListener(OnScrollListener l) => ScrollListeners.Add(l);
         public bool HasFixedSize { get; set; }
-        public void ScrollToPosition(int position) { }
-        public void SmoothScrollToPosition(int position) { }
+        public void ScrollToPosition(int position) { if (layout != null) layout.FirstVisible = position; }
+        public void SmoothScrollToPosition(int position) => ScrollToPosition(position);
         public int ComputeHorizontalScrollOffset() => 0;
 
-        /// <summary>What a drag to the end does: the listeners see dragging, the scroll, then idle.</summary>
+        /// <summary>What a drag to the end does: the last row comes into view; the listeners see dragging, the scroll, then idle.</summary>
         internal void ScrollToEnd()
         {
+            ScrollToPosition(Math.Max(0, (adapter?.ItemCount ?? 0) - 1));
             foreach (var l in ScrollListeners.ToList()) l.OnScrollStateChanged(this, ScrollStateDragging);
             foreach (var l in ScrollListeners.ToList()) l.OnScrolled(this, 0, 1);
             foreach (var l in ScrollListeners.ToList()) l.OnScrollStateChanged(this, ScrollStateIdle);
         }
 
-        public abstract class LayoutManager : Java.Lang.Object { }
+        public abstract class LayoutManager : Java.Lang.Object { internal int FirstVisible; }
         public abstract class ItemAnimator : Java.Lang.Object { }
 
         public abstract class OnScrollListener : Java.Lang.Object
@@ -168,10 +171,12 @@ namespace Android.Support.V7.Widget
         internal void Bind()
         {
             RemoveAllViews();
+            Holders.Clear();
             for (int i = 0; adapter != null && i < adapter.ItemCount; i++)
             {
                 var h = adapter.OnCreateViewHolder(this, adapter.GetItemViewType(i));
                 h.AdapterPosition = i;
+                Holders.Add(h);
                 adapter.OnBindViewHolder(h, i);
                 if (h.ItemView.Parent == null) AddView(h.ItemView);
             }
@@ -210,7 +215,7 @@ namespace Android.Support.V7.Widget
         public const int Horizontal = 0, Vertical = 1;
         public LinearLayoutManager(Context context) { }
         public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { }
-        public int FindFirstVisibleItemPosition() => 0;
+        public int FindFirstVisibleItemPosition() => FirstVisible;
     }
 
     public class GridLayoutManager : LinearLayoutManager
@@ -298,7 +303,26 @@ namespace Android.Support.V7.Widget
     }
 }
 
-namespace Android.Support.V7.Widget.Helper { internal class Placeholder { } }
+namespace Android.Support.V7.Widget.Helper
+{
+    /// <summary>Swipes rows: the phone's swipe calls the callback's OnSwiped for the row's holder.</summary>
+    public class ItemTouchHelper : Java.Lang.Object
+    {
+        public const int Start = 16, End = 32;
+        internal readonly Callback Handler;
+        public ItemTouchHelper(Callback callback) { Handler = callback; }
+        public void AttachToRecyclerView(RecyclerView view) => view.Swiper = this;
+
+        public abstract class Callback : Java.Lang.Object
+        {
+            public abstract int GetMovementFlags(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder);
+            public abstract bool OnMove(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, RecyclerView.ViewHolder target);
+            public abstract void OnSwiped(RecyclerView.ViewHolder viewHolder, int direction);
+            public virtual void OnChildDraw(Android.Graphics.Canvas c, RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, float dX, float dY, int actionState, bool isCurrentlyActive) { }
+            public static int MakeMovementFlags(int dragFlags, int swipeFlags) => swipeFlags << 8 | dragFlags << 16;
+        }
+    }
+}
 
 namespace Android.Support.Design.Widget
 {
@@ -334,6 +358,11 @@ namespace Android.Support.Design.Widget
         public static Snackbar Make(global::Android.Views.View view, string text, int duration) => new Snackbar(view, text, duration);
         public Snackbar SetAction(string text, Action<global::Android.Views.View> click) { action = text; onAction = click; return this; }
         public Snackbar SetActionTextColor(Android.Graphics.Color c) => this;
+
+        public class Callback : Java.Lang.Object
+        {
+            public virtual void OnDismissed(Snackbar snackbar, int evt) { }
+        }
 
         public void Show()
         {

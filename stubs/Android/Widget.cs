@@ -134,6 +134,54 @@ namespace Android.Widget
         public int DayOfMonth { get; set; }
     }
 
+    public abstract class BaseAdapter : Java.Lang.Object
+    {
+        public abstract int Count { get; }
+        public abstract long GetItemId(int position);
+        public abstract View GetView(int position, View convertView, ViewGroup parent);
+    }
+
+    public abstract class BaseAdapter<T> : BaseAdapter
+    {
+        public abstract T this[int position] { get; }
+    }
+
+    public class AdapterView : ViewGroup
+    {
+        public AdapterView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+
+        public class ItemClickEventArgs : EventArgs
+        {
+            internal ItemClickEventArgs(int position) { Position = position; }
+            public int Position { get; }
+        }
+    }
+
+    /// <summary>A list that shows every row its adapter's GetView makes; a tap on a row raises ItemClick.</summary>
+    public class ListView : AdapterView
+    {
+        BaseAdapter adapter;
+        public ListView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
+        public event EventHandler<ItemClickEventArgs> ItemClick;
+
+        public BaseAdapter Adapter
+        {
+            get => adapter;
+            set
+            {
+                adapter = value;
+                RemoveAllViews();
+                for (int i = 0; adapter != null && i < adapter.Count; i++)
+                {
+                    int position = i;
+                    var row = adapter.GetView(i, null, this);
+                    row.Click += (s, e) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
+                    AddView(row);
+                }
+            }
+        }
+    }
+
     public enum ToastLength { Short = 0, Long = 1 }
 
     public class Toast : Java.Lang.Object
@@ -233,6 +281,9 @@ namespace Android.Graphics
 
     public static class BitmapFactory
     {
+        /// <summary>The app's drawables are placeholders: a 1x1 image.</summary>
+        public static Bitmap DecodeResource(Content.Res.Resources res, int id) => new Bitmap(1, 1);
+
         /// <summary>Reads the width and height of PNG or JPEG bytes; null when they are neither.</summary>
         public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
         {
@@ -248,6 +299,13 @@ namespace Android.Graphics
             }
             return null;
         }
+    }
+
+    /// <summary>Draws nothing.</summary>
+    public class Canvas : Java.Lang.Object
+    {
+        public void DrawRect(float left, float top, float right, float bottom, Paint paint) { }
+        public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) { }
     }
 
     public class PathEffect : Java.Lang.Object { }

@@ -53,6 +53,31 @@ namespace AndroidDevice
             return target.PerformClick();
         });
 
+        /// <summary>Pulls a SwipeRefreshLayout down: it shows its spinner and raises Refresh.</summary>
+        public void Refresh(string id) => Command(() =>
+        {
+            if (!(Need(id, 0) is Android.Support.V4.Widget.SwipeRefreshLayout s)) throw new InvalidOperationException(id + " is not a SwipeRefreshLayout");
+            s.Pull();
+            return true;
+        });
+
+        /// <summary>Scrolls a list to its end, as a drag does.</summary>
+        public void ScrollToEnd(string listId) => Command(() =>
+        {
+            if (!(Need(listId, 0) is Android.Support.V7.Widget.RecyclerView r)) throw new InvalidOperationException(listId + " is not a list");
+            r.ScrollToEnd();
+            return true;
+        });
+
+        /// <summary>Swipes row N of a list to the start (left) or the end (right), through its ItemTouchHelper.</summary>
+        public void Swipe(string listId, int row, bool toEnd = false) => Command(() =>
+        {
+            if (!(Need(listId, 0) is Android.Support.V7.Widget.RecyclerView r) || r.Swiper == null || row < 0 || row >= r.Holders.Count)
+                throw new InvalidOperationException("no swipeable row " + row + " in " + listId);
+            r.Swiper.Handler.OnSwiped(r.Holders[row], toEnd ? Android.Support.V7.Widget.Helper.ItemTouchHelper.End : Android.Support.V7.Widget.Helper.ItemTouchHelper.Start);
+            return true;
+        });
+
         /// <summary>True when the visible view id is a list (its rows can be tapped).</summary>
         public bool IsList(string id) => Ui(() => Visible().Any(v => v.Id != 0 && Name(v.Id) == id && v is Android.Support.V7.Widget.RecyclerView));
 

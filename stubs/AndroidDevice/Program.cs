@@ -7,7 +7,7 @@ namespace AndroidDevice
 {
     static class Program
     {
-        const string Help = "commands: tap ID [N] | tap LISTID N [CHILDID] | type ID TEXT | search TEXT | submit TEXT | menu ID | back | dialog BUTTON|N | wait [MS] | screen | quit";
+        const string Help = "commands: tap ID [N] | tap LISTID N [CHILDID] | type ID TEXT | search TEXT | submit TEXT | refresh ID | scroll LISTID | swipe LISTID N [end] | menu ID | back | dialog BUTTON|N | wait [MS] | screen | quit";
 
         static int Main(string[] args)
         {
@@ -36,6 +36,9 @@ namespace AndroidDevice
                         case "submit": phone.Search(line.Trim().Substring(6).Trim(), true); break;
                         case "type": phone.Type(p[1], p.Length > 2 ? p[2] : ""); break;
                         case "menu": phone.Menu(p[1]); break;
+                        case "refresh": phone.Refresh(p[1]); break;
+                        case "scroll": phone.ScrollToEnd(p[1]); break;
+                        case "swipe": var w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries); phone.Swipe(w[1], int.Parse(w[2]), w.Length > 3 && w[3] == "end"); break;
                         case "back": phone.Back(); break;
                         case "dialog": phone.Dialog(line.Trim().Substring(6).Trim()); break;
                         case "wait": phone.Wait(p.Length > 1 ? int.Parse(p[1]) : 500); break;
