@@ -30,13 +30,15 @@ namespace Com.Syncfusion.Charts
         public ChartAnnotationCollection Annotations { get; } = new ChartAnnotationCollection();
         public ChartSeriesCollection Series { get; } = new ChartSeriesCollection();
 
-        /// <summary>Each series on the phone's screen: its label, point count, first and last point.</summary>
-        internal IEnumerable<string> Describe() => Series.Select(s =>
+        /// <summary>The phone's screen: the value axis's visible range, then each series' label, point count, first and last point.</summary>
+        internal IEnumerable<string> Describe() => (SecondaryAxis is NumericalAxis y
+            ? new[] { "value axis " + y.VisibleRange.Start.ToString(System.Globalization.CultureInfo.InvariantCulture) + " .. " + y.VisibleRange.End.ToString(System.Globalization.CultureInfo.InvariantCulture) }
+            : new string[0]).Concat(Series.Select(s =>
         {
             var p = s.Points().ToList();
             string At((DateTime x, double y) q) => q.x.ToString("yyyy-MM-dd HH:mm") + "=" + q.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
             return "series \"" + s.Label + "\" " + p.Count + " points" + (p.Count > 0 ? " " + At(p[0]) + " .. " + At(p[^1]) : "");
-        });
+        }));
     }
 
     public class ChartAxis : Java.Lang.Object

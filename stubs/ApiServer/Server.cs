@@ -231,7 +231,7 @@ namespace LANVINOR.ApiServer
             {
                 var values = new JsonArray();
                 for (int i = 0; i < lines; i++) values.Add(Math.Round(20 + 10 * i + 5 * Math.Sin(t / 21600.0 + id), 2));
-                points.Add(new JsonObject { ["x"] = Timestamp(t), ["g"] = values });
+                points.Add(new JsonObject { ["x"] = SiteTime(t), ["g"] = values });
             }
             return Ok(new JsonObject { ["min_resolution"] = 3600, ["resolution"] = resolution.Name, ["start_timestamp"] = Timestamp(from), ["end_timestamp"] = Timestamp(to), ["data"] = points });
         }
@@ -243,6 +243,9 @@ namespace LANVINOR.ApiServer
             new JsonArray(items.Select(i => (JsonNode)new JsonObject(keys.Where(k => i[k] != null).Select(k => KeyValuePair.Create(k, i[k].DeepClone())))).ToArray());
 
         private static string Timestamp(long unixSeconds) => DateTimeOffset.FromUnixTimeSeconds(unixSeconds).UtcDateTime.ToString("s") + "Z";
+
+        /// <summary>A graph point's time as the sites' controllers keep it: New Zealand time, with no zone.</summary>
+        private static string SiteTime(long unixSeconds) => TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTimeOffset.FromUnixTimeSeconds(unixSeconds).UtcDateTime, "NZ").ToString("s");
 
         private static IResult Json(JsonNode node, int status = 200) => Results.Text(node.ToJsonString(), "application/json", null, status);
 
