@@ -129,7 +129,8 @@ namespace LANVINOR.Backend.Tests
             Assert.Equal(enResult.Success, Controller.GetWebQuickGraphData(Dairy, 2, 50, start, start.AddDays(3), out var data));
             Assert.Equal(WebQuickGraphData.enResolution.Day, data.Resolution);
             Assert.Equal(4, data.Data.Count);
-            Assert.Equal(start, data.Data[0].Timestamp.ToUniversalTime());
+            // The points' times are the sites' New Zealand time, with no zone.
+            Assert.Equal(new DateTime(2025, 3, 1, 13, 0, 0), data.Data[0].Timestamp);
             Assert.Equal(2, data.Data[0].Values.Count);
         }
 
