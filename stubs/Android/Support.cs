@@ -137,7 +137,17 @@ namespace Android.Support.V7.Widget
         public void AddOnScrollListener(OnScrollListener l) => ScrollListeners.Add(l);
         public bool HasFixedSize { get; set; }
         public void ScrollToPosition(int position) { if (layout != null) layout.FirstVisible = position; }
-        public void SmoothScrollToPosition(int position) => ScrollToPosition(position);
+
+        /// <summary>The row comes into view and the listeners see the scroll.</summary>
+        public void SmoothScrollToPosition(int position)
+        {
+            ScrollToPosition(position);
+            foreach (var l in ScrollListeners.ToList()) l.OnScrolled(this, 0, -1);
+        }
+
+        /// <summary>The rows on the screen, as a phone attaches only those: up to five from the first
+        /// visible one (the stand-in keeps every row as a child, for the phone's screen).</summary>
+        public new int ChildCount => Math.Max(0, Math.Min(5, base.ChildCount - (layout?.FirstVisible ?? 0)));
         public int ComputeHorizontalScrollOffset() => 0;
 
         /// <summary>What a drag to the end does: the last row comes into view; the listeners see dragging, the scroll, then idle.</summary>

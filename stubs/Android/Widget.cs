@@ -36,6 +36,9 @@ namespace Android.Widget
         public void SetAllCaps(bool caps) { }
         public void SetTypeface(Typeface tf, TypefaceStyle style) { }
 
+        /// <summary>What the keyboard's action key (Done, Send...) does: raises EditorAction.</summary>
+        internal void PressEditorAction() => EditorAction?.Invoke(this, new EditorActionEventArgs());
+
         internal override void Init(AttributeSet a)
         {
             base.Init(a);

@@ -104,6 +104,14 @@ namespace AndroidDevice
             return true;
         });
 
+        /// <summary>Presses the keyboard's action key in a text field: raises its EditorAction.</summary>
+        public void Enter(string id) => Command(() =>
+        {
+            if (!(Need(id, 0) is EditText e)) throw new InvalidOperationException(id + " is not an EditText");
+            e.PressEditorAction();
+            return true;
+        });
+
         /// <summary>Presses an options-menu item (or "home", the up button) by id name.</summary>
         public bool Menu(string id) => Command(() =>
         {

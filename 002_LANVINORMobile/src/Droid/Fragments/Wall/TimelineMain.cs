@@ -81,10 +81,10 @@ namespace LANVINOR.Mobile.Droid.Fragments.Wall
                 m_updateTimelineHandler = new Handler();
                 m_updateTimelineAction = (() =>
                 {
-                    // The next page starts one hour before the oldest item shown. Example: an
-                    // oldest item at 14:30 asks for up to 10 items from 13:30 back. An empty
+                    // The next page starts one second before the oldest item shown. Example: an
+                    // oldest item at 14:30:00 asks for up to 10 items from 14:29:59 back. An empty
                     // timeline would have no item at Count - 2.
-                    LoadTimelineItems(m_adapter.Items[m_adapter.Items.Count - 2].Time.AddHours(-1), 10, false);
+                    LoadTimelineItems(m_adapter.Items[m_adapter.Items.Count - 2].Time.AddSeconds(-1), 10, false);
                 });
                 m_updateTimelineHandler.Post(m_updateTimelineAction);
 
@@ -123,7 +123,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Wall
                     Activity.RunOnUiThread(() =>
                     {
                         HelperMethods.DismissLoading(m_view);
-                        if (task.Result == enResult.OK)
+                        if (task.Result == enResult.Success)
                         {
                             if (isReplace)
                             {
@@ -224,7 +224,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Wall
                     Activity.RunOnUiThread(() =>
                     {
                         HelperMethods.DismissLoading(commentView);
-                        if (task.Result == enResult.OK)
+                        if (task.Result == enResult.Success)
                         {
                             (recyclerView.GetAdapter() as CommentPopUpAdapter).Items = comments;
                             recyclerView.GetAdapter().NotifyDataSetChanged();
