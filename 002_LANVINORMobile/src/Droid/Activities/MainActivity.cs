@@ -7,6 +7,7 @@ using Android.Views;
 using Android.Widget;
 using LANVINOR.Backend;
 using LANVINOR.Mobile.Droid.Fragments.Sites;
+using LANVINOR.Mobile.Droid.Fragments.Reports;
 
 namespace LANVINOR.Mobile.Droid.Activities
 {
@@ -38,6 +39,7 @@ namespace LANVINOR.Mobile.Droid.Activities
             m_notificationUnreadCounter = FindViewById<TextView>(Resource.Id.notification_unread_counter);
 
             FindViewById<View>(Resource.Id.tab_sites).Click += (s, e) => ShowTab(new SitesMainList());
+            FindViewById<View>(Resource.Id.tab_reports).Click += (s, e) => ShowTab(new ReportsMain());
         }
 
         /// <summary>

@@ -258,7 +258,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Reports
                     {
                         // Reading Result inside ContinueWith does not block, because the task has
                         // already finished.
-                        if (task.Result == enResult.Succeeded) //If the api call is successful
+                        if (task.Result == enResult.Success) //If the api call is successful
                         {
                             //Set the all reports field
                             allReports = reports;
