@@ -79,7 +79,9 @@ namespace AndroidDevice
         });
 
         /// <summary>True when the visible view id is a list (its rows can be tapped).</summary>
-        public bool IsList(string id) => Ui(() => Visible().Any(v => v.Id != 0 && Name(v.Id) == id && v is Android.Support.V7.Widget.RecyclerView));
+        public bool IsList(string id) => Ui(() => Visible().Any(v => v.Id != 0 && Name(v.Id) == id && IsListView(v)));
+
+        static bool IsListView(View v) => v is Android.Support.V7.Widget.RecyclerView || v is ListView;
 
         /// <summary>Opens the toolbar's search view and types the query into it; submit presses search.</summary>
         public void Search(string query, bool submit = false) => Command(() =>
@@ -217,9 +219,9 @@ namespace AndroidDevice
             if (!(v is ViewGroup g)) return;
             for (int i = 0; i < g.Children.Count; i++)
             {
-                if (sb != null && v is Android.Support.V7.Widget.RecyclerView && g.Children[i].Visibility == ViewStates.Visible)
+                if (sb != null && IsListView(v) && g.Children[i].Visibility == ViewStates.Visible)
                     sb.Append(' ', 4 + depth * 2).Append("row ").Append(i).AppendLine(":");
-                Walk(g.Children[i], line != null || v is Android.Support.V7.Widget.RecyclerView ? depth + 1 : depth, list, sb);
+                Walk(g.Children[i], line != null || IsListView(v) ? depth + 1 : depth, list, sb);
             }
         }
 

@@ -32,5 +32,13 @@ namespace LANVINOR.Mobile.DataTypes
                 Type = type;
             }
         }
+
+        /// <summary>
+        /// A report's status, as its ReportType.Type: ReportView offers approval for 1.
+        /// </summary>
+        public enum ReportStatus
+        {
+            NOT_APPROVED = 1
+        }
     }
 }

@@ -8,6 +8,8 @@ using Android.Widget;
 using LANVINOR.Backend;
 using LANVINOR.Mobile.Droid.Fragments.Sites;
 using LANVINOR.Mobile.Droid.Fragments.Reports;
+using LANVINOR.Mobile.Droid.Fragments.Home;
+using LANVINOR.Mobile.Droid.Fragments.Alarms;
 
 namespace LANVINOR.Mobile.Droid.Activities
 {
@@ -40,6 +42,10 @@ namespace LANVINOR.Mobile.Droid.Activities
 
             FindViewById<View>(Resource.Id.tab_sites).Click += (s, e) => ShowTab(new SitesMainList());
             FindViewById<View>(Resource.Id.tab_reports).Click += (s, e) => ShowTab(new ReportsMain());
+            FindViewById<View>(Resource.Id.tab_home).Click += (s, e) => ShowTab(new HomeMain());
+            FindViewById<View>(Resource.Id.tab_alarms).Click += (s, e) => ShowTab(new AlarmsMain());
+
+            ShowTab(new HomeMain());
         }
 
         /// <summary>

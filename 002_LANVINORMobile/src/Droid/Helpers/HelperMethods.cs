@@ -11,7 +11,7 @@ namespace LANVINOR.Mobile.Droid.Helpers
 {
 	public static class HelperMethods
 	{
-		public static void ShowLoading(View theView)
+		public static void ShowLoading(this View theView)
 		{
 			var progressBar = theView.FindViewById<ProgressBar>(Resource.Id.loading_progress_bar);
 			var layout = theView.FindViewById<LinearLayout>(Resource.Id.progress_layout);
@@ -23,7 +23,7 @@ namespace LANVINOR.Mobile.Droid.Helpers
 			}
 		}
 
-		public static void DismissLoading(View theView)
+		public static void DismissLoading(this View theView)
 		{
 			var progressBar = theView.FindViewById<ProgressBar>(Resource.Id.loading_progress_bar);
 			var layout = theView.FindViewById<LinearLayout>(Resource.Id.progress_layout);

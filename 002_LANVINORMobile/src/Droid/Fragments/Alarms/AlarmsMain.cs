@@ -76,7 +76,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Alarms
                 // Activity is null if the fragment was detached before the load finished.
                 Activity.RunOnUiThread(() =>
                 {
-                    if (task.Result == enResult.SUCCESS)
+                    if (task.Result == enResult.Success)
                     {
                         m_adapter.Items = items;
                         m_adapter.NotifyDataSetChanged();

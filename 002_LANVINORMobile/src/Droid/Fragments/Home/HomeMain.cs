@@ -119,7 +119,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Home
 
                 Activity.RunOnUiThread(() =>
                 {
-                    if (task.Result == enResult.SUCCESS)
+                    if (task.Result == enResult.Success)
                     {
                         // Create update card
                         if (!isUpToDate)
@@ -254,7 +254,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Home
 
                 Activity.RunOnUiThread(() =>
                 {
-                    if (task.Result == enResult.SUCCESS)
+                    if (task.Result == enResult.Success)
                     {
                         // Create update card
                         if (!isUpToDate)

@@ -80,7 +80,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Home
                 // throws here.
                 Activity.RunOnUiThread(() =>
                 {
-                    if (task.Result == enResult.SUCCESS)
+                    if (task.Result == enResult.Success)
                     {
                         (m_recyclerView.GetAdapter() as HomeShowMoreAdapter).Items = items;
                         m_recyclerView.GetAdapter().NotifyDataSetChanged();
@@ -129,8 +129,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Home
                             if(ShowType == DataTypes.PublicEnums.EventType.Alarm)
                             {
                                 Intent intent = new Intent(Activity, typeof(SiteActivity));
-                                // The site ID is always 1 here, whichever card was chosen.
-                                intent.PutExtra("siteID", 1);
+                                intent.PutExtra("siteID", m_adapter.Items[e].Site.ID);
                                 intent.PutExtra("siteName", m_adapter.Items[e].Site.Name);
                                 StartActivity(intent);
                             }
@@ -188,7 +187,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Home
             if(ShowType == DataTypes.PublicEnums.EventType.Alarm)
             {
                 Intent intent = new Intent(Activity, typeof(SiteActivity));
-                intent.PutExtra("siteID", 1);
+                intent.PutExtra("siteID", m_adapter.Items[e].Site.ID);
                 intent.PutExtra("siteName", m_adapter.Items[e].Site.Name);
                 StartActivity(intent);
             }

@@ -1,0 +1,97 @@
+using System.Text.RegularExpressions;
+using AndroidDevice;
+using LANVINOR.Tests;
+using Xunit;
+
+namespace LANVINOR.Mobile.Tests
+{
+    /// <summary>
+    /// The Home and Alarms tabs through the phone against the API stand-in: the event cards, the
+    /// alerts list of a card and what acknowledging an event opens, and the alarms list.
+    /// </summary>
+    [Collection(ApiServerFixture.Collection)]
+    public class HomeTests
+    {
+        private static Phone OpenHome()
+        {
+            Phone phone = new Phone(LoginTests.NewDataDir());
+            Assert.True(phone.WaitFor("buttonLogin"));
+            LoginTests.LogIn(phone, "anna.walker@example.com", "Milking-2025");
+            Assert.True(phone.WaitFor("card_title"));
+            return phone;
+        }
+
+        [Fact]
+        public void Home_ShowsACardPerKindWithItsCount_DoneRemovesACardAndAPullBringsItBack()
+        {
+            using (Phone phone = OpenHome())
+            {
+                string screen = phone.Screen();
+                Assert.Matches("row 0:\\s*card_layout[^\\n]*\\n\\s*card_title TextView \"Reports\"\\s*card_count TextView \"4\"", screen);
+                Assert.Matches("row 1:\\s*card_layout[^\\n]*\\n\\s*card_title TextView \"Alarms\"\\s*card_count TextView \"7\"", screen);
+                // The store page cannot be reached, which counts as up to date: no update card.
+                Assert.DoesNotContain("update_card_text", screen);
+                Assert.DoesNotContain("home_unread_counter", screen);
+
+                phone.TapRow("cardsRecylerView", 0, "card_more");
+                phone.TapRow("moreList", 0);
+                Assert.True(phone.WaitFor(() => !phone.Screen().Contains("card_title TextView \"Reports\"")));
+                Assert.Contains("card_title TextView \"Alarms\"", phone.Screen());
+
+                phone.Refresh("swiperefresh");
+                Assert.True(phone.WaitFor("card_title TextView \"Reports\""));
+            }
+        }
+
+        [Fact]
+        public void Card_OpensItsAlerts_AnAlarmOpensItsSiteAndAReportTheReportView()
+        {
+            using (Phone phone = OpenHome())
+            {
+                phone.TapRow("cardsRecylerView", 1);
+                Assert.True(phone.WaitFor("alert_title"));
+                Assert.Equal(7, Regex.Matches(phone.Screen(), "alert_title").Count);
+                Assert.Matches("row 1:\\s*alert_card[^\\n]*\\n\\s*alert_site TextView \"Te Puke Packhouse\"\\s*alert_title TextView \"Line 1 stopped\"", phone.Screen());
+
+                phone.TapRow("NotificationRecView", 1, "alert_acknowledge");
+                Assert.True(phone.WaitFor("\"Line 1\""));
+                Assert.StartsWith("[SiteActivity] Te Puke Packhouse", phone.Screen());
+                phone.Back();
+
+                phone.Swipe("NotificationRecView", 1);
+                Assert.True(phone.WaitFor(() => !phone.Screen().Contains("Line 1 stopped")));
+                phone.Dialog("UNDO");
+                Assert.True(phone.WaitFor("Line 1 stopped"));
+                phone.Menu("home");
+
+                phone.TapRow("cardsRecylerView", 0);
+                Assert.True(phone.WaitFor("alert_title"));
+                Assert.Equal(4, Regex.Matches(phone.Screen(), "alert_title").Count);
+                Assert.Contains("\"Daily packhouse summary\"", phone.Screen());
+                phone.TapRow("NotificationRecView", 0, "alert_acknowledge");
+                Assert.True(phone.WaitFor("url="));
+                Assert.StartsWith("[ReportViewActivity]", phone.Screen());
+                Assert.Contains("fab FloatingActionButton", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void AlarmsTab_ListsTheAlarmsOfTheDataFile_AndOpensTheAlarmsList()
+        {
+            using (Phone phone = OpenHome())
+            {
+                phone.Tap("tab_alarms");
+                Assert.True(phone.WaitFor("text_site_name"));
+                string screen = phone.Screen();
+                Assert.Equal(7, Regex.Matches(screen, "text_site_name").Count);
+                Assert.Contains("\"Most Recent: Room 1 door open\\nRoom 1 door was open for 14 minutes.\"", screen);
+                Assert.DoesNotContain("Packrun", screen);
+
+                phone.TapRow("NotificationRecView", 4);
+                Assert.True(phone.WaitFor("alert_title"));
+                Assert.IsType<LANVINOR.Mobile.Droid.Activities.HomeShowMoreActivity>(phone.CurrentActivity);
+                Assert.Equal(7, Regex.Matches(phone.Screen(), "alert_title").Count);
+            }
+        }
+    }
+}
