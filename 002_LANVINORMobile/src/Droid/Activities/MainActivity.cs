@@ -8,6 +8,9 @@ using Android.Widget;
 using LANVINOR.Backend;
 using LANVINOR.Mobile.Droid.Fragments.Sites;
 using LANVINOR.Mobile.Droid.Fragments.Wall;
+using LANVINOR.Mobile.Droid.Fragments.Reports;
+using LANVINOR.Mobile.Droid.Fragments.Home;
+using LANVINOR.Mobile.Droid.Fragments.Alarms;
 
 namespace LANVINOR.Mobile.Droid.Activities
 {
@@ -40,6 +43,11 @@ namespace LANVINOR.Mobile.Droid.Activities
 
             FindViewById<View>(Resource.Id.tab_sites).Click += (s, e) => ShowTab(new SitesMainList());
             FindViewById<View>(Resource.Id.tab_timeline).Click += (s, e) => ShowTab(new TimelineMain());
+            FindViewById<View>(Resource.Id.tab_reports).Click += (s, e) => ShowTab(new ReportsMain());
+            FindViewById<View>(Resource.Id.tab_home).Click += (s, e) => ShowTab(new HomeMain());
+            FindViewById<View>(Resource.Id.tab_alarms).Click += (s, e) => ShowTab(new AlarmsMain());
+
+            ShowTab(new HomeMain());
         }
 
         /// <summary>
