@@ -1,5 +1,6 @@
 // Starts the stand-in API server (stubs/ApiServer) on a free port of 127.0.0.1 for a test
-// collection and points the library at it through LANVINOR_API_URL. Shared by the test projects.
+// collection and points the library at it through LANVINOR_API_URL (and LANVINOR_CAMERA_URL, for
+// the cameras' snapshots). Shared by the test projects.
 using System;
 using System.Net;
 using System.Net.Sockets;
@@ -23,7 +24,7 @@ namespace LANVINOR.Tests
 
         private readonly WebApplication m_server;
 
-        /// <summary>The server's address, e.g. "http://127.0.0.1:40123"; also set as LANVINOR_API_URL.</summary>
+        /// <summary>The server's address, e.g. "http://127.0.0.1:40123"; also set as LANVINOR_API_URL and LANVINOR_CAMERA_URL.</summary>
         public string Url { get; }
 
         public ApiServerFixture()
@@ -33,6 +34,7 @@ namespace LANVINOR.Tests
             m_server = LANVINOR.ApiServer.Server.Build(port);
             m_server.StartAsync().Wait();
             Environment.SetEnvironmentVariable("LANVINOR_API_URL", Url);
+            Environment.SetEnvironmentVariable("LANVINOR_CAMERA_URL", Url);
         }
 
         /// <summary>A port of 127.0.0.1 that nothing listens on.</summary>
@@ -48,6 +50,7 @@ namespace LANVINOR.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("LANVINOR_API_URL", null);
+            Environment.SetEnvironmentVariable("LANVINOR_CAMERA_URL", null);
             m_server.StopAsync().Wait();
             m_server.DisposeAsync().AsTask().Wait();
         }

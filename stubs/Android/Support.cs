@@ -175,6 +175,8 @@ namespace Android.Support.V7.Widget
             for (int i = 0; adapter != null && i < adapter.ItemCount; i++)
             {
                 var h = adapter.OnCreateViewHolder(this, adapter.GetItemViewType(i));
+                // A real list rebinds holders it has laid out; each here is new, so it is measured first.
+                h.ItemView.Find(v => { v.Measure(0, 0); return false; });
                 h.AdapterPosition = i;
                 Holders.Add(h);
                 adapter.OnBindViewHolder(h, i);

@@ -33,9 +33,11 @@ namespace Android.Webkit
         public void SetWebViewClient(WebViewClient c) => client = c;
         public void SetWebChromeClient(WebChromeClient c) => chrome = c;
 
-        /// <summary>Records the URL; the page "finishes" on the next UI turn.</summary>
+        /// <summary>Records the URL; the page "finishes" on the next UI turn. A javascript: URL runs
+        /// script on the page loaded, which stays.</summary>
         public void LoadUrl(string url)
         {
+            if (url.StartsWith("javascript:")) return;
             Url = url;
             Runtime.Device.Ui.Post(() =>
             {

@@ -38,8 +38,11 @@ namespace AndroidDevice
         /// <summary>Runs f on the UI thread and returns its result.</summary>
         public T Ui<T>(Func<T> f) { T r = default; Device.Ui.Send(() => r = f()); return r; }
 
-        /// <summary>Taps the view (raises its Click when enabled). False when disabled or without a handler.</summary>
-        public bool Tap(string id, int index = 0) => Command(() => Need(id, index).PerformClick());
+        /// <summary>Taps the view (its Touch, else its Click, when enabled). False when disabled or without a handler.</summary>
+        public bool Tap(string id, int index = 0) => Command(() => Press(Need(id, index)));
+
+        /// <summary>What a finger's tap does: the touch (down, then up) goes to the view; a view that does not take it is clicked.</summary>
+        static bool Press(View v) => v.Enabled && (v.DispatchTouch(new MotionEvent(MotionEventActions.Down, 0, 0)) | v.DispatchTouch(new MotionEvent(MotionEventActions.Up, 0, 0)) || v.PerformClick());
 
         /// <summary>Taps row N of a list (its first view that takes a tap), or the view childId inside that row.</summary>
         public bool TapRow(string listId, int row, string childId = null) => Command(() =>
@@ -50,7 +53,7 @@ namespace AndroidDevice
             var target = childId == null ? item.Find(v => v.Visibility == ViewStates.Visible && v.HasClick) ?? item
                 : item.Find(v => v.Visibility == ViewStates.Visible && v.Id != 0 && Name(v.Id) == childId)
                 ?? throw new InvalidOperationException("no view " + childId + " in row " + row + " of " + listId);
-            return target.PerformClick();
+            return Press(target);
         });
 
         /// <summary>Pulls a SwipeRefreshLayout down: it shows its spinner and raises Refresh.</summary>

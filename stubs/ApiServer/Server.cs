@@ -1,9 +1,11 @@
 // Stand-in for the remote API server, which commands the sites' controllers and cannot be had here.
 // It serves the REST calls of 001_LANVINORBackend's Controller (see docs/api.md) and the app's own
-// (reports, events, timeline) on 127.0.0.1, from memory, seeded from data.json beside it.
+// (reports, events, timeline), and the snapshots of the cameras behind the sites' remote units, on
+// 127.0.0.1, from memory, seeded from data.json beside it.
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using BigGustave;
 
 namespace LANVINOR.ApiServer
 {
@@ -53,15 +55,16 @@ namespace LANVINOR.ApiServer
                     .Select(m => Find(s, key, int.Parse(m.Groups[1].Value))).Where(x => x != null).Distinct();
             Session Current(HttpContext c) => (Session)c.Items["session"];
 
-            // One request at a time; every call but the login steps needs a session that is not
-            // locked (the session calls themselves excepted).
+            // One request at a time; every call but the login steps and the remote units' camera
+            // snapshots (they take the camera's API key) needs a session that is not locked (the
+            // session calls themselves excepted).
             app.Use(async (ctx, next) =>
             {
                 await gate.WaitAsync();
                 try
                 {
                     string path = ctx.Request.Path.Value;
-                    if (!path.Contains("/authentication/token/") && !path.EndsWith("/authentication/session/new"))
+                    if (!path.Contains("/authentication/token/") && !path.EndsWith("/authentication/session/new") && !path.StartsWith("/api/2.0/snapshot/"))
                     {
                         string reason = !sessions.TryGetValue(ctx.Request.Query["session_id"].ToString(), out Session session) ? "InvalidSession"
                             : session.Locked && !Regex.IsMatch(path, "/session/(activate|deactivate|destroy)$") ? "SessionLocked" : null;
@@ -211,6 +214,19 @@ namespace LANVINOR.ApiServer
             api.MapGet("timeline/{id}/comments", (int id) => data["timeline"].AsArray().FirstOrDefault(t => (int)t["id"] == id) is JsonNode item
                 ? Ok(new JsonObject { ["comments"] = item["comments"]?.DeepClone() ?? new JsonArray() })
                 : Results.NotFound());
+
+            // A camera behind a site's remote unit (DairyFarmUbiquitiCameraWidget.BuildSnapshotURL):
+            // no camera exists, so its snapshot is a plain PNG of the width asked for, in the
+            // proportions of the camera's full image.
+            app.MapGet("api/2.0/snapshot/camera/{id}", (string id, int width, string apiKey) =>
+            {
+                JsonNode camera = data["site_data"].AsObject().SelectMany(s => (s.Value["widgets"] as JsonObject ?? new JsonObject()).SelectMany(p => p.Value.AsArray()))
+                    .FirstOrDefault(w => (string)w["type"] == "dairy_farm_ubiquiti_camera" && (string)w["settings"]["camera_guid"] == id && (string)w["settings"]["api_key"] == apiKey)?["settings"];
+                if (camera == null) return Results.Unauthorized();
+                var png = new MemoryStream();
+                PngBuilder.Create(width, width * (int)camera["full_image_height"] / (int)camera["full_image_width"], false).Save(png);
+                return Results.File(png.ToArray(), "image/png");
+            });
 
             return app;
         }

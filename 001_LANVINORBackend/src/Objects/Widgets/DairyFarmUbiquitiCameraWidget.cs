@@ -111,7 +111,8 @@ namespace LANVINOR.Backend.Objects.Widgets
 
         /// <summary>
         /// Returns null unless siteid is positive. The host name is built from the site id, so site
-        /// 12 gives host "rtu12".
+        /// 12 gives host "rtu12", unless the LANVINOR_CAMERA_URL environment variable gives another
+        /// address.
         /// </summary>
         public string BuildSnapshotURL(int siteid, int width)
         {
@@ -120,10 +121,24 @@ namespace LANVINOR.Backend.Objects.Widgets
                 // The ct value is the seconds since DateTime.MinValue, which changes on every call
                 // and stops a cached snapshot being reused. A null camera id throws here through
                 // ToString.
-                return "http://rtu" + siteid.ToString() + @".remote-units.example:7080/api/2.0/snapshot/camera/" + m_cameraId.ToString() + "?force=true&width=" + width.ToString() + "&apiKey=" + m_apiKey + "&ct=" + (DateTime.Now - DateTime.MinValue).TotalSeconds.ToString();
+                return (OverrideUri != null ? OverrideUri.Scheme + "://" + OverrideUri.Authority : "http://rtu" + siteid.ToString() + @".remote-units.example:7080") + @"/api/2.0/snapshot/camera/" + m_cameraId.ToString() + "?force=true&width=" + width.ToString() + "&apiKey=" + m_apiKey + "&ct=" + (DateTime.Now - DateTime.MinValue).TotalSeconds.ToString();
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// The address in the LANVINOR_CAMERA_URL environment variable (e.g. "http://127.0.0.1:5080"),
+        /// or null when it is not set; the site's remote unit is then asked.
+        /// </summary>
+        private static Uri OverrideUri
+        {
+            get
+            {
+                string url = Environment.GetEnvironmentVariable("LANVINOR_CAMERA_URL");
+
+                return string.IsNullOrEmpty(url) ? null : new Uri(url);
+            }
         }
 
         #endregion
