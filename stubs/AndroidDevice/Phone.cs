@@ -56,6 +56,17 @@ namespace AndroidDevice
             return Press(target);
         });
 
+        /// <summary>Sets the open time or date dialog's picker: "HH:mm" or "yyyy-MM-dd".</summary>
+        public void Pick(string value) => Command(() =>
+        {
+            var content = Device.Visible().LastOrDefault(o => o.Content is TimePicker || o.Content is DatePicker)?.Content
+                ?? throw new InvalidOperationException("no time or date picker open");
+            var t = DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+            if (content is TimePicker tp) { tp.Hour = t.Hour; tp.Minute = t.Minute; }
+            else if (content is DatePicker dp) { dp.Year = t.Year; dp.Month = t.Month - 1; dp.DayOfMonth = t.Day; }
+            return true;
+        });
+
         /// <summary>Pulls a SwipeRefreshLayout down: it shows its spinner and raises Refresh.</summary>
         public void Refresh(string id) => Command(() =>
         {
@@ -240,13 +251,15 @@ namespace AndroidDevice
         static string Line(View v)
         {
             var text = v is TextView t ? t.Text : v is Android.Support.V7.Widget.Toolbar tb ? tb.Title : null;
-            if (v.Id == 0 && string.IsNullOrEmpty(text)) return null;
+            if (v.Id == 0 && string.IsNullOrEmpty(text) && !(v is TimePicker || v is DatePicker)) return null;
             var s = new StringBuilder();
             s.Append(v.Id != 0 ? Name(v.Id) ?? "0x" + v.Id.ToString("x") : "-").Append(' ').Append(v.GetType().Name);
             if (text != null) s.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
             if (v is ImageView i && i.ImageResource != 0) s.Append(" src=").Append(Name(i.ImageResource));
             if (v is ImageView b && b.Bitmap != null) s.Append(" bitmap ").Append(b.Bitmap.Width).Append('x').Append(b.Bitmap.Height);
             if (v is Android.Webkit.WebView w) s.Append(" url=").Append(w.Url);
+            if (v is TimePicker tp) s.Append(' ').Append(tp.Hour.ToString("00")).Append(':').Append(tp.Minute.ToString("00"));
+            if (v is DatePicker dp) s.Append(' ').Append(dp.Year).Append('-').Append((dp.Month + 1).ToString("00")).Append('-').Append(dp.DayOfMonth.ToString("00"));
             if (v.BackgroundResource != 0) s.Append(" bg=").Append(Name(v.BackgroundResource));
             if (v is ProgressBar p) s.Append(p.Indeterminate ? " (busy)" : " " + p.Progress + "%");
             if (!v.Enabled) s.Append(" (disabled)");

@@ -7,7 +7,7 @@ namespace AndroidDevice
 {
     static class Program
     {
-        const string Help = "commands: tap ID [N] | tap LISTID N [CHILDID] | type ID TEXT | enter ID | search TEXT | submit TEXT | refresh ID | scroll LISTID | swipe LISTID N [end] | menu ID | back | dialog BUTTON|N | wait [MS] | screen | quit";
+        const string Help = "commands: tap ID [N] | tap LISTID N [CHILDID] | type ID TEXT | enter ID | pick HH:mm|yyyy-MM-dd | search TEXT | submit TEXT | refresh ID | scroll LISTID | swipe LISTID N [end] | menu ID | back | dialog BUTTON|N | wait [MS] | screen | quit";
 
         static int Main(string[] args)
         {
@@ -36,6 +36,7 @@ namespace AndroidDevice
                         case "submit": phone.Search(line.Trim().Substring(6).Trim(), true); break;
                         case "type": phone.Type(p[1], p.Length > 2 ? p[2] : ""); break;
                         case "enter": phone.Enter(p[1]); break;
+                        case "pick": phone.Pick(p[1]); break;
                         case "menu": phone.Menu(p[1]); break;
                         case "refresh": phone.Refresh(p[1]); break;
                         case "scroll": phone.ScrollToEnd(p[1]); break;

@@ -2,6 +2,7 @@
 // It serves the REST calls of 001_LANVINORBackend's Controller (see docs/api.md) and the app's own
 // (reports, events, timeline), and the snapshots of the cameras behind the sites' remote units, on
 // 127.0.0.1, from memory, seeded from data.json beside it.
+using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -170,14 +171,16 @@ namespace LANVINOR.ApiServer
             {
                 JsonNode point = Find(s, "web_points", (int)body["point_id"]);
                 if (point == null) return Results.NotFound();
-                point["value"] = (string)body["value"];
+                // An offline site's controller cannot be reached: its write stays pending.
+                bool online = data["sites_connection_status"].AsArray().Any(c => (int)c["siteId"] == s && (bool)c["status"]);
+                if (online) point["value"] = Written(point, (string)body["value"]);
                 string id = Guid.NewGuid().ToString();
-                writes[id] = Timestamp(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+                writes[id] = online ? Timestamp(DateTimeOffset.UtcNow.ToUnixTimeSeconds()) : null;
                 return Ok(new JsonObject { ["write_request_id"] = id });
             });
-            api.MapGet("site/{s}/web_points/writeresults/{p}/{id}", (string id) => writes.TryGetValue(id, out string written)
-                ? Ok(new JsonObject { ["write_status"] = "completed", ["write_timestamp"] = written, ["write_result"] = new JsonObject { ["status"] = "success", ["error_message"] = "" } })
-                : Results.NotFound());
+            api.MapGet("site/{s}/web_points/writeresults/{p}/{id}", (string id) => !writes.TryGetValue(id, out string written) ? Results.NotFound()
+                : written == null ? Ok(new JsonObject { ["write_status"] = "pending" })
+                : Ok(new JsonObject { ["write_status"] = "completed", ["write_timestamp"] = written, ["write_result"] = new JsonObject { ["status"] = "success", ["error_message"] = "" } }));
             api.MapDelete("site/{s}/web_points/writeresults/{p}/{id}", (string id) => writes.Remove(id) ? Ok() : Results.NotFound());
 
             api.MapGet("site/{s}/web_transformed_values/settings", (int s) => Ok(new JsonObject { ["web_transformed_values"] = Pick(List(s, "web_transformed_values"), "id", "type", "settings") }));
@@ -250,6 +253,36 @@ namespace LANVINOR.ApiServer
                 points.Add(new JsonObject { ["x"] = SiteTime(t), ["g"] = values });
             }
             return Ok(new JsonObject { ["min_resolution"] = 3600, ["resolution"] = resolution.Name, ["start_timestamp"] = Timestamp(from), ["end_timestamp"] = Timestamp(to), ["data"] = points });
+        }
+
+        /// <summary>What a point reads after a write, in the shape its type is read in: a boolean's
+        /// write message gives its read message and colour, a button reads on, a time, date or timer
+        /// is taken apart; any other value reads as written.</summary>
+        private static JsonNode Written(JsonNode point, string value)
+        {
+            JsonNode settings = point["settings"];
+            switch ((string)point["type"])
+            {
+                case "boolean":
+                    string state = value == (string)settings["write_on_message"] ? "on" : "off";
+                    point["color"] = settings["read_" + state + "_color"]?.DeepClone();
+                    return (string)settings["read_" + state + "_message"];
+                case "set_button":
+                case "reset_button":
+                    point["color"] = settings["read_on_color"]?.DeepClone();
+                    return (string)settings["read_on_message"];
+                case "time_string":
+                    TimeSpan t = TimeSpan.Parse(value, CultureInfo.InvariantCulture);
+                    return new JsonObject { ["formatted"] = DateTime.MinValue.Add(t).ToString((string)settings["read_format"], CultureInfo.InvariantCulture), ["standard"] = new JsonObject { ["hour"] = t.Hours, ["minute"] = t.Minutes, ["second"] = t.Seconds } };
+                case "date_string":
+                    DateTime d = DateTime.ParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                    return new JsonObject { ["formatted"] = d.ToString((string)settings["read_format"], CultureInfo.InvariantCulture), ["standard"] = new JsonObject { ["day"] = d.Day, ["month"] = d.Month, ["year"] = d.Year } };
+                case "integer_timer":
+                    TimeSpan span = TimeSpan.Parse(value, CultureInfo.InvariantCulture);
+                    return new JsonObject { ["hours"] = (int)span.TotalHours, ["minutes"] = span.Minutes, ["seconds"] = span.Seconds, ["milliseconds"] = span.Milliseconds };
+                default:
+                    return value;
+            }
         }
 
         private static IResult ReadPoints(IEnumerable<JsonNode> points) =>

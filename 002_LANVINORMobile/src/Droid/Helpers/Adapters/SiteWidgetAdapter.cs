@@ -1766,7 +1766,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 System.Guid requestID = new System.Guid();
                 enResult setPointResult = Controller.SetWebPointValue(siteID, pointID, value, out requestID);
 
-                // requestID starts as Guid.Empty, since new Guid() is all zeros, and only the ref
+                // requestID starts as Guid.Empty, since new Guid() is all zeros, and only the out
                 // call fills it in. An empty id after a 200 result is treated like a failed write.
                 if ((int)setPointResult == 200 && requestID != System.Guid.Empty)
                 {
@@ -1776,11 +1776,12 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     // other reply falls through to the error branch.
                     if ((int)pointWriteResult == 200 && outWriteResult != null && outWriteResult.RequestID == requestID)
                     {
-                        // A pending write is polled until it reports Success or until 10 seconds
-                        // have passed.
-                        if (outWriteResult.Status == WebPointWriteResult.enWriteStatus.Pending)
+                        // A pending write is polled until it completes or until 10 seconds have
+                        // passed. A completed write whose result is not true has failed.
+                        if (outWriteResult.Status == WebPointWriteResult.enWriteStatus.Pending || outWriteResult.Result != true)
                         {
                             bool success = false;
+                            string errorMessage = null;
                             DateTime start = DateTime.Now;
                             while (true)
                             {
@@ -1788,7 +1789,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
                                 if (response.Status == WebPointWriteResult.enWriteStatus.Completed)
                                 {
-                                    success = true;
+                                    success = response.Result == true;
+                                    errorMessage = response.ErrorMessage;
                                     break;
                                 }
                                 else
@@ -1811,8 +1813,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 }
                             }
 
-                            // Running out of time without Success is reported as a write failure,
-                            // even though the server may still apply the value later.
+                            // Running out of time is reported as a write failure, even though the
+                            // server may still apply the value later; a failed write gives its message.
                             if (!success)
                             {
                                 m_context.RunOnUiThread(() =>
@@ -1822,7 +1824,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
                                     AlertDialog.Builder alert = new AlertDialog.Builder(m_context);
                                     alert.SetTitle("Write Result Error");
-                                    alert.SetMessage("Failed to get Write result to complete.");
+                                    alert.SetMessage(string.IsNullOrEmpty(errorMessage) ? "Failed to get Write result to complete." : errorMessage);
 
                                     alert.SetPositiveButton("Close", (s, e) =>
                                     {
