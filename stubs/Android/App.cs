@@ -56,11 +56,14 @@ namespace Android.App
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnResume() { }
+        public virtual bool OnCreateOptionsMenu(IMenu menu) => false;
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 
-        /// <summary>Back: pops a fragment back stack (support first), else finishes.</summary>
+        /// <summary>Back: collapses an open action view, else pops a fragment back stack (support first), else finishes.</summary>
         internal void OnBackPressed()
         {
+            var open = Menu?.Items.FirstOrDefault(i => i.Expanded);
+            if (open != null) { open.CollapseActionView(); return; }
             if (!(SupportFrags?.Pop() ?? false) && !(frags?.Pop() ?? false)) Finish();
         }
 
@@ -86,6 +89,7 @@ namespace Android.App
             // One menu for the activity's life, cleared and made again, as on a phone.
             Menu ??= new Menu();
             Menu.Clear();
+            OnCreateOptionsMenu(Menu);
             foreach (var f in Fragments().Where(f => f.HasOptionsMenu)) f.OnCreateOptionsMenu(Menu, MenuInflater);
         }
 
@@ -122,6 +126,7 @@ namespace Android.App
         internal FragmentManager(FragmentEngine e) { engine = e; }
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(engine);
         public void PopBackStack() => Device.Ui.Post(() => engine.Pop());
+        public Fragment FindFragmentById(int id) => engine.Added.OfType<Fragment>().LastOrDefault(f => f.Id == id);
     }
 
     public class FragmentTransaction : Java.Lang.Object
@@ -131,6 +136,8 @@ namespace Android.App
         internal FragmentTransaction(FragmentEngine e) { engine = e; }
         public FragmentTransaction Replace(int containerId, Fragment f) => Replace(containerId, f, null);
         public FragmentTransaction Replace(int containerId, Fragment f, string tag) { record.Add(containerId, f, tag); return this; }
+        /// <summary>Takes away what f's container shows (null stands for no fragment to add).</summary>
+        public FragmentTransaction Remove(Fragment f) { record.Add(f.Id, null, null); return this; }
         public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
         public FragmentTransaction AddToBackStack(string name) { record.Back = true; return this; }
         public int Commit() => engine.Commit(record);
@@ -321,10 +328,11 @@ namespace Android.Runtime
             foreach (var op in r.Ops)
             {
                 foreach (var old in Added.Where(x => x.Id == op.container && x != op.f).ToList()) { op.removed.Add(old); Detach(old, r.Back); }
-                Attach(op.f, op.container, op.tag);
+                if (op.f != null) Attach(op.f, op.container, op.tag);
             }
             if (r.Back) Stack.Add(r);
-            act.InvalidateOptionsMenu();
+            // As on a phone, the menu is made again only when a fragment with a menu comes or goes.
+            if (r.Ops.Any(op => op.f?.HasOptionsMenu == true || op.removed.Any(x => x.HasOptionsMenu))) act.InvalidateOptionsMenu();
         }
 
         internal bool Pop()

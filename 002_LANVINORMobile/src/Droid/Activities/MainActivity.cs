@@ -6,6 +6,8 @@ using Android.Support.V7.App;
 using Android.Views;
 using Android.Widget;
 using LANVINOR.Backend;
+using LANVINOR.Mobile.Droid.Fragments.Notifications;
+using LANVINOR.Mobile.Droid.Fragments.Search;
 using LANVINOR.Mobile.Droid.Fragments.Sites;
 
 namespace LANVINOR.Mobile.Droid.Activities
@@ -38,6 +40,7 @@ namespace LANVINOR.Mobile.Droid.Activities
             m_notificationUnreadCounter = FindViewById<TextView>(Resource.Id.notification_unread_counter);
 
             FindViewById<View>(Resource.Id.tab_sites).Click += (s, e) => ShowTab(new SitesMainList());
+            FindViewById<View>(Resource.Id.tab_notifications).Click += (s, e) => ShowTab(new NotificationList());
         }
 
         /// <summary>
@@ -46,6 +49,68 @@ namespace LANVINOR.Mobile.Droid.Activities
         private void ShowTab(Android.Support.V4.App.Fragment tab)
         {
             SupportFragmentManager.BeginTransaction().Replace(Resource.Id.main_content, tab, "tab").Commit();
+        }
+
+        /// <summary>
+        /// The search action: opening it shows SearchStart, a submitted query SearchResults.
+        /// A tab fragment with its own menu clears these items.
+        /// </summary>
+        public override bool OnCreateOptionsMenu(IMenu menu)
+        {
+            MenuInflater.Inflate(Resource.Menu.main_menu, menu);
+
+            IMenuItem searchItem = menu.FindItem(Resource.Id.action_search);
+            searchItem.SetOnActionExpandListener(new SearchActionExpandListener(this));
+
+            var searchView = (Android.Support.V7.Widget.SearchView)searchItem.ActionView;
+            searchView.QueryTextSubmit += (s, e) =>
+            {
+                searchView.ClearFocus();
+                ShowSearch(new SearchResults { Query = e.NewText });
+                e.Handled = true;
+            };
+
+            return true;
+        }
+
+        /// <summary>
+        /// Shows a search fragment in main_fragmentContainer, over the tabs. The search fragments
+        /// are platform fragments, so the platform FragmentManager is used.
+        /// </summary>
+        private void ShowSearch(Fragment search)
+        {
+            FragmentManager.BeginTransaction().Replace(Resource.Id.main_fragmentContainer, search).Commit();
+        }
+
+        /// <summary>
+        /// Takes away the search fragment shown, which SearchResults may have swapped for
+        /// SearchNoResults.
+        /// </summary>
+        private void HideSearch()
+        {
+            FragmentManager.BeginTransaction().Remove(FragmentManager.FindFragmentById(Resource.Id.main_fragmentContainer)).Commit();
+        }
+
+        private class SearchActionExpandListener : Java.Lang.Object, IMenuItemOnActionExpandListener
+        {
+            private MainActivity context;
+
+            public SearchActionExpandListener(MainActivity context)
+            {
+                this.context = context;
+            }
+
+            public bool OnMenuItemActionExpand(IMenuItem item)
+            {
+                context.ShowSearch(new SearchStart());
+                return true;
+            }
+
+            public bool OnMenuItemActionCollapse(IMenuItem item)
+            {
+                context.HideSearch();
+                return true;
+            }
         }
 
         /// <summary>

@@ -18,7 +18,6 @@ using Android.Support.V4.Widget;
 using System.Threading.Tasks;
 using System;
 using Android.Support.V4.App;
-using LANVINOR.Mobile.Droid.Fragments.Dashboard;
 using Android.Support.Design.Chip;
 
 namespace LANVINOR.Mobile.Droid.Fragments.Notifications
@@ -63,9 +62,9 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
         
             if (m_refreshThread != null)
             {
-                // Thread.Abort is used to stop the thread sleeping in RefreshList before it posts
-                // back to a torn-down Activity.
-                m_refreshThread.Abort();
+                // Interrupt wakes the thread sleeping in RefreshList, which then returns before it
+                // posts back to a torn-down Activity.
+                m_refreshThread.Interrupt();
             }
         }
         
@@ -211,7 +210,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
             m_swipeRefresh.Refresh += RefreshList;
         
             // The unread count is pushed once when the view is built and again after every
-            // load-more.
+            // load-more and every tap.
             UpdateUnreadCounter();
         
             return view;
@@ -226,6 +225,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
             item.Read = true;
         
             m_adapter.NotifyItemChanged(e);
+
+            UpdateUnreadCounter();
         
             //start timeline information activity
             Activity.StartActivity(typeof(NotificationInformationActivity));
@@ -296,7 +297,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
         {
             m_refreshThread = new Thread(() =>
             {
-                Thread.Sleep(3000);
+                try { Thread.Sleep(3000); } catch (ThreadInterruptedException) { return; }
         
                 Activity.RunOnUiThread(() =>
                 {
