@@ -12,7 +12,7 @@ namespace LANVINOR.Mobile.Tests
     [Collection(ApiServerFixture.Collection)]
     public class NotificationsTests
     {
-        private static Phone OpenMain()
+        internal static Phone OpenMain()
         {
             Phone phone = new Phone(LoginTests.NewDataDir());
             Assert.True(phone.WaitFor("buttonLogin"));

@@ -5,9 +5,9 @@ using Android.Support.V4.Widget;
 using Android.Support.V7.App;
 using Android.Support.V7.Widget;
 using Android.Views;
+using LANVINOR.Backend;
 using LANVINOR.Mobile.DataTypes;
 using LANVINOR.Mobile.Droid.Fragments.About;
-using LANVINOR.Mobile.Droid.Fragments.Home;
 
 namespace LANVINOR.Mobile.Droid.Activities
 {

@@ -52,8 +52,8 @@ namespace LANVINOR.Mobile.Droid.Activities
         }
 
         /// <summary>
-        /// The search action: opening it shows SearchStart, a submitted query SearchResults.
-        /// A tab fragment with its own menu clears these items.
+        /// The search action (opening it shows SearchStart, a submitted query SearchResults) and
+        /// About. A tab fragment with its own menu clears these items.
         /// </summary>
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
@@ -71,6 +71,17 @@ namespace LANVINOR.Mobile.Droid.Activities
             };
 
             return true;
+        }
+
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            if (item.ItemId == Resource.Id.action_about)
+            {
+                StartActivity(typeof(AboutActivity));
+                return true;
+            }
+
+            return base.OnOptionsItemSelected(item);
         }
 
         /// <summary>
