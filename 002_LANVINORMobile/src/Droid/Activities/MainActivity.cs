@@ -6,6 +6,8 @@ using Android.Support.V7.App;
 using Android.Views;
 using Android.Widget;
 using LANVINOR.Backend;
+using LANVINOR.Mobile.Droid.Fragments.Notifications;
+using LANVINOR.Mobile.Droid.Fragments.Search;
 using LANVINOR.Mobile.Droid.Fragments.Sites;
 using LANVINOR.Mobile.Droid.Fragments.Wall;
 using LANVINOR.Mobile.Droid.Fragments.Reports;
@@ -46,6 +48,7 @@ namespace LANVINOR.Mobile.Droid.Activities
             FindViewById<View>(Resource.Id.tab_reports).Click += (s, e) => ShowTab(new ReportsMain());
             FindViewById<View>(Resource.Id.tab_home).Click += (s, e) => ShowTab(new HomeMain());
             FindViewById<View>(Resource.Id.tab_alarms).Click += (s, e) => ShowTab(new AlarmsMain());
+            FindViewById<View>(Resource.Id.tab_notifications).Click += (s, e) => ShowTab(new NotificationList());
 
             ShowTab(new HomeMain());
         }
@@ -56,6 +59,79 @@ namespace LANVINOR.Mobile.Droid.Activities
         private void ShowTab(Android.Support.V4.App.Fragment tab)
         {
             SupportFragmentManager.BeginTransaction().Replace(Resource.Id.main_content, tab, "tab").Commit();
+        }
+
+        /// <summary>
+        /// The search action (opening it shows SearchStart, a submitted query SearchResults) and
+        /// About. A tab fragment with its own menu clears these items.
+        /// </summary>
+        public override bool OnCreateOptionsMenu(IMenu menu)
+        {
+            MenuInflater.Inflate(Resource.Menu.main_menu, menu);
+
+            IMenuItem searchItem = menu.FindItem(Resource.Id.action_search);
+            searchItem.SetOnActionExpandListener(new SearchActionExpandListener(this));
+
+            var searchView = (Android.Support.V7.Widget.SearchView)searchItem.ActionView;
+            searchView.QueryTextSubmit += (s, e) =>
+            {
+                searchView.ClearFocus();
+                ShowSearch(new SearchResults { Query = e.NewText });
+                e.Handled = true;
+            };
+
+            return true;
+        }
+
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            if (item.ItemId == Resource.Id.action_about)
+            {
+                StartActivity(typeof(AboutActivity));
+                return true;
+            }
+
+            return base.OnOptionsItemSelected(item);
+        }
+
+        /// <summary>
+        /// Shows a search fragment in main_fragmentContainer, over the tabs. The search fragments
+        /// are platform fragments, so the platform FragmentManager is used.
+        /// </summary>
+        private void ShowSearch(Fragment search)
+        {
+            FragmentManager.BeginTransaction().Replace(Resource.Id.main_fragmentContainer, search).Commit();
+        }
+
+        /// <summary>
+        /// Takes away the search fragment shown, which SearchResults may have swapped for
+        /// SearchNoResults.
+        /// </summary>
+        private void HideSearch()
+        {
+            FragmentManager.BeginTransaction().Remove(FragmentManager.FindFragmentById(Resource.Id.main_fragmentContainer)).Commit();
+        }
+
+        private class SearchActionExpandListener : Java.Lang.Object, IMenuItemOnActionExpandListener
+        {
+            private MainActivity context;
+
+            public SearchActionExpandListener(MainActivity context)
+            {
+                this.context = context;
+            }
+
+            public bool OnMenuItemActionExpand(IMenuItem item)
+            {
+                context.ShowSearch(new SearchStart());
+                return true;
+            }
+
+            public bool OnMenuItemActionCollapse(IMenuItem item)
+            {
+                context.HideSearch();
+                return true;
+            }
         }
 
         /// <summary>
