@@ -19,7 +19,7 @@ namespace Android.Widget
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler<EditorActionEventArgs> EditorAction;
 
-        /// <summary>Setting the text raises TextChanged, as a phone does for every change.</summary>
+        /// <summary>Setting the text puts the caret at the start and raises TextChanged, as a phone does for every change.</summary>
         public string Text
         {
             get => text;
@@ -27,8 +27,21 @@ namespace Android.Widget
             {
                 var before = text.Length;
                 text = value ?? "";
+                Caret = 0;
                 TextChanged?.Invoke(this, new TextChangedEventArgs(text, 0, before, text.Length));
             }
+        }
+
+        internal int Caret;
+
+        /// <summary>What a key does: the character goes in at the caret, which moves past it unless a
+        /// TextChanged handler sets the text again.</summary>
+        internal void TypeKey(char c)
+        {
+            int at = Math.Min(Caret, text.Length);
+            var typed = text.Insert(at, c.ToString());
+            Text = typed;
+            if (text == typed) Caret = at + 1;
         }
 
         public Java.Lang.ICharSequence TextFormatted { get => new SpannedString(Text); set => Text = value?.ToString(); }
@@ -55,7 +68,7 @@ namespace Android.Widget
     public class EditText : TextView
     {
         public EditText(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
-        public void SetSelection(int index) { }
+        public void SetSelection(int index) => Caret = index;
     }
 
     public class Button : TextView

@@ -116,7 +116,7 @@ namespace AndroidDevice
             if (!e.Enabled) return false;
             e.RequestFocus();
             if (e.Text.Length > 0) e.Text = "";
-            foreach (var c in text ?? "") e.Text += c;
+            foreach (var c in text ?? "") e.TypeKey(c);
             return true;
         });
 

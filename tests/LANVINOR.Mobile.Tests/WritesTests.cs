@@ -1,0 +1,81 @@
+using AndroidDevice;
+using LANVINOR.Tests;
+using Xunit;
+
+namespace LANVINOR.Mobile.Tests
+{
+    /// <summary>
+    /// Changing a widget's value through the phone against the API stand-in: each write goes to
+    /// the server, and its result shows on the widget.
+    /// </summary>
+    [Collection(ApiServerFixture.Collection)]
+    public class WritesTests
+    {
+        private static Phone OpenPage(int siteRow, int pageRow, string shown)
+        {
+            Phone phone = new Phone(LoginTests.NewDataDir());
+            Assert.True(phone.WaitFor("buttonLogin"));
+            LoginTests.LogIn(phone, "anna.walker@example.com", "Milking-2025");
+            Assert.True(phone.WaitFor("tab_sites"));
+            phone.Tap("tab_sites");
+            Assert.True(phone.WaitFor("Te Puke Packhouse"));
+            phone.TapRow("rvSitesMain", siteRow);
+            Assert.True(phone.WaitFor("web_page_name"));
+            phone.TapRow("RecyclerView", pageRow);
+            Assert.True(phone.WaitFor(shown));
+            return phone;
+        }
+
+        [Fact]
+        public void NumberDialog_WritesTheTypedValue_AndRefusesAnEmptyOne()
+        {
+            using (Phone phone = OpenPage(1, 6, "\"4°C\""))
+            {
+                phone.Tap("valueSingle");
+                phone.Type("WriteValue", "");
+                phone.Dialog("SAVE");
+                Assert.Contains("The input must be a number.", phone.Screen());
+                phone.Dialog("OK");
+
+                phone.Tap("valueSingle");
+                phone.Type("WriteValue", "5.5");
+                phone.Dialog("SAVE");
+                Assert.True(phone.WaitFor("valueSingle TextView \"5.5°C\""));
+            }
+        }
+
+        [Fact]
+        public void ButtonTimeAndDate_AreWrittenAndShown()
+        {
+            using (Phone phone = OpenPage(1, 6, "\"Siren off\""))
+            {
+                phone.Tap("web_point_button", 1);
+                Assert.True(phone.WaitFor("web_point_button Button \"Siren on\""));
+
+                phone.Tap("web_point_value", 1);
+                Assert.Contains("05:30", phone.Screen());
+                phone.Pick("06:45");
+                phone.Dialog("OK");
+                Assert.True(phone.WaitFor("web_point_value TextView \"06:45\""));
+
+                phone.Tap("web_point_value", 2);
+                phone.Pick("2025-04-01");
+                phone.Dialog("OK");
+                Assert.True(phone.WaitFor("web_point_value TextView \"01/04/2025\""));
+            }
+        }
+
+        [Fact]
+        public void WriteToTheOfflineSite_StaysPendingAndEndsInItsErrorDialog()
+        {
+            using (Phone phone = OpenPage(5, 1, "\"0.5°C\""))
+            {
+                phone.Tap("web_point_value");
+                phone.Type("WriteValue", "2");
+                phone.Dialog("SAVE");
+                Assert.True(phone.WaitFor("Write Result Error", 15000));
+                Assert.Contains("\"0.5°C\"", phone.Screen());
+            }
+        }
+    }
+}
