@@ -1,11 +1,6 @@
-using System;
 using System.Collections.Generic;
 using Android.App;
-using Android.Graphics;
-using Android.Graphics.Drawables;
-using Android.OS;
 using Android.Support.V7.Widget;
-using Android.Text;
 using Android.Views;
 using Android.Widget;
 using LANVINOR.Backend.Objects.Widgets;
@@ -18,20 +13,13 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
     /// value, and below them its minimum, maximum, average and trend, each shown only when the
     /// temperature has it. The values are only shown; nothing is clickable.
     /// </summary>
-    class GeneralTemperatureSummaryAdapter : RecyclerView.Adapter
+    class GeneralTemperatureSummaryAdapter : SiteWidgetItemsAdapter
     {
         public List<GeneralTemperatureSummaryWidget.TemperatureSettings> Items;
 
-        private Activity m_context;
-        private SiteWidgetAdapter m_adapter;
-        private SiteWidgets siteWidgets;
-
-        public GeneralTemperatureSummaryAdapter(Activity context, SiteWidgetAdapter adapter, List<GeneralTemperatureSummaryWidget.TemperatureSettings> items, SiteWidgets siteWidgets)
+        public GeneralTemperatureSummaryAdapter(Activity context, SiteWidgetAdapter adapter, List<GeneralTemperatureSummaryWidget.TemperatureSettings> items, SiteWidgets siteWidgets) : base(context, adapter, siteWidgets)
         {
-            m_context = context;
-            m_adapter = adapter;
             Items = items;
-            this.siteWidgets = siteWidgets;
         }
 
         public override int ItemCount
@@ -73,24 +61,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 return;
             }
 
-            ShapeDrawable valueBG;
-            string valueStr;
-            bool clickableValue;
-            Color valueColor;
-
-            WidgetHelper.GetWidgetValueItem(element, m_context, m_adapter, siteWidgets, out valueStr, out clickableValue, out valueColor, out valueBG);
-
             textView.Visibility = ViewStates.Visible;
-            textView.SetTextColor(valueColor);
-
-            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
-            {
-                textView.TextFormatted = Html.FromHtml(label + valueStr, FromHtmlOptions.ModeLegacy);
-            }
-            else
-            {
-                textView.TextFormatted = Html.FromHtml(label + valueStr);
-            }
+            ShowValue(textView, element, label);
         }
 
         class ViewHolder : RecyclerView.ViewHolder

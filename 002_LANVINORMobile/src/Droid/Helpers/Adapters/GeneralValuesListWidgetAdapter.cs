@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using Android.App;
 using Android.Graphics;
-using Android.Graphics.Drawables;
-using Android.OS;
 using Android.Support.V7.Widget;
-using Android.Text;
 using Android.Views;
 using Android.Widget;
 using LANVINOR.Backend.Objects.Widgets;
@@ -17,13 +14,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
     /// Inner adapter of the values list widget: one row per value with its name, its value, a bar
     /// when the value has a bar graph point, and a graph button when it has a quick graph.
     /// </summary>
-    class GeneralValuesListWidgetAdapter : RecyclerView.Adapter
+    class GeneralValuesListWidgetAdapter : SiteWidgetItemsAdapter
     {
         public List<GeneralValuesListWidget.ValueSettings> ValueItems;
-
-        private SiteWidgetAdapter m_adapter;
-        private Activity m_context;
-        private SiteWidgets siteWidgets;
 
         /// <summary>
         /// Raised with the position of the tapped value, which is also its index into ValueItems.
@@ -55,11 +48,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             ShowGraphClick = null;
         }
 
-        public GeneralValuesListWidgetAdapter(SiteWidgetAdapter adapter, Activity context, List<GeneralValuesListWidget.ValueSettings> items, SiteWidgets siteWidgets)
+        public GeneralValuesListWidgetAdapter(SiteWidgetAdapter adapter, Activity context, List<GeneralValuesListWidget.ValueSettings> items, SiteWidgets siteWidgets) : base(context, adapter, siteWidgets)
         {
-            m_adapter = adapter;
-            m_context = context;
-            this.siteWidgets = siteWidgets;
             ValueItems = items;
         }
 
@@ -82,23 +72,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             GeneralValuesListWidget.ValueSettings item = ValueItems[position];
 
             viewHolder.Name.Text = item.Name;
-
-            ShapeDrawable valueBG;
-            string valueStr;
-            bool clickableValue;
-            Color valueColor;
-
-            WidgetHelper.GetWidgetValueItem(item.Value, m_context, m_adapter, siteWidgets, out valueStr, out clickableValue, out valueColor, out valueBG);
-            viewHolder.Value.SetTextColor(valueColor);
-
-            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
-            {
-                viewHolder.Value.TextFormatted = Html.FromHtml(valueStr, FromHtmlOptions.ModeLegacy);
-            }
-            else
-            {
-                viewHolder.Value.TextFormatted = Html.FromHtml(valueStr);
-            }
+            ShowValue(viewHolder.Value, item.Value, "");
 
             // The bar and the graph button are optional per value, so a recycled row hides them
             // again when the value has neither.

@@ -1,11 +1,6 @@
-using System;
 using System.Collections.Generic;
 using Android.App;
-using Android.Graphics;
-using Android.Graphics.Drawables;
-using Android.OS;
 using Android.Support.V7.Widget;
-using Android.Text;
 using Android.Views;
 using Android.Widget;
 using LANVINOR.Backend.Objects.Widgets;
@@ -17,20 +12,13 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
     /// Inner adapter of the large summary widget: one row per value, its name above the value in
     /// large text. The values are only shown; nothing is clickable.
     /// </summary>
-    class LargeSummaryAdapter : RecyclerView.Adapter
+    class LargeSummaryAdapter : SiteWidgetItemsAdapter
     {
         public List<GeneralLargeSummaryWidget.ValueSettings> Items;
 
-        private Activity m_context;
-        private SiteWidgetAdapter m_adapter;
-        private SiteWidgets siteWidgets;
-
-        public LargeSummaryAdapter(Activity context, SiteWidgetAdapter adapter, List<GeneralLargeSummaryWidget.ValueSettings> items, SiteWidgets siteWidgets)
+        public LargeSummaryAdapter(Activity context, SiteWidgetAdapter adapter, List<GeneralLargeSummaryWidget.ValueSettings> items, SiteWidgets siteWidgets) : base(context, adapter, siteWidgets)
         {
-            m_context = context;
-            m_adapter = adapter;
             Items = items;
-            this.siteWidgets = siteWidgets;
         }
 
         public override int ItemCount
@@ -52,23 +40,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             GeneralLargeSummaryWidget.ValueSettings item = Items[position];
 
             viewHolder.Name.Text = item.Name;
-
-            ShapeDrawable valueBG;
-            string valueStr;
-            bool clickableValue;
-            Color valueColor;
-
-            WidgetHelper.GetWidgetValueItem(item.Value, m_context, m_adapter, siteWidgets, out valueStr, out clickableValue, out valueColor, out valueBG);
-            viewHolder.Value.SetTextColor(valueColor);
-
-            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
-            {
-                viewHolder.Value.TextFormatted = Html.FromHtml(valueStr, FromHtmlOptions.ModeLegacy);
-            }
-            else
-            {
-                viewHolder.Value.TextFormatted = Html.FromHtml(valueStr);
-            }
+            ShowValue(viewHolder.Value, item.Value, "");
         }
 
         class ViewHolder : RecyclerView.ViewHolder

@@ -15,15 +15,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
     /// to the constructor, which holds both the header view and the report view; a row shows one of
     /// them.
     /// </summary>
-    class ReportAdapter : RecyclerView.Adapter
+    class ReportAdapter : HeaderItemsAdapter<ReportContainer>
     {
-        public List<ReportContainer> Items;
-
-        /// <summary>
-        /// Raised with the position of the tapped report row in Items. Header rows raise nothing.
-        /// </summary>
-        public event EventHandler<int> ItemClick;
-
         class ViewHolder : RecyclerView.ViewHolder
         {
             public TextView Header;
@@ -40,20 +33,16 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             }
         }
 
-        private void OnClick(int position)
-        {
-            if (ItemClick != null)
-                ItemClick(this, position);
-        }
-
-        private Activity m_context;
         private int m_itemLayoutResId;
 
-        public ReportAdapter(Activity context, List<ReportContainer> items, int itemLayoutResId)
+        public ReportAdapter(Activity context, List<ReportContainer> items, int itemLayoutResId) : base(context, items)
         {
-            m_context = context;
-            Items = items;
             m_itemLayoutResId = itemLayoutResId;
+        }
+
+        protected override bool IsHeader(ReportContainer item)
+        {
+            return item.Report == null;
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
@@ -61,7 +50,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             ViewHolder viewHolder = holder as ViewHolder;
             ReportContainer item = Items[position];
 
-            if (item.Report == null)
+            if (IsHeader(item))
             {
                 viewHolder.Header.Visibility = ViewStates.Visible;
                 viewHolder.ReportLayout.Visibility = ViewStates.Gone;
@@ -78,14 +67,6 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             return new ViewHolder(m_context.LayoutInflater.Inflate(m_itemLayoutResId, parent, false), OnClick);
-        }
-
-        public override int ItemCount
-        {
-            get
-            {
-                return Items.Count;
-            }
         }
     }
 }

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Android.App;
-using Android.Graphics;
-using Android.Graphics.Drawables;
-using Android.OS;
 using Android.Support.V7.Widget;
-using Android.Text;
 using Android.Views;
 using Android.Widget;
 using LANVINOR.Backend.Objects.Widgets;
@@ -18,7 +14,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
     /// when the alarm has one, the time it last tripped. When the widget has a reset button it
     /// comes last, after the alarms.
     /// </summary>
-    class SiteWidgetAlarmItemsAdapter : RecyclerView.Adapter
+    class SiteWidgetAlarmItemsAdapter : SiteWidgetItemsAdapter
     {
         public List<GeneralAlarmsListWidget.AlarmSettings> Items;
 
@@ -26,10 +22,6 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
         /// May be null; the widget then has no reset row.
         /// </summary>
         public WidgetElement ResetButton;
-
-        private SiteWidgetAdapter m_adapter;
-        private Activity m_context;
-        private SiteWidgets siteWidgets;
 
         /// <summary>
         /// Raised when the reset button is tapped, with the button row's position.
@@ -53,11 +45,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             ResetButtonClick = null;
         }
 
-        public SiteWidgetAlarmItemsAdapter(SiteWidgetAdapter adapter, Activity context, List<GeneralAlarmsListWidget.AlarmSettings> items, SiteWidgets siteWidgets)
+        public SiteWidgetAlarmItemsAdapter(SiteWidgetAdapter adapter, Activity context, List<GeneralAlarmsListWidget.AlarmSettings> items, SiteWidgets siteWidgets) : base(context, adapter, siteWidgets)
         {
-            m_adapter = adapter;
-            m_context = context;
-            this.siteWidgets = siteWidgets;
             Items = items;
         }
 
@@ -88,30 +77,20 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-            ShapeDrawable valueBG;
-            string valueStr;
-            bool clickableValue;
-            Color valueColor;
-
             if (holder is ViewHolder)
             {
                 ViewHolder alarmHolder = holder as ViewHolder;
                 GeneralAlarmsListWidget.AlarmSettings alarm = Items[position];
 
                 alarmHolder.Name.Text = alarm.Name;
-
-                WidgetHelper.GetWidgetValueItem(alarm.Status, m_context, m_adapter, siteWidgets, out valueStr, out clickableValue, out valueColor, out valueBG);
-                alarmHolder.Status.SetTextColor(valueColor);
-                SetHtmlText(alarmHolder.Status, valueStr);
+                ShowValue(alarmHolder.Status, alarm.Status, "");
 
                 // The last trip time is optional; a recycled row must hide it again when the alarm
                 // has none.
                 if (alarm.LastTripTime != null)
                 {
-                    WidgetHelper.GetWidgetValueItem(alarm.LastTripTime, m_context, m_adapter, siteWidgets, out valueStr, out clickableValue, out valueColor, out valueBG);
                     alarmHolder.LastTripTime.Visibility = ViewStates.Visible;
-                    alarmHolder.LastTripTime.SetTextColor(valueColor);
-                    SetHtmlText(alarmHolder.LastTripTime, "Last tripped: " + valueStr);
+                    ShowValue(alarmHolder.LastTripTime, alarm.LastTripTime, "Last tripped: ");
                 }
                 else
                 {
@@ -122,24 +101,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             {
                 ResetButtonViewHolder resetHolder = holder as ResetButtonViewHolder;
 
-                WidgetHelper.GetWidgetValueItem(ResetButton, m_context, m_adapter, siteWidgets, out valueStr, out clickableValue, out valueColor, out valueBG);
-                resetHolder.ButtonReset.SetTextColor(valueColor);
-                SetHtmlText(resetHolder.ButtonReset, valueStr);
-
                 // A reset point that cannot be written is shown but disabled.
-                resetHolder.ButtonReset.Enabled = clickableValue;
-            }
-        }
-
-        private void SetHtmlText(TextView textView, string html)
-        {
-            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
-            {
-                textView.TextFormatted = Html.FromHtml(html, FromHtmlOptions.ModeLegacy);
-            }
-            else
-            {
-                textView.TextFormatted = Html.FromHtml(html);
+                resetHolder.ButtonReset.Enabled = ShowValue(resetHolder.ButtonReset, ResetButton, "");
             }
         }
 

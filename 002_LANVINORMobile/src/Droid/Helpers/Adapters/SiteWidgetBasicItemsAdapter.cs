@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.OS;
 using Android.Support.V7.Widget;
-using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -21,14 +19,10 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
     /// ControlItems the rows come from; the other list stays null. Button-type web points get a
     /// button row, other values a text row, and a web point without settings an empty row.
     /// </summary>
-    class SiteWidgetBasicItemsAdapter : RecyclerView.Adapter
+    class SiteWidgetBasicItemsAdapter : SiteWidgetItemsAdapter
     {
         public List<GeneralStatusListWidget.StatusSettings> StatusItems;
         public List<GeneralControlListWidget.ControlSettings> ControlItems;
-
-        private SiteWidgetAdapter m_adapter;
-        private Activity m_context;
-        private SiteWidgets siteWidgets;
 
         /// <summary>
         /// Raised with the position of the tapped value, which is also its index into StatusItems
@@ -54,19 +48,13 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             ItemClick = null;
         }
 
-        public SiteWidgetBasicItemsAdapter(SiteWidgetAdapter adapter, Activity context, List<GeneralStatusListWidget.StatusSettings> items, SiteWidgets siteWidgets)
+        public SiteWidgetBasicItemsAdapter(SiteWidgetAdapter adapter, Activity context, List<GeneralStatusListWidget.StatusSettings> items, SiteWidgets siteWidgets) : base(context, adapter, siteWidgets)
         {
-            m_adapter = adapter;
-            m_context = context;
-            this.siteWidgets = siteWidgets;
             StatusItems = items;
         }
 
-        public SiteWidgetBasicItemsAdapter(SiteWidgetAdapter adapter, Activity context, List<GeneralControlListWidget.ControlSettings> items, SiteWidgets siteWidgets)
+        public SiteWidgetBasicItemsAdapter(SiteWidgetAdapter adapter, Activity context, List<GeneralControlListWidget.ControlSettings> items, SiteWidgets siteWidgets) : base(context, adapter, siteWidgets)
         {
-            m_adapter = adapter;
-            m_context = context;
-            this.siteWidgets = siteWidgets;
             ControlItems = items;
         }
 
@@ -157,35 +145,23 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-            ShapeDrawable valueBG;
-            string valueStr;
-            bool clickableValue;
-            Color valueColor;
-
             if (holder is ButtonViewHolder)
             {
                 ButtonViewHolder button = holder as ButtonViewHolder;
                 button.Title.Text = GetItemName(position);
 
-                WidgetHelper.GetWidgetValueItem(GetItemElement(position), m_context, m_adapter, siteWidgets, out valueStr, out clickableValue, out valueColor, out valueBG);
-                button.ButtonValue.SetTextColor(valueColor);
-
-                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
-                {
-                    button.ButtonValue.TextFormatted = Html.FromHtml(valueStr, FromHtmlOptions.ModeLegacy);
-                }
-                else
-                {
-                    button.ButtonValue.TextFormatted = Html.FromHtml(valueStr);
-                }
-
                 // A button whose point cannot be written is shown but disabled.
-                button.ButtonValue.Enabled = clickableValue;
+                button.ButtonValue.Enabled = ShowValue(button.ButtonValue, GetItemElement(position), "");
             }
             else if (holder is TextViewHolder)
             {
                 TextViewHolder text = holder as TextViewHolder;
                 text.Title.Text = GetItemName(position);
+
+                ShapeDrawable valueBG;
+                string valueStr;
+                bool clickableValue;
+                Color valueColor;
 
                 WidgetHelper.GetWidgetValueItem(GetItemElement(position), m_context, m_adapter, siteWidgets, out valueStr, out clickableValue, out valueColor, out valueBG);
 
@@ -213,19 +189,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     text.Value.Clickable = false;
                 }
                 text.Value.SetTextColor(valueColor);
-
-                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
-                {
-                    text.ValueBG.TextFormatted = Html.FromHtml(valueStr, FromHtmlOptions.ModeLegacy);
-                    text.Value.TextFormatted = Html.FromHtml(valueStr, FromHtmlOptions.ModeLegacy);
-                    text.White.TextFormatted = Html.FromHtml(valueStr, FromHtmlOptions.ModeLegacy);
-                }
-                else
-                {
-                    text.ValueBG.TextFormatted = Html.FromHtml(valueStr);
-                    text.Value.TextFormatted = Html.FromHtml(valueStr);
-                    text.White.TextFormatted = Html.FromHtml(valueStr);
-                }
+                SetHtmlText(text.ValueBG, valueStr);
+                SetHtmlText(text.Value, valueStr);
+                SetHtmlText(text.White, valueStr);
             }
         }
 

@@ -16,20 +16,13 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
     /// and the sites of that type follow it. Every row uses the one item layout given to the
     /// constructor, which holds both the header view and the site view; a row shows one of them.
     /// </summary>
-    class SitesMainListAdapter : RecyclerView.Adapter
+    class SitesMainListAdapter : HeaderItemsAdapter<SiteListItem>
     {
-        public List<SiteListItem> Items;
-
         /// <summary>
         /// Connection status of each site, keyed by site ID. It is loaded apart from Items, so a
         /// site can be shown before its status has arrived; such a site shows no status.
         /// </summary>
         public Dictionary<int, SiteConnectionStatus> SiteConnectionItems = new Dictionary<int, SiteConnectionStatus>();
-
-        /// <summary>
-        /// Raised with the position of the tapped site row in Items. Header rows raise nothing.
-        /// </summary>
-        public event EventHandler<int> ItemClick;
 
         class ViewHolder : RecyclerView.ViewHolder
         {
@@ -51,20 +44,16 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             }
         }
 
-        private void OnClick(int position)
-        {
-            if (ItemClick != null)
-                ItemClick(this, position);
-        }
-
-        private Activity m_context;
         private int m_itemLayoutResId;
 
-        public SitesMainListAdapter(Activity context, List<SiteListItem> items, int itemLayoutResId)
+        public SitesMainListAdapter(Activity context, List<SiteListItem> items, int itemLayoutResId) : base(context, items)
         {
-            m_context = context;
-            Items = items;
             m_itemLayoutResId = itemLayoutResId;
+        }
+
+        protected override bool IsHeader(SiteListItem item)
+        {
+            return item.Site == null;
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
@@ -72,7 +61,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             ViewHolder viewHolder = holder as ViewHolder;
             SiteListItem item = Items[position];
 
-            if (item.Site == null)
+            if (IsHeader(item))
             {
                 viewHolder.Header.Visibility = ViewStates.Visible;
                 viewHolder.SiteLayout.Visibility = ViewStates.Gone;
@@ -110,14 +99,6 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             return new ViewHolder(m_context.LayoutInflater.Inflate(m_itemLayoutResId, parent, false), OnClick);
-        }
-
-        public override int ItemCount
-        {
-            get
-            {
-                return Items.Count;
-            }
         }
     }
 }
