@@ -22,20 +22,7 @@ namespace LANVINOR.Mobile.Tests
             m_server = server;
         }
 
-        private static Phone OpenCameras()
-        {
-            Phone phone = new Phone(LoginTests.NewDataDir());
-            Assert.True(phone.WaitFor("buttonLogin"));
-            LoginTests.LogIn(phone, "anna.walker@example.com", "Milking-2025");
-            Assert.True(phone.WaitFor("tab_sites"));
-            phone.Tap("tab_sites");
-            Assert.True(phone.WaitFor("Riverside Dairy"));
-            phone.TapRow("rvSitesMain", 1);
-            Assert.True(phone.WaitFor("\"Cameras\""));
-            phone.TapRow("RecyclerView", 9);
-            Assert.True(phone.WaitFor("\"Calf Shed\""));
-            return phone;
-        }
+        private static Phone OpenCameras() => SitesTests.OpenPage(1, 9, "\"Calf Shed\"");
 
         [Fact]
         public void UbiquitiCamera_ShowsASnapshotOfTheWidthAsked_InTheWidgetAndFullScreen()

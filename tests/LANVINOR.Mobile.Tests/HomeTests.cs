@@ -14,9 +14,7 @@ namespace LANVINOR.Mobile.Tests
     {
         private static Phone OpenHome()
         {
-            Phone phone = new Phone(LoginTests.NewDataDir());
-            Assert.True(phone.WaitFor("buttonLogin"));
-            LoginTests.LogIn(phone, "anna.walker@example.com", "Milking-2025");
+            Phone phone = LoginTests.LoggedIn();
             Assert.True(phone.WaitFor("card_title"));
             return phone;
         }

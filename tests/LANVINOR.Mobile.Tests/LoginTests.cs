@@ -22,6 +22,25 @@ namespace LANVINOR.Mobile.Tests
             phone.Tap("buttonLogin");
         }
 
+        /// <summary>A new phone on which anna, who has a PIN, has logged in: MainActivity shows.</summary>
+        internal static Phone LoggedIn()
+        {
+            Phone phone = new Phone(NewDataDir());
+            Assert.True(phone.WaitFor("buttonLogin"));
+            LogIn(phone, "anna.walker@example.com", "Milking-2025");
+            Assert.True(phone.WaitFor(() => phone.CurrentActivity is LANVINOR.Mobile.Droid.Activities.MainActivity));
+            return phone;
+        }
+
+        /// <summary>LoggedIn, then a tab tapped, once the screen shows the given text.</summary>
+        internal static Phone OpenTab(string tab, string shown)
+        {
+            Phone phone = LoggedIn();
+            phone.Tap(tab);
+            Assert.True(phone.WaitFor(shown));
+            return phone;
+        }
+
         private static void EnterPin(Phone phone, string prefix, string pin)
         {
             foreach (char digit in pin)

@@ -12,15 +12,6 @@ namespace LANVINOR.Mobile.Tests
     [Collection(ApiServerFixture.Collection)]
     public class NotificationsTests
     {
-        internal static Phone OpenMain()
-        {
-            Phone phone = new Phone(LoginTests.NewDataDir());
-            Assert.True(phone.WaitFor("buttonLogin"));
-            LoginTests.LogIn(phone, "anna.walker@example.com", "Milking-2025");
-            Assert.True(phone.WaitFor(() => phone.CurrentActivity is MainActivity));
-            return phone;
-        }
-
         private static int Counter(Phone phone) =>
             int.Parse(Regex.Match(phone.Screen(), "notification_unread_counter TextView \"(\\d+)\"").Groups[1].Value);
 
@@ -29,7 +20,7 @@ namespace LANVINOR.Mobile.Tests
         [Fact]
         public void Notifications_CounterShowsTheUnread_TapReadsAndOpensOne_ScrollLoadsMore()
         {
-            using (Phone phone = OpenMain())
+            using (Phone phone = LoginTests.LoggedIn())
             {
                 phone.Tap("tab_notifications");
                 Assert.True(phone.WaitFor("\"Notification 20\""));
@@ -54,7 +45,7 @@ namespace LANVINOR.Mobile.Tests
         [Fact]
         public void LeavingNotificationsWhileARefreshSleeps_KeepsTheAppRunning()
         {
-            using (Phone phone = OpenMain())
+            using (Phone phone = LoginTests.LoggedIn())
             {
                 phone.Tap("tab_notifications");
                 Assert.True(phone.WaitFor("\"Notification 20\""));
@@ -70,7 +61,7 @@ namespace LANVINOR.Mobile.Tests
         [Fact]
         public void Search_ShowsTheStart_ThenTheResultsUnderTheirHeaders_AndCloses()
         {
-            using (Phone phone = OpenMain())
+            using (Phone phone = LoginTests.LoggedIn())
             {
                 phone.Search("");
                 Assert.True(phone.WaitFor("Search sites, reports and alarms"));

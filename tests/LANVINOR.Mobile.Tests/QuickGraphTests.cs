@@ -14,20 +14,7 @@ namespace LANVINOR.Mobile.Tests
     [Collection(ApiServerFixture.Collection)]
     public class QuickGraphTests
     {
-        private static Phone OpenGraphsPage()
-        {
-            Phone phone = new Phone(LoginTests.NewDataDir());
-            Assert.True(phone.WaitFor("buttonLogin"));
-            LoginTests.LogIn(phone, "anna.walker@example.com", "Milking-2025");
-            Assert.True(phone.WaitFor("tab_sites"));
-            phone.Tap("tab_sites");
-            Assert.True(phone.WaitFor("Riverside Dairy"));
-            phone.TapRow("rvSitesMain", 1);
-            Assert.True(phone.WaitFor("Graphs"));
-            phone.TapRow("RecyclerView", 2);
-            Assert.True(phone.WaitFor("series \"Evening\""));
-            return phone;
-        }
+        private static Phone OpenGraphsPage() => SitesTests.OpenPage(1, 2, "series \"Evening\"");
 
         /// <summary>The number of points of a series on the screen, and its first and last point's time.</summary>
         private static (int count, DateTime first, DateTime last) Series(Phone phone, string label)

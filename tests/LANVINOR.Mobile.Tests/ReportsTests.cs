@@ -13,16 +13,7 @@ namespace LANVINOR.Mobile.Tests
     [Collection(ApiServerFixture.Collection)]
     public class ReportsTests
     {
-        private static Phone OpenReports()
-        {
-            Phone phone = new Phone(LoginTests.NewDataDir());
-            Assert.True(phone.WaitFor("buttonLogin"));
-            LoginTests.LogIn(phone, "anna.walker@example.com", "Milking-2025");
-            Assert.True(phone.WaitFor("tab_reports"));
-            phone.Tap("tab_reports");
-            Assert.True(phone.WaitFor("Harbour Coolstore\""));
-            return phone;
-        }
+        private static Phone OpenReports() => LoginTests.OpenTab("tab_reports", "Harbour Coolstore\"");
 
         [Fact]
         public void ReportsList_ShowsEachTypeWithItsReports_AndSearchFiltersIt()

@@ -19,7 +19,7 @@ namespace LANVINOR.Mobile.Tests
         [Fact]
         public void About_ShowsTheVersion_AndAfterTheIdleTimeTheLockScreenUnlocksWithThePin()
         {
-            using (Phone phone = NotificationsTests.OpenMain())
+            using (Phone phone = LoginTests.LoggedIn())
             {
                 phone.Menu("action_about");
                 Assert.True(phone.WaitFor("AboutVersionNumber TextView \"LANVINOR Online, Android v3.0.0\""));
@@ -44,7 +44,7 @@ namespace LANVINOR.Mobile.Tests
         [Fact]
         public void SessionEndedOnTheServer_ShowsLoginExpired_AndOkReturnsToTheLoginForm()
         {
-            using (Phone phone = NotificationsTests.OpenMain())
+            using (Phone phone = LoginTests.LoggedIn())
             {
                 HTTP.Get(RestAPIBase.BuildUrl("authentication/session/destroy?session_id=" + Controller.SessionID), out enResult ended);
                 Assert.Equal(enResult.Success, ended);

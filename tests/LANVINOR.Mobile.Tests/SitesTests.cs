@@ -13,14 +13,16 @@ namespace LANVINOR.Mobile.Tests
     [Collection(ApiServerFixture.Collection)]
     public class SitesTests
     {
-        private static Phone OpenSites()
+        private static Phone OpenSites() => LoginTests.OpenTab("tab_sites", "Te Puke Packhouse");
+
+        /// <summary>The sites list, then the site in the given row and the page in the given row of its pages.</summary>
+        internal static Phone OpenPage(int siteRow, int pageRow, string shown)
         {
-            Phone phone = new Phone(LoginTests.NewDataDir());
-            Assert.True(phone.WaitFor("buttonLogin"));
-            LoginTests.LogIn(phone, "anna.walker@example.com", "Milking-2025");
-            Assert.True(phone.WaitFor("tab_sites"));
-            phone.Tap("tab_sites");
-            Assert.True(phone.WaitFor("Te Puke Packhouse"));
+            Phone phone = OpenSites();
+            phone.TapRow("rvSitesMain", siteRow);
+            Assert.True(phone.WaitFor("web_page_name"));
+            phone.TapRow("RecyclerView", pageRow);
+            Assert.True(phone.WaitFor(shown));
             return phone;
         }
 
@@ -67,12 +69,8 @@ namespace LANVINOR.Mobile.Tests
         [Fact]
         public void Page_ShowsTheServersValues_AndAChangedValueAfterARefresh()
         {
-            using (Phone phone = OpenSites())
+            using (Phone phone = OpenPage(1, 1, "\"8450L\""))
             {
-                phone.TapRow("rvSitesMain", 1);
-                Assert.True(phone.WaitFor("Farm Overview"));
-                phone.TapRow("RecyclerView", 1);
-                Assert.True(phone.WaitFor("\"8450L\""));
                 Assert.Contains("\"J. Smith\"", phone.Screen());
 
                 Assert.Equal(enResult.Success, Controller.SetWebPointValue(1, 116, "K. Lee", out Guid request));

@@ -13,16 +13,7 @@ namespace LANVINOR.Mobile.Tests
     [Collection(ApiServerFixture.Collection)]
     public class TimelineTests
     {
-        private static Phone OpenTimeline()
-        {
-            Phone phone = new Phone(LoginTests.NewDataDir());
-            Assert.True(phone.WaitFor("buttonLogin"));
-            LoginTests.LogIn(phone, "anna.walker@example.com", "Milking-2025");
-            Assert.True(phone.WaitFor("tab_timeline"));
-            phone.Tap("tab_timeline");
-            Assert.True(phone.WaitFor("Daily packhouse summary"));
-            return phone;
-        }
+        private static Phone OpenTimeline() => LoginTests.OpenTab("tab_timeline", "Daily packhouse summary");
 
         private static string[] Headers(Phone phone) =>
             Regex.Matches(phone.Screen(), "textHeader TextView \"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();

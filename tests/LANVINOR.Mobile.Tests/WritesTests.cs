@@ -11,25 +11,10 @@ namespace LANVINOR.Mobile.Tests
     [Collection(ApiServerFixture.Collection)]
     public class WritesTests
     {
-        private static Phone OpenPage(int siteRow, int pageRow, string shown)
-        {
-            Phone phone = new Phone(LoginTests.NewDataDir());
-            Assert.True(phone.WaitFor("buttonLogin"));
-            LoginTests.LogIn(phone, "anna.walker@example.com", "Milking-2025");
-            Assert.True(phone.WaitFor("tab_sites"));
-            phone.Tap("tab_sites");
-            Assert.True(phone.WaitFor("Te Puke Packhouse"));
-            phone.TapRow("rvSitesMain", siteRow);
-            Assert.True(phone.WaitFor("web_page_name"));
-            phone.TapRow("RecyclerView", pageRow);
-            Assert.True(phone.WaitFor(shown));
-            return phone;
-        }
-
         [Fact]
         public void NumberDialog_WritesTheTypedValue_AndRefusesAnEmptyOne()
         {
-            using (Phone phone = OpenPage(1, 6, "\"4°C\""))
+            using (Phone phone = SitesTests.OpenPage(1, 6, "\"4°C\""))
             {
                 phone.Tap("valueSingle");
                 phone.Type("WriteValue", "");
@@ -47,7 +32,7 @@ namespace LANVINOR.Mobile.Tests
         [Fact]
         public void ButtonTimeAndDate_AreWrittenAndShown()
         {
-            using (Phone phone = OpenPage(1, 6, "\"Siren off\""))
+            using (Phone phone = SitesTests.OpenPage(1, 6, "\"Siren off\""))
             {
                 phone.Tap("web_point_button", 1);
                 Assert.True(phone.WaitFor("web_point_button Button \"Siren on\""));
@@ -68,7 +53,7 @@ namespace LANVINOR.Mobile.Tests
         [Fact]
         public void WriteToTheOfflineSite_StaysPendingAndEndsInItsErrorDialog()
         {
-            using (Phone phone = OpenPage(5, 1, "\"0.5°C\""))
+            using (Phone phone = SitesTests.OpenPage(5, 1, "\"0.5°C\""))
             {
                 phone.Tap("web_point_value");
                 phone.Type("WriteValue", "2");
