@@ -1974,7 +1974,7 @@ namespace LANVINOR.Backend
 		/// Maps the "reason" field of an Unauthorized body to a more specific result, ignoring
 		/// case. An unknown or missing reason leaves plain Unauthorized in place.
 		/// </summary>
-		private static void handleUnauthorizedReason(string response, ref enResult result)
+		internal static void handleUnauthorizedReason(string response, ref enResult result)
 		{
 			if (result == enResult.Unauthorized && response != null)
 			{

@@ -314,8 +314,7 @@ namespace LANVINOR.Backend
         /// </summary>
         private enResult getFromApi(string url, Action<JObject> read)
         {
-            // Controller.IsSessionReadyAndActive is internal: these are the public parts of it.
-            if (!(Controller.IsInitialized && Controller.HasUserID && Controller.HasSessionID && Controller.IsSessionActive))
+            if (!Controller.IsSessionReadyAndActive)
             {
                 return enResult.SessionNotReadyOrActive;
             }
@@ -340,19 +339,10 @@ namespace LANVINOR.Backend
                         }
                     }
                 }
-                else if (result == enResult.Unauthorized && temp != null)
+                else
                 {
-                    // The Controller's handleUnauthorizedReason is private; the two session
-                    // reasons are narrowed here the same way, so a locked session asks for the PIN.
-                    switch (Convert.ToString(((JValue)JObject.Parse(temp)["reason"])?.Value).ToLower())
-                    {
-                        case "invalidsession":
-                            result = enResult.UnauthorizedInvalidSession; break;
-                        case "sessionlocked":
-                            result = enResult.UnauthorizedSessionLocked; break;
-                        default:
-                            break;
-                    }
+                    // Narrows Unauthorized by the reply's reason, so a locked session asks for the PIN.
+                    Controller.handleUnauthorizedReason(temp, ref result);
                 }
             }
             catch (Exception ex)
