@@ -84,8 +84,7 @@ namespace Android.Support.V7.App
         internal readonly V7.Widget.Toolbar Toolbar;
         internal ActionBar(V7.Widget.Toolbar t) { Toolbar = t; }
         public string Title { get => Toolbar.Title; set => Toolbar.Title = value; }
-        internal bool HomeAsUp;
-        public void SetDisplayHomeAsUpEnabled(bool on) => HomeAsUp = on;
+        public void SetDisplayHomeAsUpEnabled(bool on) { }
         public void SetDisplayShowHomeEnabled(bool on) { }
         public void Hide() => Toolbar.Visibility = Android.Views.ViewStates.Gone;
         public void Show() => Toolbar.Visibility = Android.Views.ViewStates.Visible;
@@ -120,7 +119,7 @@ namespace Android.Support.V7.Widget
     /// <summary>A list that binds every item through its adapter, and binds them all again on Notify*.</summary>
     public class RecyclerView : global::Android.Views.ViewGroup
     {
-        public const int ScrollStateIdle = 0, ScrollStateDragging = 1, ScrollStateSettling = 2;
+        public const int ScrollStateIdle = 0, ScrollStateDragging = 1;
         Adapter adapter;
         LayoutManager layout;
         readonly ItemAnimator animator = new SimpleItemAnimator();
@@ -252,7 +251,6 @@ namespace Android.Support.V7.Widget
     {
         public SearchView(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
         public string QueryHint { get; set; }
-        internal string Query = "";
         public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
         public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
         public void SetSearchableInfo(Android.App.SearchableInfo info) { }
@@ -260,16 +258,14 @@ namespace Android.Support.V7.Widget
 
         internal void SetQuery(string query, bool submit)
         {
-            Query = query ?? "";
-            QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(Query));
-            if (submit) QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(Query));
+            QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(query));
+            if (submit) QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(query));
         }
 
         public class QueryTextSubmitEventArgs : EventArgs
         {
-            internal QueryTextSubmitEventArgs(string q) { NewText = Query = q; }
+            internal QueryTextSubmitEventArgs(string q) { NewText = q; }
             public string NewText { get; }
-            public string Query { get; }
             public bool Handled { get; set; }
         }
 

@@ -29,17 +29,26 @@ namespace LANVINOR.Backend.API
         }
 
         /// <summary>
-        /// The address in the LANVINOR_API_URL environment variable (e.g. "http://127.0.0.1:5080"),
-        /// or null when it is not set; Scheme and Server then keep their own values.
+        /// The address in the LANVINOR_API_URL environment variable, or null when it is not set;
+        /// Scheme and Server then keep their own values.
         /// </summary>
         private static Uri OverrideUri
         {
             get
             {
-                string url = Environment.GetEnvironmentVariable("LANVINOR_API_URL");
-
-                return string.IsNullOrEmpty(url) ? null : new Uri(url);
+                return AddressSetting("LANVINOR_API_URL");
             }
+        }
+
+        /// <summary>
+        /// The address in the named environment variable (e.g. "http://127.0.0.1:5080"), or null
+        /// when it is not set.
+        /// </summary>
+        internal static Uri AddressSetting(string name)
+        {
+            string url = Environment.GetEnvironmentVariable(name);
+
+            return string.IsNullOrEmpty(url) ? null : new Uri(url);
         }
 
         public static string APIPath

@@ -121,24 +121,11 @@ namespace LANVINOR.Backend.Objects.Widgets
                 // The ct value is the seconds since DateTime.MinValue, which changes on every call
                 // and stops a cached snapshot being reused. A null camera id throws here through
                 // ToString.
-                return (OverrideUri != null ? OverrideUri.Scheme + "://" + OverrideUri.Authority : "http://rtu" + siteid.ToString() + @".remote-units.example:7080") + @"/api/2.0/snapshot/camera/" + m_cameraId.ToString() + "?force=true&width=" + width.ToString() + "&apiKey=" + m_apiKey + "&ct=" + (DateTime.Now - DateTime.MinValue).TotalSeconds.ToString();
+                Uri address = API.RestAPIBase.AddressSetting("LANVINOR_CAMERA_URL");
+                return (address != null ? address.Scheme + "://" + address.Authority : "http://rtu" + siteid.ToString() + @".remote-units.example:7080") + @"/api/2.0/snapshot/camera/" + m_cameraId.ToString() + "?force=true&width=" + width.ToString() + "&apiKey=" + m_apiKey + "&ct=" + (DateTime.Now - DateTime.MinValue).TotalSeconds.ToString();
             }
 
             return null;
-        }
-
-        /// <summary>
-        /// The address in the LANVINOR_CAMERA_URL environment variable (e.g. "http://127.0.0.1:5080"),
-        /// or null when it is not set; the site's remote unit is then asked.
-        /// </summary>
-        private static Uri OverrideUri
-        {
-            get
-            {
-                string url = Environment.GetEnvironmentVariable("LANVINOR_CAMERA_URL");
-
-                return string.IsNullOrEmpty(url) ? null : new Uri(url);
-            }
         }
 
         #endregion
