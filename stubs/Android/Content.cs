@@ -184,6 +184,13 @@ namespace Android.Content.Res
 
         public class NotFoundException : System.Exception { public NotFoundException(string m) : base(m) { } }
     }
+
+    /// <summary>A view's colour in each of its states; here one colour for all of them.</summary>
+    public class ColorStateList : Java.Lang.Object
+    {
+        internal Graphics.Color Color;
+        public static ColorStateList ValueOf(Graphics.Color color) => new ColorStateList { Color = color };
+    }
 }
 
 namespace Android.Content.Res

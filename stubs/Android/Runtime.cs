@@ -219,7 +219,7 @@ namespace Android.Runtime
             if (a.Resumed) a.DoPause();
             a.DoDestroy();
             Stack.Remove(a);
-            lock (Overlays) Overlays.RemoveAll(o => o is Dialog d && d.Owner == a);
+            lock (Overlays) Overlays.RemoveAll(o => o is Dialog d && d.Owner == a || o is Support.Design.Widget.Snackbar s && s.Owner == a);
         }
 
         /// <summary>The Back key: cancels a cancelable dialog, else the activity handles it.</summary>

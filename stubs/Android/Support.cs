@@ -366,6 +366,7 @@ namespace Android.Support.Design.Widget
         public static Snackbar Make(global::Android.Views.View view, string text, int duration) => new Snackbar(view, text, duration);
         public Snackbar SetAction(string text, Action<global::Android.Views.View> click) { action = text; onAction = click; return this; }
         public Snackbar SetActionTextColor(Android.Graphics.Color c) => this;
+        internal global::Android.App.Activity Owner => view.Context as global::Android.App.Activity;
 
         public class Callback : Java.Lang.Object
         {

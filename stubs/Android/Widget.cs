@@ -97,6 +97,7 @@ namespace Android.Widget
         public ProgressBar(Context context, IAttributeSet attrs = null) : base(context, attrs) { }
         public bool Indeterminate { get; set; }
         public int Progress { get; set; }
+        public Content.Res.ColorStateList ProgressTintList { get; set; }
         internal override void Init(AttributeSet a)
         {
             base.Init(a);

@@ -146,7 +146,7 @@ namespace AndroidDevice
         {
             var o = Device.Visible().LastOrDefault(x => x.Buttons.Count > 0) ?? throw new InvalidOperationException("no dialog with buttons");
             var b = o.Buttons;
-            var i = int.TryParse(buttonTextOrIndex, out var n) ? n : b.FindIndex(x => string.Equals(x.text.Replace("[x] ", "").Replace("[ ] ", "").Replace("(o) ", "").Replace("( ) ", ""), buttonTextOrIndex, StringComparison.OrdinalIgnoreCase));
+            var i = int.TryParse(buttonTextOrIndex, out var n) ? n : b.FindIndex(x => string.Equals(x.text.Replace("[x] ", "").Replace("[ ] ", "").Replace("(o) ", "").Replace("( ) ", "").Replace(" (checked)", ""), buttonTextOrIndex, StringComparison.OrdinalIgnoreCase));
             if (i < 0 || i >= b.Count) throw new InvalidOperationException("no dialog button " + buttonTextOrIndex);
             b[i].press();
             return true;
@@ -261,7 +261,7 @@ namespace AndroidDevice
             if (v is TimePicker tp) s.Append(' ').Append(tp.Hour.ToString("00")).Append(':').Append(tp.Minute.ToString("00"));
             if (v is DatePicker dp) s.Append(' ').Append(dp.Year).Append('-').Append((dp.Month + 1).ToString("00")).Append('-').Append(dp.DayOfMonth.ToString("00"));
             if (v.BackgroundResource != 0) s.Append(" bg=").Append(Name(v.BackgroundResource));
-            if (v is ProgressBar p) s.Append(p.Indeterminate ? " (busy)" : " " + p.Progress + "%");
+            if (v is ProgressBar p) s.Append(p.Indeterminate ? " (busy)" : " " + p.Progress + "%" + (p.ProgressTintList != null ? " " + p.ProgressTintList.Color : ""));
             if (!v.Enabled) s.Append(" (disabled)");
             return s.ToString();
         }

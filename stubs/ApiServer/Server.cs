@@ -257,7 +257,7 @@ namespace LANVINOR.ApiServer
 
         /// <summary>What a point reads after a write, in the shape its type is read in: a boolean's
         /// write message gives its read message and colour, a button reads on, a time, date or timer
-        /// is taken apart; any other value reads as written.</summary>
+        /// is taken apart, an integer list's message takes its option's colour; any other value reads as written.</summary>
         private static JsonNode Written(JsonNode point, string value)
         {
             JsonNode settings = point["settings"];
@@ -267,6 +267,9 @@ namespace LANVINOR.ApiServer
                     string state = value == (string)settings["write_on_message"] ? "on" : "off";
                     point["color"] = settings["read_" + state + "_color"]?.DeepClone();
                     return (string)settings["read_" + state + "_message"];
+                case "integer_list":
+                    point["color"] = settings.AsObject().FirstOrDefault(o => (string)o.Value["message"] == value).Value?["color"]?.DeepClone();
+                    return value;
                 case "set_button":
                 case "reset_button":
                     point["color"] = settings["read_on_color"]?.DeepClone();

@@ -1,4 +1,6 @@
+using System;
 using AndroidDevice;
+using LANVINOR.Backend;
 using LANVINOR.Tests;
 using Xunit;
 
@@ -21,6 +23,8 @@ namespace LANVINOR.Mobile.Tests
                 phone.Dialog("SAVE");
                 Assert.Contains("The input must be a number.", phone.Screen());
                 phone.Dialog("OK");
+                Assert.Equal(enResult.Success, Controller.SetWebPointValue(1, 119, "4.5", out Guid request));
+                Assert.True(phone.WaitFor("valueSingle TextView \"4.5°C\"", 10000));
 
                 phone.Tap("valueSingle");
                 phone.Type("WriteValue", "5.5");
@@ -30,7 +34,7 @@ namespace LANVINOR.Mobile.Tests
         }
 
         [Fact]
-        public void ButtonTimeAndDate_AreWrittenAndShown()
+        public void ButtonChoiceTimeAndDate_AreWrittenAndShown()
         {
             using (Phone phone = SitesTests.OpenPage(1, 6, "\"Siren off\""))
             {
@@ -38,12 +42,17 @@ namespace LANVINOR.Mobile.Tests
                 Assert.True(phone.WaitFor("web_point_button Button \"Siren on\""));
 
                 phone.Tap("web_point_value", 1);
+                phone.Dialog("Rinsing");
+                phone.Dialog("SAVE");
+                Assert.True(phone.WaitFor("web_point_value TextView \"Rinsing\""));
+
+                phone.Tap("web_point_value", 2);
                 Assert.Contains("05:30", phone.Screen());
                 phone.Pick("06:45");
                 phone.Dialog("OK");
                 Assert.True(phone.WaitFor("web_point_value TextView \"06:45\""));
 
-                phone.Tap("web_point_value", 2);
+                phone.Tap("web_point_value", 3);
                 phone.Pick("2025-04-01");
                 phone.Dialog("OK");
                 Assert.True(phone.WaitFor("web_point_value TextView \"01/04/2025\""));

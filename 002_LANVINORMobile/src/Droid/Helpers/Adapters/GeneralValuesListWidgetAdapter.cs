@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Android.App;
+using Android.Content.Res;
 using Android.Graphics;
 using Android.Support.V7.Widget;
 using Android.Views;
@@ -86,6 +87,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 WidgetHelper.GetBarGraphInformation(item.BarGraph, m_context, m_adapter, siteWidgets, out barValue, out barMin, out barMax, out barColor);
 
                 viewHolder.Bar.Visibility = ViewStates.Visible;
+                viewHolder.Bar.ProgressTintList = ColorStateList.ValueOf(barColor);
                 // The bar shows where the value sits between min and max, in percent; with no
                 // range (both 0 before the point has loaded) it stays empty.
                 if (barMax > barMin)

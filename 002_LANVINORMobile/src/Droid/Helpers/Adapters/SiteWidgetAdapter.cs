@@ -1721,6 +1721,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     inValidAlert.SetPositiveButton("OK", (s, e) =>
                     {
                         (s as AlertDialog).Dismiss();
+                        StartUpdateTimer();
                     });
 
                     AlertDialog alert2 = inValidAlert.Create();
