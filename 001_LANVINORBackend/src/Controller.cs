@@ -809,12 +809,16 @@ namespace LANVINOR.Backend
 				result = enResult.GeneralFailure;
 
 				// Seeding the site with DateTime.MinValue makes the staleness test below true on
-				// first use, so a new site is always fetched.
+				// first use, so a new site is always fetched. The key is tested again under the
+				// lock, as another thread may have seeded the same site since the first test.
 				if(LastWebPagesUpdate.ContainsKey(siteid) == false)
 				{
 					lock (m_lastWebPagesUpdateLock)
 					{
-						m_lastWebPagesUpdate.Add(siteid, DateTime.MinValue);
+						if (m_lastWebPagesUpdate.ContainsKey(siteid) == false)
+						{
+							m_lastWebPagesUpdate.Add(siteid, DateTime.MinValue);
+						}
 					}
 				}
 

@@ -7,6 +7,7 @@ using LANVINOR.Backend.Objects.WebPoints;
 using LANVINOR.Backend.Objects.WebQuickGraphs;
 using LANVINOR.Backend.Objects.WebTransformedValues;
 using LANVINOR.Tests;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace LANVINOR.Backend.Tests
@@ -132,6 +133,12 @@ namespace LANVINOR.Backend.Tests
             // The points' times are the sites' New Zealand time, with no zone.
             Assert.Equal(new DateTime(2025, 3, 1, 13, 0, 0), data.Data[0].Timestamp);
             Assert.Equal(2, data.Data[0].Values.Count);
+
+            // A bound given as null stays unset, so the axis scales itself.
+            var line = (LineWebQuickGraphSettings)WebQuickGraphSettings.FromJSON(JObject.Parse(
+                "{\"id\":1,\"type\":\"line\",\"title\":\"T\",\"settings\":{\"value_axes\":[{\"minimum\":null,\"maximum\":40}]}}"));
+            Assert.Null(line.ValueAxisMinimum);
+            Assert.Equal(40, line.ValueAxisMaximum);
         }
 
         [Fact]
@@ -157,6 +164,11 @@ namespace LANVINOR.Backend.Tests
             Assert.Equal("PR-0042", report.PackrunCode);
             Assert.Equal(PackrunReport.enPackrunState.Started, report.State);
             Assert.Equal(48210.5, report.Class1.TotalWeight);
+
+            // A root holding only the report's envelope is read as well.
+            var only = PackrunReport.FromJSON(JObject.Parse(
+                "{\"packrun_report\":{\"id\":\"" + report.ID + "\",\"season_id\":1,\"line_id\":1,\"packrun_code\":\"PR-0042\",\"variety_id\":1}}"));
+            Assert.Equal("PR-0042", only?.PackrunCode);
         }
 
         [Fact]

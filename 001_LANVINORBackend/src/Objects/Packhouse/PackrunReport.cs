@@ -739,10 +739,9 @@ namespace LANVINOR.Backend.Objects.Packhouse
         /// </summary>
         public static PackrunReport FromJSON(JObject json)
         {
-            // The whole report must sit under a "packrun_report" object, and the root must hold at
-            // least two properties. A root that carries only "packrun_report" is therefore
-            // rejected and the method returns null, as it does for a null root.
-            if (json != null && json.Count >= 2 && json["packrun_report"] != null)
+            // The whole report must sit under a "packrun_report" object; a root that carries only
+            // "packrun_report" is enough. A null root returns null.
+            if (json != null && json.Count >= 1 && json["packrun_report"] != null)
             {
                 JObject packrun = json["packrun_report"] as JObject;
                 // Only "id" is tested before the initializer, yet season_id, line_id, packrun_code

@@ -210,7 +210,7 @@ namespace LANVINOR.Backend.Objects.WebQuickGraphs
                                 guide.Label = Convert.ToString(((JValue)item["label"]).Value);
                             }
 
-                            if (item["value"] != null)
+                            if (item["value"] != null && item["value"].Type != JTokenType.Null)
                             {
                                 guide.Value = Convert.ToDouble(((JValue)item["value"]).Value);
                             }
@@ -232,11 +232,11 @@ namespace LANVINOR.Backend.Objects.WebQuickGraphs
                     // different entries.
                     foreach (JObject item in (settings["value_axes"] as JArray).Children<JObject>())
                     {
-                        if (item["minimum"] != null)
+                        if (item["minimum"] != null && item["minimum"].Type != JTokenType.Null)
                         {
                             m_valueAxisMinimum = Convert.ToDouble(((JValue)item["minimum"]).Value);
                         }
-                        if (item["maximum"] != null)
+                        if (item["maximum"] != null && item["maximum"].Type != JTokenType.Null)
                         {
                             m_valueAxisMaximum = Convert.ToDouble(((JValue)item["maximum"]).Value);
                         }

@@ -194,10 +194,17 @@ namespace LANVINOR.Backend.Objects.Widgets
 
                                         JObject columns = rowToken["columns"] as JObject;
 
-                                        // For the object form the key count is used, so keys "0"
-                                        // and "5" give a count of 2 and only indices 0 and 1 are
-                                        // read; the "5" entry is never reached.
+                                        // For the object form the count reaches the highest index
+                                        // key, so keys "0" and "5" give a count of 6 and indices 1
+                                        // to 4 get null columns; the "5" entry is read.
                                         int columnCount = columns.Count;
+                                        foreach (JProperty property in columns.Properties())
+                                        {
+                                            if (int.TryParse(property.Name, out int index) && index >= columnCount)
+                                            {
+                                                columnCount = index + 1;
+                                            }
+                                        }
                                         if (table.Headings.Count > columnCount)
                                         {
                                             columnCount = table.Headings.Count;
