@@ -919,7 +919,10 @@ namespace LANVINOR.Backend
 				{
 					lock (m_lastWebPageWidgetsUpdateLock)
 					{
-						m_lastWebPageWidgetsUpdate.Add(siteid, new Dictionary<string, DateTime?>());
+						if (m_lastWebPageWidgetsUpdate.ContainsKey(siteid) == false)
+						{
+							m_lastWebPageWidgetsUpdate.Add(siteid, new Dictionary<string, DateTime?>());
+						}
 					}
 				}
 
@@ -927,7 +930,10 @@ namespace LANVINOR.Backend
 				{
 					lock (m_lastWebPageWidgetsUpdateLock)
 					{
-						m_lastWebPageWidgetsUpdate[siteid].Add(category + "-" + identifier, DateTime.MinValue);
+						if (m_lastWebPageWidgetsUpdate[siteid].ContainsKey(category + "-" + identifier) == false)
+						{
+							m_lastWebPageWidgetsUpdate[siteid].Add(category + "-" + identifier, DateTime.MinValue);
+						}
 					}
 				}
 
@@ -1033,7 +1039,10 @@ namespace LANVINOR.Backend
                 {
                     lock (m_lastWebPointSettingsUpdateLock)
                     {
-                        m_lastWebPointSettingsUpdate.Add(siteid, DateTime.MinValue);
+                        if (m_lastWebPointSettingsUpdate.ContainsKey(siteid) == false)
+                        {
+                            m_lastWebPointSettingsUpdate.Add(siteid, DateTime.MinValue);
+                        }
                     }
                 }
 
@@ -1105,7 +1114,10 @@ namespace LANVINOR.Backend
                 {
                     lock (m_lastWebPointsUpdateLock)
                     {
-                        m_lastWebPointsUpdate.Add(siteid, new Dictionary<string, DateTime?>());
+                        if (m_lastWebPointsUpdate.ContainsKey(siteid) == false)
+                        {
+                            m_lastWebPointsUpdate.Add(siteid, new Dictionary<string, DateTime?>());
+                        }
                     }
                 }
 
@@ -1113,7 +1125,10 @@ namespace LANVINOR.Backend
                 {
                     lock (m_lastWebPointsUpdateLock)
                     {
-                        m_lastWebPointsUpdate[siteid].Add(category + "-" + identifier, DateTime.MinValue);
+                        if (m_lastWebPointsUpdate[siteid].ContainsKey(category + "-" + identifier) == false)
+                        {
+                            m_lastWebPointsUpdate[siteid].Add(category + "-" + identifier, DateTime.MinValue);
+                        }
                     }
                 }
 
@@ -1354,7 +1369,10 @@ namespace LANVINOR.Backend
                 {
                     lock (m_lastWebTransformedValueSettingsUpdateLock)
                     {
-                        m_lastWebTransformedValueSettingsUpdate.Add(siteid, DateTime.MinValue);
+                        if (m_lastWebTransformedValueSettingsUpdate.ContainsKey(siteid) == false)
+                        {
+                            m_lastWebTransformedValueSettingsUpdate.Add(siteid, DateTime.MinValue);
+                        }
                     }
                 }
 
@@ -1426,7 +1444,10 @@ namespace LANVINOR.Backend
 				{
 					lock (m_lastWebTransformedValuesUpdateLock)
 					{
-						m_lastWebTransformedValuesUpdate.Add(siteid, new Dictionary<string, DateTime?>());
+						if (m_lastWebTransformedValuesUpdate.ContainsKey(siteid) == false)
+						{
+							m_lastWebTransformedValuesUpdate.Add(siteid, new Dictionary<string, DateTime?>());
+						}
 					}
 				}
 
@@ -1434,7 +1455,10 @@ namespace LANVINOR.Backend
 				{
 					lock (m_lastWebTransformedValuesUpdateLock)
 					{
-						m_lastWebTransformedValuesUpdate[siteid].Add(category + "-" + identifier, DateTime.MinValue);
+						if (m_lastWebTransformedValuesUpdate[siteid].ContainsKey(category + "-" + identifier) == false)
+						{
+							m_lastWebTransformedValuesUpdate[siteid].Add(category + "-" + identifier, DateTime.MinValue);
+						}
 					}
 				}
 
@@ -1516,7 +1540,10 @@ namespace LANVINOR.Backend
                 {
                     lock (m_lastWebQuickGraphSettingsUpdateLock)
                     {
-                        m_lastWebQuickGraphSettingsUpdate.Add(siteid, DateTime.MinValue);
+                        if (m_lastWebQuickGraphSettingsUpdate.ContainsKey(siteid) == false)
+                        {
+                            m_lastWebQuickGraphSettingsUpdate.Add(siteid, DateTime.MinValue);
+                        }
                     }
                 }
 
@@ -1627,7 +1654,10 @@ namespace LANVINOR.Backend
                 {
                     lock (m_lastReadPointsUpdateLock)
                     {
-                        m_lastReadPointsUpdate.Add(siteid, new Dictionary<int, DateTime?>());
+                        if (m_lastReadPointsUpdate.ContainsKey(siteid) == false)
+                        {
+                            m_lastReadPointsUpdate.Add(siteid, new Dictionary<int, DateTime?>());
+                        }
                     }
                 }
 
@@ -1644,7 +1674,10 @@ namespace LANVINOR.Backend
                         {
                             lock (m_lastReadPointsUpdateLock)
                             {
-                                m_lastReadPointsUpdate[siteid].Add(pointid, DateTime.MinValue);
+                                if (m_lastReadPointsUpdate[siteid].ContainsKey(pointid) == false)
+                                {
+                                    m_lastReadPointsUpdate[siteid].Add(pointid, DateTime.MinValue);
+                                }
                             }
                         }
                     }
@@ -1775,7 +1808,10 @@ namespace LANVINOR.Backend
                 {
                     lock (m_lastPackhousePackingLinesUpdateLock)
                     {
-                        m_lastPackhousePackingLinesUpdate.Add(siteid, DateTime.MinValue);
+                        if (m_lastPackhousePackingLinesUpdate.ContainsKey(siteid) == false)
+                        {
+                            m_lastPackhousePackingLinesUpdate.Add(siteid, DateTime.MinValue);
+                        }
                     }
                 }
 
