@@ -63,6 +63,15 @@ namespace LANVINOR.Mobile.Tests
                     phone.Tap("RealViewWebView", c.row);
                     Assert.True(phone.WaitFor(c.activity));
                     Assert.True(phone.WaitFor(c.url));
+                    if (c.row > 0)
+                    {
+                        // A finger lift on a camera hides the action bar, the next shows it again.
+                        Assert.Contains("toolbar Toolbar", phone.Screen());
+                        phone.Tap("webView");
+                        Assert.DoesNotContain("toolbar", phone.Screen());
+                        phone.Tap("webView");
+                        Assert.Contains("toolbar Toolbar", phone.Screen());
+                    }
                     phone.Back();
                     Assert.True(phone.WaitFor("\"Calf Shed\""));
                 }

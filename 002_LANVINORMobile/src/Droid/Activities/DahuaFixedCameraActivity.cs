@@ -14,7 +14,9 @@ namespace LANVINOR.Mobile.Droid.Activities
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            SetContentView(Resource.Layout.activity_fullscreen);
+            // The toolbar is the action bar that a tap on the video hides and shows.
+            SetContentView(Resource.Layout.activity_site);
+            SetSupportActionBar(FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar));
             Title = Intent.Extras.GetString("title");
 
             SupportFragmentManager.BeginTransaction()

@@ -57,6 +57,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             }
             
             WebView = view.FindViewById<WebView>(Resource.Id.webView);
+            WebView.Touch += WebView_Touch;
 
             WebView.Settings.LoadWithOverviewMode = true;
             // Wide viewport together with overview mode makes the page open scaled out to fit the

@@ -135,8 +135,9 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                 view.Settings.MinimumLogicalFontSize = 1;
 
                 // Zoom = display width / current scale / page width; e.g. 1080 / 2.0 / 540 = 1.0.
-                // If no scale change was reported, latestScale is 0 and the result is infinity.
-                float dynamic = (x / latestScale / y);
+                // If no scale change was reported, latestScale is 0 and the passed-in scale is the
+                // zoom.
+                float dynamic = latestScale == 0 ? scale : (x / latestScale / y);
                 // Uses the invariant culture so the number always has a dot decimal point inside
                 // the script.
                 view.LoadUrl("javascript:document.body.style.zoom = " + dynamic.ToString(System.Globalization.CultureInfo.InvariantCulture) + ";");

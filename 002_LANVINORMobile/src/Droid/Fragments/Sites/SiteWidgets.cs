@@ -133,6 +133,9 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             {
                 string name = savedInstanceState.GetString("name");
                 Activity.Title = name + " - " + (Activity as SiteActivity).SiteName;
+                // Stands in for the page until LoadWidgets has loaded it, so a save meanwhile keeps
+                // the same values.
+                Page = new WebPage { Category = savedInstanceState.GetString("category"), Identifier = savedInstanceState.GetString("identifier"), Name = name };
             }
             else
             {
@@ -314,11 +317,13 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                     identifier = Page.Identifier;
                 }
 
-                // This also replaces Page and the local widget list that the continuation reads.
-                var resultSiteWidgets = SharedBackend.Instance.GetWebPage(siteID, category, identifier, out Page, out widgets);
+                // This also fills the local widget list that the continuation reads; Page is
+                // replaced only once the page has loaded, so it is never null meanwhile.
+                var resultSiteWidgets = SharedBackend.Instance.GetWebPage(siteID, category, identifier, out WebPage page, out widgets);
 
                 if (resultSiteWidgets != enResult.Success)
                     return resultSiteWidgets;
+                Page = page;
 
                 var resultPointSettings = SharedBackend.Instance.GetWebPointSettings(siteID, out webPointSettings);
 
@@ -455,6 +460,9 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                 Bitmap bmp = BitmapFactory.DecodeByteArray(imageByte, 0, imageByte.Length);
                 Activity.RunOnUiThread(() =>
                 {
+                    // A holder rebound to another item meanwhile is left to that item's download.
+                    if (holder.AdapterPosition != position)
+                        return;
                     if (bmp != null)
                     {
                         //scale the image up to the width of the view
@@ -484,6 +492,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                 Console.WriteLine(e.Message);
                 Activity.RunOnUiThread(() =>
                 {
+                    if (holder.AdapterPosition != position)
+                        return;
                     holder.Image.SetImageResource(Resource.Drawable.camera_no_image);
                     holder.LoadingLayout.Visibility = ViewStates.Gone;
                     holder.LoadingProgress.Visibility = ViewStates.Gone;
@@ -599,12 +609,16 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             finally
             {
                 // OnPause or LoadWidgets may have disposed and nulled the timer while this tick
-                // was running; restarting only when it is still set keeps a paused fragment from
-                // polling again.
-                if (updateTimer != null)
-                    updateTimer.Start();
-                else
-                    Console.WriteLine("Timer has been cleaned up while this Thread is still active. Do not restart Timer.");
+                // was running; the check and restart run on the UI thread, where those two change
+                // it, and restarting only when it is still set keeps a paused fragment from polling
+                // again.
+                Activity?.RunOnUiThread(() =>
+                {
+                    if (updateTimer != null)
+                        updateTimer.Start();
+                    else
+                        Console.WriteLine("Timer has been cleaned up while this Thread is still active. Do not restart Timer.");
+                });
             }
         }
 

@@ -85,18 +85,28 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             // stops the timer while it works.
             imageUpdateTimer.Interval = 500;
             imageUpdateTimer.Elapsed += TimerTick;
-            imageUpdateTimer.Start();
 
-            // The first image is fetched at once instead of waiting for the first tick.
+            // The first image is fetched at once instead of waiting for the first tick; the timer
+            // starts only after it, so a tick never runs UpdateImage alongside it.
             Task.Factory.StartNew(() =>
             {
                 
                 UpdateImage();
-                m_view.FindViewById<LinearLayout>(Resource.Id.operationProgress).Visibility =
-                    ViewStates.Gone;
-                m_view.FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility =
-                    ViewStates.Gone;
+                Activity.RunOnUiThread(() =>
+                {
+                    m_view.FindViewById<LinearLayout>(Resource.Id.operationProgress).Visibility =
+                        ViewStates.Gone;
+                    m_view.FindViewById<ProgressBar>(Resource.Id.progressBar1).Visibility =
+                        ViewStates.Gone;
+                });
 
+            })
+            .ContinueWith((task) =>
+            {
+                if (!ShouldShutdown)
+                {
+                    imageUpdateTimer.Start();
+                }
             });
             return m_view;
         }
