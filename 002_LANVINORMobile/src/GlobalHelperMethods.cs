@@ -241,10 +241,9 @@ namespace LANVINOR.Mobile
 		public static string GetTimeAgo(DateTime oldDate)
 		{
 			var dateNow = DateTime.Now;
-			// The span is signed, but the thresholds below test its absolute value, so a future
-			// date also falls into an "ago" bucket, while span.Seconds, Minutes and the rest stay
-			// negative.
-			var span = new TimeSpan(dateNow.Ticks - oldDate.Ticks);
+			// The span is taken as its length, so a date slightly in the future (clock skew) falls
+			// into an "ago" bucket with positive counts, as the thresholds below test.
+			var span = new TimeSpan(dateNow.Ticks - oldDate.Ticks).Duration();
 			var seconds = Math.Abs(span.TotalSeconds);
 
 			if (seconds < 60)

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using AndroidDevice;
 using LANVINOR.Tests;
@@ -18,6 +19,9 @@ namespace LANVINOR.Mobile.Tests
             Assert.True(phone.WaitFor("card_title"));
             return phone;
         }
+
+        private static string[] Titles(Phone phone) =>
+            Regex.Matches(phone.Screen(), "alert_title TextView \"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
 
         [Fact]
         public void Home_ShowsACardPerKindWithItsCount_DoneRemovesACardAndAPullBringsItBack()
@@ -51,21 +55,40 @@ namespace LANVINOR.Mobile.Tests
                 Assert.Equal(7, Regex.Matches(phone.Screen(), "alert_title").Count);
                 Assert.Matches("row 1:\\s*alert_card[^\\n]*\\n\\s*alert_site TextView \"Te Puke Packhouse\"\\s*alert_title TextView \"Line 1 stopped\"", phone.Screen());
 
-                phone.TapRow("NotificationRecView", 1, "alert_acknowledge");
-                Assert.True(phone.WaitFor("\"Line 1\""));
-                Assert.StartsWith("[SiteActivity] Te Puke Packhouse", phone.Screen());
-                phone.Back();
+                // Acknowledging, or the options' first item, opens the card's own site (2) with its pages.
+                foreach (string via in new[] { "alert_acknowledge", "alert_more" })
+                {
+                    phone.TapRow("NotificationRecView", 1, via);
+                    if (via == "alert_more") phone.TapRow("optionsListView", 0);
+                    Assert.True(phone.WaitFor("web_page_name TextView \"Line 1\""));
+                    Assert.StartsWith("[SiteActivity] Te Puke Packhouse", phone.Screen());
+                    Assert.DoesNotContain("Farm Overview", phone.Screen());
+                    phone.Back();
+                }
 
+                // Two cards hidden, then both undone: each comes back in its place.
+                string[] alarms = Titles(phone);
                 phone.Swipe("NotificationRecView", 1);
                 Assert.True(phone.WaitFor(() => !phone.Screen().Contains("Line 1 stopped")));
+                phone.Swipe("NotificationRecView", 1);
+                phone.Dialog("UNDO");
                 phone.Dialog("UNDO");
                 Assert.True(phone.WaitFor("Line 1 stopped"));
+                Assert.Equal(alarms, Titles(phone));
                 phone.Menu("home");
 
                 phone.TapRow("cardsRecylerView", 0);
                 Assert.True(phone.WaitFor("alert_title"));
                 Assert.Equal(4, Regex.Matches(phone.Screen(), "alert_title").Count);
                 Assert.Contains("\"Daily packhouse summary\"", phone.Screen());
+                // The last card hidden, the first one done, then undo: the hidden card comes back last.
+                string[] reports = Titles(phone);
+                phone.Swipe("NotificationRecView", 3);
+                phone.TapRow("NotificationRecView", 0, "alert_more");
+                phone.TapRow("optionsListView", 0);
+                phone.Dialog("UNDO");
+                Assert.True(phone.WaitFor(() => Titles(phone).Length == 3));
+                Assert.Equal(reports.Skip(1), Titles(phone));
                 phone.TapRow("NotificationRecView", 0, "alert_acknowledge");
                 Assert.True(phone.WaitFor("url="));
                 Assert.StartsWith("[ReportViewActivity]", phone.Screen());

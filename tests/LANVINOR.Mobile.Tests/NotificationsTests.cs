@@ -43,6 +43,22 @@ namespace LANVINOR.Mobile.Tests
         }
 
         [Fact]
+        public void ArchivingEveryNotification_ThenLoadingMore_CountsTheNewUnread()
+        {
+            using (Phone phone = LoginTests.LoggedIn())
+            {
+                phone.Tap("tab_notifications");
+                Assert.True(phone.WaitFor("\"Notification 20\""));
+                for (int i = 0; i < 20; i++) phone.Swipe("RecyclerView", 0);
+                Assert.DoesNotContain("notification_header", phone.Screen());
+
+                phone.ScrollToEnd("RecyclerView");
+                Assert.True(phone.WaitFor("\"Notification 21\""));
+                Assert.Equal(UnreadRows(phone.Screen()), Counter(phone));
+            }
+        }
+
+        [Fact]
         public void LeavingNotificationsWhileARefreshSleeps_KeepsTheAppRunning()
         {
             using (Phone phone = LoginTests.LoggedIn())

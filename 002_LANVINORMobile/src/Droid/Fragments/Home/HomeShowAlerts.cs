@@ -76,11 +76,12 @@ namespace LANVINOR.Mobile.Droid.Fragments.Home
                 return result;
             }).ContinueWith((task) => 
             {
-                // Activity is null once the fragment is detached, so a load finishing after that
-                // throws here.
-                Activity.RunOnUiThread(() =>
+                // A load that threw counts as a ClientError. Activity is null once the fragment is
+                // detached, so a load finishing after that is dropped.
+                enResult loaded = task.IsFaulted ? enResult.ClientError : task.Result;
+                Activity?.RunOnUiThread(() =>
                 {
-                    if (task.Result == enResult.Success)
+                    if (loaded == enResult.Success)
                     {
                         (m_recyclerView.GetAdapter() as HomeShowMoreAdapter).Items = items;
                         m_recyclerView.GetAdapter().NotifyDataSetChanged();
@@ -90,7 +91,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Home
                     }   
 
                     m_view.DismissLoading();
-                    var dialog = HelperMethods.CreateEnResultErrorDialog(Activity, task.Result);
+                    var dialog = HelperMethods.CreateEnResultErrorDialog(Activity, loaded);
                     dialog?.Show();
                 });
             });
@@ -237,11 +238,6 @@ namespace LANVINOR.Mobile.Droid.Fragments.Home
         {
             private AutofitRecyclerView recyclerView;
             private HomeShowMoreAdapter adapter;
-            /// <summary>
-            /// Static, so it is shared by all instances; a second swipe before undo replaces the
-            /// saved item and the first undo then restores the latest one.
-            /// </summary>
-            private static DataTypes.EventItem backUpItem;
 
             public CallBack(AutofitRecyclerView recyclerView)
             {
@@ -261,9 +257,9 @@ namespace LANVINOR.Mobile.Droid.Fragments.Home
                 // This method is called upon swiping a view holder...
                 int position = viewHolder.AdapterPosition;
 
-                // Position is captured at swipe time; undo reinserts at that index even if the
-                // list has changed since.
-                backUpItem = adapter.Items[position];
+                // Item and position are captured at swipe time, so each snackbar's undo restores
+                // its own item; at the end of the list if the list has shrunk since.
+                DataTypes.EventItem backUpItem = adapter.Items[position];
                 adapter.Items.RemoveAt(position);
                 adapter.NotifyItemRemoved(position);
 
@@ -287,6 +283,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Home
                         adapter.NotifyItemRemoved(0);
                     }
 
+                    position = Math.Min(position, adapter.Items.Count);
                     adapter.Items.Insert(position, backUpItem);
                     adapter.NotifyItemInserted(position);
                 });

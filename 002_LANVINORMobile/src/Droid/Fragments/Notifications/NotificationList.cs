@@ -75,9 +75,9 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
         
         int CalculateUnreadNumber()
         {
-            // Counts items with Read == false. A null entry (the loading row or the empty-list
-            // row) makes o.Read throw, so this must only run while no placeholder is in the list.
-            return m_adapter.Items.FindAll(o => o.Read == false).Count;
+            // Counts items with Read == false; a null entry (the loading row or the empty-list
+            // row) is not an item and is left out.
+            return m_adapter.Items.FindAll(o => o != null && o.Read == false).Count;
         }
         
         /// <summary>
@@ -132,15 +132,16 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
                 {
                     Random number = new Random();
                     var newItems = new List<NotificationAdapter.NotificationItem>();
+                    // Read here on the UI thread, as swipes and undos change the list there while
+                    // the items are generated off it.
+                    int count = m_adapter.Items.Count;
         
-                    // Item generation runs off the UI thread, but it reads m_adapter.Items.Count,
-                    // which the UI thread may be changing.
                     Task.Factory.StartNew(() =>
                     {
                         // Count - 1 leaves out the loading row, so headers carry on from the
                         // previous last item: with 20 real items plus the loading row, i runs from
                         // 20 to 39 and headers read "Notification 21" to "Notification 40".
-                        for (int i = m_adapter.Items.Count - 1; i < m_adapter.Items.Count - 1 + 20; i++)
+                        for (int i = count - 1; i < count - 1 + 20; i++)
                         {
                             newItems.Add(new NotificationAdapter.NotificationItem()
                             {
@@ -197,7 +198,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
         
             // CallBack reads the adapter from the RecyclerView in its constructor, so it must be
             // created after SetAdapter above.
-            var callBack = new CallBack(m_recyclerView);
+            var callBack = new CallBack(m_recyclerView, this);
         
             ItemTouchHelper itemTouchHelper = new ItemTouchHelper(callBack);
         
@@ -363,16 +364,13 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
         {
             AutofitRecyclerView recyclerView;
             NotificationAdapter adapter;
-            /// <summary>
-            /// Static, so it is shared by every CallBack instance; a new swipe overwrites the item
-            /// that an earlier snackbar's undo would restore.
-            /// </summary>
-            static NotificationAdapter.NotificationItem backUpItem;
+            NotificationList fragment;
             Bitmap greaterIcon, lessIcon;
         
-            public CallBack(AutofitRecyclerView recyclerView)
+            public CallBack(AutofitRecyclerView recyclerView, NotificationList fragment)
             {
                 this.recyclerView = recyclerView;
+                this.fragment = fragment;
                 adapter = recyclerView.GetAdapter() as NotificationAdapter;
             }
         
@@ -433,8 +431,9 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
                 //retrieves posistion item was clicked
                 int position = viewHolder.AdapterPosition;
         
-                //save to a temporary variable in case user wants to undo this action
-                backUpItem = adapter.Items[position];
+                //save to a temporary variable in case user wants to undo this action; each
+                //snackbar's undo keeps its own item
+                var backUpItem = adapter.Items[position];
         
                 if(direction == ItemTouchHelper.Start)
                 {
@@ -460,6 +459,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
                     adapter.Items.Add(null);
                     adapter.NotifyItemInserted(0);
                 }
+                fragment.UpdateUnreadCounter();
         
                 //alert user of notification being archived
                 if(backUpItem != null)
@@ -480,6 +480,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
                         //if user wants to undo the action
                         adapter.Items.Insert(position, backUpItem);
                         adapter.NotifyItemInserted(position);
+                        fragment.UpdateUnreadCounter();
                     });
         
                     snack.SetActionTextColor(Color.Rgb(14, 181, 126));
