@@ -93,6 +93,10 @@ namespace Android.App
             foreach (var f in Fragments().Where(f => f.HasOptionsMenu)) f.OnCreateOptionsMenu(Menu, MenuInflater);
         }
 
+        /// <summary>What a rotation does to the fragments: each saves its state and a new one is made
+        /// from it with the empty constructor; the stand-in keeps the activity itself.</summary>
+        public void Recreate() { frags?.Recreate(); SupportFrags?.Recreate(); }
+
         internal bool SelectMenu(IMenuItem item) =>
             OnOptionsItemSelected(item) || Fragments().Any(f => f.HasOptionsMenu && f.OnOptionsItemSelected(item));
 
@@ -349,7 +353,18 @@ namespace Android.Runtime
             return true;
         }
 
-        void Attach(FragmentBase f, int container, string tag)
+        internal void Recreate()
+        {
+            foreach (var f in Added.ToList())
+            {
+                var state = new Bundle();
+                f.OnSaveInstanceState(state);
+                Detach(f, false);
+                Attach((FragmentBase)Activator.CreateInstance(f.GetType()), f.Id, f.Tag, state);
+            }
+        }
+
+        void Attach(FragmentBase f, int container, string tag, Bundle state = null)
         {
             var parent = act.FindViewById<ViewGroup>(container)
                 ?? throw new ArgumentException("No view found for id 0x" + container.ToString("x") + " (" + Res.Name(container) + ") for fragment " + f.GetType().Name);
@@ -357,10 +372,10 @@ namespace Android.Runtime
             f.Id = container;
             f.Tag = tag ?? f.Tag;
             Added.Add(f);
-            if (!f.Created) { f.Created = true; f.OnCreate(null); }
-            f.View = f.OnCreateView(act.LayoutInflater, parent, null);
+            if (!f.Created) { f.Created = true; f.OnCreate(state); }
+            f.View = f.OnCreateView(act.LayoutInflater, parent, state);
             if (f.View != null) parent.AddView(f.View);
-            f.OnViewStateRestored(null);
+            f.OnViewStateRestored(state);
             if (act.Resumed) f.OnResume();
         }
 

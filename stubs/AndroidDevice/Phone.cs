@@ -138,6 +138,9 @@ namespace AndroidDevice
             return item.IsEnabled && a.SelectMenu(item);
         });
 
+        /// <summary>Turns the phone: the top activity's fragments are made again from their saved state.</summary>
+        public void Rotate() => Command(() => { Device.Top.Recreate(); return true; });
+
         /// <summary>The Back key.</summary>
         public void Back() => Command(() => { Device.Back(); return true; });
 

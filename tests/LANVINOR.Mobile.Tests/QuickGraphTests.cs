@@ -48,8 +48,11 @@ namespace LANVINOR.Mobile.Tests
             }
         }
 
+        /// <summary>The scale is set only with a number in both fields; after a failed load, the
+        /// scale menu, Back and turning the phone (twice) keep the screen, which loads again once
+        /// the server answers.</summary>
         [Fact]
-        public void Fullscreen_ShowsTheGraph_AndChangeScaleSetsTheAxisOnlyWithBothFields()
+        public void Fullscreen_ShowsTheGraph_ChangeScaleTakesTwoNumbers_AndAFailedLoadKeepsTheScreen()
         {
             using (Phone phone = OpenGraphsPage())
             {
@@ -65,6 +68,29 @@ namespace LANVINOR.Mobile.Tests
                 phone.Type("upperValue", "30");
                 phone.Dialog("OK");
                 Assert.Contains("value axis 0 .. 30", phone.Screen());
+                phone.Menu("destructive_scaling");
+                phone.Type("upperValue", "-");
+                phone.Dialog("OK");
+                Assert.Contains("value axis 0 .. 30", phone.Screen());
+
+                string url = Environment.GetEnvironmentVariable("LANVINOR_API_URL");
+                try
+                {
+                    Environment.SetEnvironmentVariable("LANVINOR_API_URL", "http://127.0.0.1:" + ApiServerFixture.FreePort());
+                    phone.Rotate();
+                    phone.Dialog("Ok");
+                    phone.Menu("destructive_scaling");
+                    phone.Tap("backTextView");
+                    phone.Dialog("Ok");
+                    phone.Rotate();
+                    phone.Dialog("Ok");
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("LANVINOR_API_URL", url);
+                }
+                phone.Rotate();
+                Assert.True(phone.WaitFor("series \"Vat\" 25 points"));
             }
         }
     }

@@ -187,6 +187,10 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             if(GlobalHelperMethods.IncrementDateTime(endTimeStamp,spanTypes[selectedItem],webQuickGraphSettings) >= System.DateTime.Now) { nextShouldStayDisabled = true; }
             
             DateTime startTimeStamp = GlobalHelperMethods.DecrementDateTime(endTimeStamp, spanTypes[selectedItem],webQuickGraphSettings);
+            // The asked window stands until the data comes, so a save or a Back before then (or
+            // after a failed load) steps from it.
+            startTimeSpan = startTimeStamp;
+            endTimeSpan = endTimeStamp;
             LoadData(webQuickGraphSettings, startTimeStamp, endTimeStamp);
 
             backTextView.Click += BackTextView_Click;
@@ -377,15 +381,16 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
 
         /// <summary>
         /// Refreshes only when the graph shows the latest window, meaning one more step would pass
-        /// now; older windows are left as they are. The timer is stopped while this runs and always
-        /// restarted in finally, so ticks do not overlap.
+        /// now, and no load runs (Back is disabled while one does); older windows are left as they
+        /// are. The timer is stopped while this runs and always restarted in finally, so ticks do
+        /// not overlap.
         /// </summary>
         private void GraphUpdateTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             graphUpdateTimer.Stop();
             try
             {
-                if (GlobalHelperMethods.IncrementDateTime(endTimeSpan,spanTypes[selectedItem],webQuickGraphSettings) >= System.DateTime.Now)
+                if (backTextView.Enabled && GlobalHelperMethods.IncrementDateTime(endTimeSpan,spanTypes[selectedItem],webQuickGraphSettings) >= System.DateTime.Now)
                 {
                     nextShouldStayDisabled = true;
                     // Moves the window up to now while keeping its span.
@@ -513,6 +518,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             switch(item.ItemId)
             {
                 case Resource.Id.destructive_scaling:
+                    // No chart to scale until a load has succeeded.
+                    if (m_chart == null) break;
                     AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
                     builder.SetTitle("Change Scale");
 
@@ -526,16 +533,19 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                     lowerValue.Text = (m_chart.SecondaryAxis as NumericalAxis).VisibleRange.Start.ToString();
 
                     builder.SetView(contentView);
-                    // Double.Parse uses the current culture and throws on text it cannot read; the
-                    // OK button is only disabled for empty fields. The range is kept for later
+                    // The new range is applied only if both fields parse (in the current culture);
+                    // the OK button is only disabled for empty fields. The range is kept for later
                     // reloads and also stored with SetGraphScale.
                     builder.SetPositiveButton("OK", (s, e) =>
                     {
-                        (m_chart.SecondaryAxis as NumericalAxis).Maximum = Double.Parse(upperValue.Text);
-                        (m_chart.SecondaryAxis as NumericalAxis).Minimum = Double.Parse(lowerValue.Text);
-                        upper = Double.Parse(upperValue.Text);
-                        lower = Double.Parse(lowerValue.Text);
-                        SharedBackend.Instance.SetGraphScale(siteID, graphID, Double.Parse(upperValue.Text), Double.Parse(lowerValue.Text));
+                        if (Double.TryParse(upperValue.Text, out double upperScale) && Double.TryParse(lowerValue.Text, out double lowerScale))
+                        {
+                            (m_chart.SecondaryAxis as NumericalAxis).Maximum = upperScale;
+                            (m_chart.SecondaryAxis as NumericalAxis).Minimum = lowerScale;
+                            upper = upperScale;
+                            lower = lowerScale;
+                            SharedBackend.Instance.SetGraphScale(siteID, graphID, upperScale, lowerScale);
+                        }
                     });
 
                     builder.SetNegativeButton("Cancel", (s, e) => { });

@@ -367,9 +367,9 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                         break;
                     case DateTimeIntervalType.Days:
                         // With a 4-day step, the first January tick can fall anywhere from day 1
-                        // to day 4. With 1- or 2-day steps it falls on day 1 or 2. Either way only
-                        // that first tick is labelled with the year.
-                        if (((sender as DateTimeAxis).Interval == 4 && date.Month == 1 && date.Day < 5) || (date.Month == 1 && date.Day < 3))
+                        // to day 4, with a 2-day step on day 1 or 2, and with a 1-day step on day
+                        // 1. Either way only that first tick is labelled with the year.
+                        if (date.Month == 1 && date.Day <= (sender as DateTimeAxis).Interval)
                         {
                             e.AxisLabel.LabelContent = date.ToString("yyyy", CultureInfo.InvariantCulture);
                         }
