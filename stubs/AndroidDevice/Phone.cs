@@ -261,6 +261,7 @@ namespace AndroidDevice
             if (v is TimePicker tp) s.Append(' ').Append(tp.Hour.ToString("00")).Append(':').Append(tp.Minute.ToString("00"));
             if (v is DatePicker dp) s.Append(' ').Append(dp.Year).Append('-').Append((dp.Month + 1).ToString("00")).Append('-').Append(dp.DayOfMonth.ToString("00"));
             if (v.BackgroundResource != 0) s.Append(" bg=").Append(Name(v.BackgroundResource));
+            if (v is Android.Support.V4.Widget.SwipeRefreshLayout r && r.Refreshing) s.Append(" (refreshing)");
             if (v is ProgressBar p) s.Append(p.Indeterminate ? " (busy)" : " " + p.Progress + "%" + (p.ProgressTintList != null ? " " + p.ProgressTintList.Color : ""));
             if (!v.Enabled) s.Append(" (disabled)");
             return s.ToString();

@@ -62,7 +62,8 @@ namespace LANVINOR.Mobile.Tests
 
                 LogIn(phone, "ben.taylor@example.com", "Kiwifruit-2025");
                 phone.Tap("buttonPINSet");
-                EnterPin(phone, "button", "13579");
+                // A sixth digit is not taken: the PIN is the five digits the bubbles show.
+                EnterPin(phone, "button", "135791");
                 phone.Tap("buttonOk");
                 EnterPin(phone, "button", "13579");
                 phone.Tap("buttonOk");
@@ -85,6 +86,10 @@ namespace LANVINOR.Mobile.Tests
             using (Phone phone = new Phone(dataDir))
             {
                 Assert.True(phone.WaitFor("label_logout"));
+
+                phone.Tap("button_logout");
+                Assert.True(phone.WaitFor(() => phone.CurrentActivity is LANVINOR.Mobile.Droid.Activities.ContactActivity));
+                phone.Back();
 
                 EnterPin(phone, "button_", "54321");
                 Assert.Contains("Incorrect PIN entered, Please try again", phone.Screen());

@@ -51,13 +51,11 @@ namespace LANVINOR.Mobile.Tests
 
                 phone.Tap("tab_sites");
                 Assert.True(phone.WaitFor("dialog: Your Login has expired. You will now be taken back to the Login screen."));
-                // The logout that OK starts fails on the server too and shows the dialog again;
-                // it clears the session all the same, so the next OK reaches the login form.
-                for (int i = 0; i < 5 && !phone.Screen().Contains("buttonLogin"); i++)
-                {
-                    phone.Dialog("Ok");
-                }
+                // The logout that OK starts fails on the server too, as the session is gone, and
+                // still reaches the login form with the stored login cleared.
+                phone.Dialog("Ok");
                 Assert.True(phone.WaitFor(() => phone.CurrentActivity is LoginActivity && phone.Screen().Contains("buttonLogin")));
+                Assert.False(phone.CurrentActivity.GetSharedPreferences("login_prefs", Android.Content.FileCreationMode.Private).GetBoolean("isLoggedIn", true));
             }
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using AndroidDevice;
@@ -28,6 +29,23 @@ namespace LANVINOR.Mobile.Tests
                     "Recovery rate 93%", "Irrigation finished" }, Headers(phone));
                 Assert.Matches("\"Te Puke Packhouse - [^\"]*\"[^\"]*\"Daily packhouse summary\"", phone.Screen());
                 Assert.DoesNotContain("fab FloatingActionButton", phone.Screen());
+
+                // A page or refresh that fails (no server) drops its loader row and spinner, so the next scroll loads it.
+                string url = Environment.GetEnvironmentVariable("LANVINOR_API_URL");
+                try
+                {
+                    Environment.SetEnvironmentVariable("LANVINOR_API_URL", "http://127.0.0.1:" + ApiServerFixture.FreePort());
+                    phone.ScrollToEnd("timelineRecycler");
+                    phone.Dialog("Ok");
+                    phone.Refresh("swiperefresh");
+                    phone.Dialog("Ok");
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("LANVINOR_API_URL", url);
+                }
+                Assert.DoesNotContain("progressBar", phone.Screen());
+                Assert.DoesNotContain("(refreshing)", phone.Screen());
 
                 // The next page starts right after the oldest item shown, even within the hour before it.
                 phone.ScrollToEnd("timelineRecycler");
@@ -66,6 +84,11 @@ namespace LANVINOR.Mobile.Tests
                 string screen = phone.Screen();
                 Assert.Contains("\"Daily packhouse summary\"", screen.Substring(screen.IndexOf("dialog:")));
                 Assert.DoesNotContain("textCommentAuthor", screen);
+
+                // A tap on a row outside its comments area goes to the row.
+                phone.Tap("buttonClose");
+                phone.TapRow("timelineRecycler", 2);
+                Assert.True(phone.WaitFor("snackbar: Unlimited Item 3 Clicked"));
             }
         }
     }

@@ -148,7 +148,9 @@ namespace LANVINOR.Mobile.Droid.Helpers
 			.ContinueWith(task =>
 			{
 				dialog.Dismiss();
-				if (task.Result == enResult.Success)
+				// A session the server no longer knows counts as logged out; the local one is
+				// cleared whatever the result.
+				if (task.Result == enResult.Success || task.Result == enResult.Unauthorized || task.Result == enResult.UnauthorizedInvalidSession)
 				{
 					// Uses the fixed "login_prefs" name; readers of the login state must use the
 					// same name.
@@ -162,8 +164,8 @@ namespace LANVINOR.Mobile.Droid.Helpers
 				{
 					context.RunOnUiThread(() =>
 					{
-						// A failed logout can return Unauthorized or UnauthorizedInvalidSession, whose dialogs
-						// call Logout again.
+						// Other failures show their dialog; the two results above no longer reach
+						// here, so their dialogs cannot call Logout again.
 						var alert = CreateEnResultErrorDialog(context, task.Result);
 						if (alert != null)
 							alert.Show();

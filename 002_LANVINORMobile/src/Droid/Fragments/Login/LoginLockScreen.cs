@@ -57,6 +57,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
 
             var buttonLogout = m_view.FindViewById<ImageView>(Resource.Id.button_logout);
             buttonLogout.SetImageResource(Resource.Drawable.contact);
+            buttonLogout.Click += ContactClicked;
 
             m_enteredPinText = m_view.FindViewById<EditText>(Resource.Id.edit_enteredPin);
             m_enteredPinText.TextChanged += PinChanged;

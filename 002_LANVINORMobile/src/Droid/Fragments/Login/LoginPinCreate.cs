@@ -242,9 +242,10 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
                     FragmentManager.PopBackStack();
                     break;
                 default:
-                    // The text itself has no length cap. Only the bubble count stops at 5, and the
-                    // button is enabled only at exactly 5 characters.
-                    m_pin.Text += tag;
+                    // The text stops at 5 characters, as the bubble count does, and the button is
+                    // enabled only at exactly 5 characters.
+                    if (m_pin.Text.Length < 5)
+                        m_pin.Text += tag;
                     IncreasePinNumber();
                     break;
             }
@@ -275,14 +276,16 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
                     dialog.Dismiss();
 
                     // A null result means the PIN was not created. The entry is cleared, the
-                    // bubbles shake, and m_firstPIN and the "done" tag are kept, so the user
-                    // re-enters only the confirmation.
+                    // button disabled, the bubbles shake, and m_firstPIN and the "done" tag are
+                    // kept, so the user re-enters only the confirmation.
                     if (task.Result == null)
                     {
                         // somthing is wrong
 
                         ResetPinNumber();
                         m_label.Text = "Incorrect PIN";
+                        m_okButton.Alpha = 0.26f;
+                        m_okButton.Enabled = false;
 
                         // Load animation
                         Animation anim = AnimationUtils.LoadAnimation(Activity, Resource.Animation.pinGone);

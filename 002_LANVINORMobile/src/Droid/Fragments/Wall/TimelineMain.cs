@@ -151,6 +151,18 @@ namespace LANVINOR.Mobile.Droid.Fragments.Wall
                         }
                         else
                         {
+                            // A failed page still stops the spinner, or drops its loader row and
+                            // re-arms the scroll listener, so the user can try again.
+                            if (isReplace)
+                            {
+                                m_swipeRefresh.Refreshing = false;
+                            }
+                            else
+                            {
+                                m_adapter.Items.RemoveAt(m_adapter.Items.Count - 1);
+                                m_adapter.NotifyItemRemoved(m_adapter.Items.Count);
+                                m_onScrollListener.SetLoaded();
+                            }
                             // The helper may return null for some results, in which case nothing
                             // is shown.
                             Android.Support.V7.App.AlertDialog enResultDialog = HelperMethods.CreateEnResultErrorDialog(Activity, task.Result);

@@ -133,6 +133,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 // AdapterPosition is read at click time, not at bind time, so the reported index
                 // matches the current list even after rows are inserted or removed above it.
                 CommentsOpen.Click += (sender, e) => commentListener(this.AdapterPosition);
+                // A tap elsewhere on the row goes to the row itself.
+                view.Click += (sender, e) => listener(this.AdapterPosition);
                 Title = view.FindViewById<TextView>(Resource.Id.title);
                 ImageAlert = view.FindViewById<ImageView>(Resource.Id.imageAlert);
                 TextHeader = view.FindViewById<TextView>(Resource.Id.textHeader);
