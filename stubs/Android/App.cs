@@ -286,6 +286,8 @@ namespace Android.Runtime
         public View View { get; internal set; }
         public Bundle Arguments { get; set; }
         public bool HasOptionsMenu { get; set; }
+        /// <summary>Added to an activity that is resumed.</summary>
+        public bool IsResumed => Host != null && Host.Resumed && Host.Fragments().Contains(this);
         public Context Context => Host;
         public Content.Res.Resources Resources => Host?.Resources;
         public void StartActivity(Intent intent) => Device.StartActivity(intent);

@@ -264,8 +264,8 @@ namespace Android.Support.V7.Widget
 
         public class QueryTextSubmitEventArgs : EventArgs
         {
-            internal QueryTextSubmitEventArgs(string q) { NewText = q; }
-            public string NewText { get; }
+            internal QueryTextSubmitEventArgs(string q) { Query = q; }
+            public string Query { get; }
             public bool Handled { get; set; }
         }
 

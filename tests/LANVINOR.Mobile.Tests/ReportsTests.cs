@@ -31,6 +31,10 @@ namespace LANVINOR.Mobile.Tests
                 phone.Search("no such report");
                 Assert.True(phone.WaitFor(() => !phone.Screen().Contains("Weekly Weather")));
                 Assert.DoesNotContain("report_type_header", phone.Screen());
+
+                phone.Search("milk", true);
+                Assert.True(phone.WaitFor("\"February Milk Production - Riverside Dairy\""));
+                Assert.DoesNotContain("Approved\"", phone.Screen());
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using AndroidDevice;
 using LANVINOR.Backend;
+using LANVINOR.Mobile.Droid.Activities;
 using LANVINOR.Tests;
 using Xunit;
 
@@ -45,6 +47,10 @@ namespace LANVINOR.Mobile.Tests
                 phone.Search("no such site");
                 Assert.True(phone.WaitFor(() => !phone.Screen().Contains("Riverside Dairy")));
                 Assert.DoesNotContain("site_type_header", phone.Screen());
+
+                phone.Search("harbour", true);
+                Assert.True(phone.WaitFor("\"Harbour Coolstore\""));
+                Assert.DoesNotContain("Riverside Dairy", phone.Screen());
             }
         }
 
@@ -63,6 +69,40 @@ namespace LANVINOR.Mobile.Tests
                 Assert.True(phone.WaitFor("menu: siteOfflineAction"));
                 phone.Menu("siteOfflineAction");
                 Assert.Contains("Site Offline", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void ScreensCoveredAsTheyOpen_NeitherCrashNorCheckTheStatusUntilShownAgain()
+        {
+            TextWriter output = Console.Out;
+            StringWriter log = new StringWriter();
+            using (Phone phone = LoginTests.LoggedIn())
+            {
+                // Opens a screen and at once covers it with About, then waits past a status check's time.
+                void OpenCovered(Action open)
+                {
+                    phone.SettleTimeoutMs = 0;
+                    phone.Ui(() => { open(); phone.CurrentActivity.StartActivity(typeof(AboutActivity)); return true; });
+                    phone.SettleTimeoutMs = 15000;
+                    phone.Settle();
+                    phone.Wait(5500);
+                    Assert.DoesNotContain("Updating Site Connection Status", log.ToString());
+                    phone.Back();
+                }
+
+                Console.SetOut(log);
+                try
+                {
+                    OpenCovered(() => phone.Tap("tab_sites"));
+                    Assert.True(phone.WaitFor("\"Harbour Coolstore\""));
+                    OpenCovered(() => phone.TapRow("rvSitesMain", 5));
+                    Assert.True(phone.WaitFor("menu: siteOfflineAction"));
+                }
+                finally
+                {
+                    Console.SetOut(output);
+                }
             }
         }
 

@@ -76,7 +76,7 @@ namespace LANVINOR.Mobile.Droid.Activities
             searchView.QueryTextSubmit += (s, e) =>
             {
                 searchView.ClearFocus();
-                ShowSearch(new SearchResults { Query = e.NewText });
+                ShowSearch(new SearchResults { Query = e.Query });
                 e.Handled = true;
             };
 

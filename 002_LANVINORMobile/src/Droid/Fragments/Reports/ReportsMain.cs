@@ -34,16 +34,17 @@ namespace LANVINOR.Mobile.Droid.Fragments.Reports
         Android.Support.V7.Widget.SearchView searchView;
 
         /// <summary>
-        /// Stays null until the first successful load, and filtering before then would hit a null
-        /// list.
+        /// Stays null until the first successful load, and no filter runs before then.
         /// </summary>
         List<ReportContainer> allReports;
 
         /// <summary>
-        /// Set while a filter runs; keystrokes arriving meanwhile are dropped, so the list can lag
-        /// behind the final query until the next change.
+        /// Set while a filter runs; the last query typed meanwhile is kept in lastQuery and
+        /// filtered when it finishes.
         /// </summary>
         bool isRunning = false;
+
+        string lastQuery;
 
         public override void OnCreate(Bundle savedInstanceState)
         {
@@ -128,7 +129,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Reports
             searchView.QueryTextSubmit += (s, e) => {
                 // Clearing focus hides the keyboard once the user submits.
                 searchView.ClearFocus();
-                UpdateAdapterFromSearchQuery(e.NewText);
+                UpdateAdapterFromSearchQuery(e.Query);
                 e.Handled = true;
             };
 
@@ -149,7 +150,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Reports
         /// </summary>
         private void UpdateAdapterFromSearchQuery(string query)
         {
-            if (!isRunning)
+            lastQuery = query;
+            if (!isRunning && allReports != null)
             {
                 isRunning = true;
                 //Search from within the general search action - This will run for all searches within this fragment except the actual real search speing performed
@@ -176,7 +178,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Reports
                         refined.Add(filtered[i]);
                     }
                 }).ContinueWith((task) => {
-                    (Activity as Activity).RunOnUiThread(() => { m_adapter.Items = refined; m_adapter.NotifyDataSetChanged(); isRunning = false; });
+                    (Activity as Activity).RunOnUiThread(() => { m_adapter.Items = refined; m_adapter.NotifyDataSetChanged(); isRunning = false; if (lastQuery != query) UpdateAdapterFromSearchQuery(lastQuery); });
                 });
             }
         }
@@ -190,7 +192,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Reports
             //Set the Query Submit event listener
             searchView.QueryTextSubmit += (s, e) => {
                 searchView.ClearFocus();
-                UpdateAdapterFromSearchQuery(e.NewText);
+                UpdateAdapterFromSearchQuery(e.Query);
             };
 
             //Set the query text change event
@@ -254,7 +256,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Reports
             Task.Factory
                 .StartNew(() => SharedBackend.Instance.GetReportsDroid(out reports))
                 .ContinueWith((Task<enResult> task) => {
-                    (Activity as Activity).RunOnUiThread(() =>
+                    (Activity as Activity)?.RunOnUiThread(() =>
                     {
                         // Reading Result inside ContinueWith does not block, because the task has
                         // already finished.

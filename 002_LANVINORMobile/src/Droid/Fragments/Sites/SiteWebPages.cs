@@ -157,10 +157,10 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                 LANVINOR.Backend.enResult siteStatusResult = LANVINOR.Backend.Controller.GetSiteConnectionStatus((Activity as SiteActivity).SiteID, out siteConnectionStatus);
 
                 // Menu items can only be changed on the UI thread; a null status leaves the
-                // offline icon as it was.
+                // offline icon as it was, and a menu not made yet leaves it to the timer's checks.
                 Activity.RunOnUiThread(() =>
                 {
-                    if (siteConnectionStatus != null)
+                    if (siteConnectionStatus != null && menu != null)
                     {
                         if (!siteConnectionStatus.Status)
                             menu.FindItem(Resource.Id.siteOfflineAction).SetVisible(true);
@@ -176,7 +176,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             }).ContinueWith(task =>
             {
                 // Finished
-                Activity.RunOnUiThread(() =>
+                Activity?.RunOnUiThread(() =>
                 {
                     // Items is reassigned only on success; on failure the adapter keeps the empty
                     // list it was created with.
@@ -200,15 +200,19 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                             m_updateConnectionStatusTimer = null;
                         }
 
-                        m_updateConnectionStatusTimer = new System.Timers.Timer();
-                        m_updateConnectionStatusTimer.Interval = 5000;
-                        m_updateConnectionStatusTimer.Elapsed += UpdateConnectionTimer_Elapsed;
+                        // A fragment paused meanwhile gets its timer from OnResume instead.
+                        if (IsResumed)
+                        {
+                            m_updateConnectionStatusTimer = new System.Timers.Timer();
+                            m_updateConnectionStatusTimer.Interval = 5000;
+                            m_updateConnectionStatusTimer.Elapsed += UpdateConnectionTimer_Elapsed;
+                        }
 
                         // From here on each tick queries the backend; before the first successful
                         // load the timer ticks without doing any work.
                         ShouldUpdate = true;
 
-                        m_updateConnectionStatusTimer.Start();
+                        m_updateConnectionStatusTimer?.Start();
 
                     }
                     else

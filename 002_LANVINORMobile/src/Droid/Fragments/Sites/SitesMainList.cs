@@ -125,7 +125,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             // continuation, after the call has returned.
             Task.Factory.StartNew(() => Controller.GetSitesConnectionStatus(out sitesConnectionStatus)).ContinueWith(task =>
             {
-                Activity.RunOnUiThread(() =>
+                Activity?.RunOnUiThread(() =>
                 {
                     if (task.Result == enResult.Success)
                     {
@@ -145,7 +145,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             });
             Task.Factory.StartNew(() => SharedBackend.Instance.GetSitesDroid(out items)).ContinueWith(task =>
             {
-                Activity.RunOnUiThread(() =>
+                Activity?.RunOnUiThread(() =>
                 {
                     if (task.Result == enResult.Success)
                     {
@@ -167,13 +167,17 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                             m_updateConnectionStatusTimer = null;
                         }
                      
-                        m_updateConnectionStatusTimer = new System.Timers.Timer();
-                        m_updateConnectionStatusTimer.Interval = 5000;
-                        m_updateConnectionStatusTimer.Elapsed += UpdateConnectionTimer_Elapsed;
+                        // A fragment paused meanwhile gets its timer from OnResume instead.
+                        if (IsResumed)
+                        {
+                            m_updateConnectionStatusTimer = new System.Timers.Timer();
+                            m_updateConnectionStatusTimer.Interval = 5000;
+                            m_updateConnectionStatusTimer.Elapsed += UpdateConnectionTimer_Elapsed;
+                        }
                         // Refreshing is re-enabled here because a drag may have left ShouldUpdate
                         // false.
                         ShouldUpdate = true;
-                        m_updateConnectionStatusTimer.Start();
+                        m_updateConnectionStatusTimer?.Start();
                     }
                     else
                     {
@@ -330,10 +334,12 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
         private List<SiteListItem> allSites;
 
         /// <summary>
-        /// Guards against overlapping filter tasks; a query typed while one runs is dropped rather
-        /// than queued.
+        /// Guards against overlapping filter tasks; the last query typed while one runs is kept in
+        /// lastQuery and filtered when it finishes.
         /// </summary>
         private bool isRunning;
+
+        private string lastQuery;
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
         {
@@ -354,7 +360,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             searchView.QueryTextSubmit += (s, e) =>
             {
                 searchView.ClearFocus();
-                UpdateAdapterFromSearchQuery(e.NewText);
+                UpdateAdapterFromSearchQuery(e.Query);
                 e.Handled = true;
 
             };
@@ -371,7 +377,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             searchView.QueryTextSubmit += (s, e) =>
             {
                 searchView.ClearFocus();
-                UpdateAdapterFromSearchQuery(e.NewText);
+                UpdateAdapterFromSearchQuery(e.Query);
 
             };
             searchView.QueryTextChange += (s, e) =>
@@ -394,7 +400,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
         /// </summary>
         private void UpdateAdapterFromSearchQuery(string query)
         {
-            if (!isRunning)
+            lastQuery = query;
+            if (!isRunning && allSites != null)
             {
                 isRunning = true;
                 List<SiteListItem> filtered = new List<SiteListItem>();
@@ -429,6 +436,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                          // Cleared on the UI thread only after the adapter has been swapped, so
                          // the next query always filters from allSites, not from a partial result.
                          isRunning = false;
+                         if (lastQuery != query)
+                             UpdateAdapterFromSearchQuery(lastQuery);
                      });
                  });
 
