@@ -56,6 +56,14 @@ namespace AndroidDevice
             return Press(target);
         });
 
+        /// <summary>A drag on the view that an outer list takes over: the view gets the finger down and moving, then a cancel.</summary>
+        public void Drag(string id, int index = 0) => Command(() =>
+        {
+            var v = Need(id, index);
+            foreach (var a in new[] { MotionEventActions.Down, MotionEventActions.Move, MotionEventActions.Cancel }) v.DispatchTouch(new MotionEvent(a, 0, 0));
+            return true;
+        });
+
         /// <summary>Sets the open time or date dialog's picker: "HH:mm" or "yyyy-MM-dd".</summary>
         public void Pick(string value) => Command(() =>
         {

@@ -7,7 +7,7 @@ namespace AndroidDevice
 {
     static class Program
     {
-        const string Help = "commands: tap ID [N] | tap LISTID N [CHILDID] | type ID TEXT | enter ID | pick HH:mm|yyyy-MM-dd | search TEXT | submit TEXT | refresh ID | scroll LISTID | swipe LISTID N [end] | menu ID | back | dialog BUTTON|N | wait [MS] | screen | quit";
+        const string Help = "commands: tap ID [N] | tap LISTID N [CHILDID] | type ID TEXT | enter ID | pick HH:mm|yyyy-MM-dd | search TEXT | submit TEXT | refresh ID | scroll LISTID | swipe LISTID N [end] | drag ID [N] | menu ID | back | dialog BUTTON|N | wait [MS] | screen | quit";
 
         static int Main(string[] args)
         {
@@ -41,6 +41,7 @@ namespace AndroidDevice
                         case "refresh": phone.Refresh(p[1]); break;
                         case "scroll": phone.ScrollToEnd(p[1]); break;
                         case "swipe": var w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries); phone.Swipe(w[1], int.Parse(w[2]), w.Length > 3 && w[3] == "end"); break;
+                        case "drag": phone.Drag(p[1], p.Length > 2 ? int.Parse(p[2]) : 0); break;
                         case "back": phone.Back(); break;
                         case "dialog": phone.Dialog(line.Trim().Substring(6).Trim()); break;
                         case "wait": phone.Wait(p.Length > 1 ? int.Parse(p[1]) : 500); break;

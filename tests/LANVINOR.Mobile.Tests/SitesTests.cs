@@ -81,5 +81,21 @@ namespace LANVINOR.Mobile.Tests
                 Assert.True(phone.WaitFor(() => phone.CurrentActivity.Title == "Riverside Dairy"));
             }
         }
+
+        [Fact]
+        public void NestedList_ADragTheOuterListTakesOver_LetsThePageUpdateAgain()
+        {
+            using (Phone phone = OpenPage(1, 7, "\"Wash Steps\""))
+            {
+                int hours = 12;
+                foreach (string list in new[] { "recyclerView", "ValueRecyclerView", "multivalueRecyclerView" })
+                {
+                    phone.Drag(list);
+                    Assert.Equal(enResult.Success, Controller.SetWebPointValue(1, 120, (++hours).ToString(), out Guid request));
+                    Assert.True(phone.WaitFor("\"" + hours + "h\"", 10000), list);
+                }
+                Controller.SetWebPointValue(1, 120, "12", out _);
+            }
+        }
     }
 }

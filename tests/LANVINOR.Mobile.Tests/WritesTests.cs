@@ -71,5 +71,21 @@ namespace LANVINOR.Mobile.Tests
                 Assert.Contains("\"0.5°C\"", phone.Screen());
             }
         }
+
+        [Fact]
+        public void ValuesOfATableWithoutHeadings_OpenTheirWriteUnderTheRowsName()
+        {
+            using (Phone phone = SitesTests.OpenPage(1, 7, "\"Wash Steps\""))
+            {
+                phone.Tap("value1Tv");
+                Assert.Contains("WriteTitle TextView \"Rinse\"", phone.Screen());
+                phone.Dialog("CANCEL");
+                phone.Tap("value2Tv");
+                Assert.Contains("WriteTitle TextView \"Rinse\"", phone.Screen());
+                phone.Dialog("CANCEL");
+                phone.TapRow("multivalueRecyclerView", 0, "value");
+                Assert.Contains("WriteTitle TextView \"Main wash\"", phone.Screen());
+            }
+        }
     }
 }

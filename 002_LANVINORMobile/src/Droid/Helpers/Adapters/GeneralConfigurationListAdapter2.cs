@@ -643,7 +643,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 /// </summary>
                 public bool OnTouch(View v, MotionEvent e)
                 {
-                    if (e.Action == MotionEventActions.Up)
+                    if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel)
                     {
                         RecyclerView view = v as RecyclerView;
                         int horizontalScrollOffset = view.ComputeHorizontalScrollOffset();
@@ -653,7 +653,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                         adapter.SavedConfigWidgetScrollPositions[widgetIndex][index] = horizontalScrollOffset;
                         // Updates are blocked while a finger is down, so a refresh cannot rebind
                         // the row in the middle of a scroll. They are allowed again once the
-                        // finger lifts.
+                        // finger lifts or the outer list takes the gesture (a cancel).
                         siteWidgets.ShouldUpdate = true;
                     }
                     else

@@ -547,14 +547,14 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
             void ValueItem_Click(object sender, EventArgs e)
             {
-                // Uses the first heading and the first column of the row bound most recently. The
-                // heading list must not be empty, or this throws.
-                attributedAdapter.WriteValue(attributedItemHelper.ColumnItems[0].Point, attributedItemHelper.HeadingNames[0] + " - " + attributedItemHelper.ColumnHeader);
+                // Uses the first heading, when the table has one, and the first column of the row
+                // bound most recently.
+                attributedAdapter.WriteValue(attributedItemHelper.ColumnItems[0].Point, (attributedItemHelper.HeadingNames.Count > 0 ? attributedItemHelper.HeadingNames[0] + " - " : "") + attributedItemHelper.ColumnHeader);
             }
 
             void ValueItem2_Click(object sender, EventArgs e)
             {
-                attributedAdapter.WriteValue(attributedItemHelper.ColumnItems[1].Point, attributedItemHelper.HeadingNames[1] + " - " + attributedItemHelper.ColumnHeader);
+                attributedAdapter.WriteValue(attributedItemHelper.ColumnItems[1].Point, (attributedItemHelper.HeadingNames.Count > 1 ? attributedItemHelper.HeadingNames[1] + " - " : "") + attributedItemHelper.ColumnHeader);
             }
 
             public void UpdateViewHolder(CustomListItem itemHelper, Activity context, SiteWidgetAdapter siteAdapter, SiteWidgets siteWidgets, int index, int widgetIndex, GeneralCustomListAdapter adapter)
@@ -630,7 +630,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                         var multivalueAdapter = new MultipleCustomItemAdapter(context, siteAdapter, itemHelper.ColumnItems, itemHelper.HeadingNames, siteWidgets);
                         multivalueAdapter.ValueClick += (s, e) =>
                         {
-                            siteAdapter.WriteValue(itemHelper.ColumnItems[e].Point, itemHelper.HeadingNames[e] + " - " + itemHelper.ColumnHeader);
+                            siteAdapter.WriteValue(itemHelper.ColumnItems[e].Point, (e < itemHelper.HeadingNames.Count ? itemHelper.HeadingNames[e] + " - " : "") + itemHelper.ColumnHeader);
                         };
                         RecyclerView.SetAdapter(multivalueAdapter);
                         break;
@@ -742,13 +742,14 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     this.siteWidgets = siteWidgets;
                 }
                 /// <summary>
-                /// On finger-up, store the horizontal offset of the inner list under
-                /// [widgetIndex][index] and allow updates. During other touch phases, updates are
-                /// paused so a refresh does not jump the list while it is being dragged.
+                /// On finger-up, or a cancel when the outer list takes the gesture, store the
+                /// horizontal offset of the inner list under [widgetIndex][index] and allow updates.
+                /// During other touch phases, updates are paused so a refresh does not jump the list
+                /// while it is being dragged.
                 /// </summary>
                 public bool OnTouch(View v, MotionEvent e)
                 {
-                    if (e.Action == MotionEventActions.Up)
+                    if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel)
                     {
                         RecyclerView recyclerView = v as RecyclerView;
                         int scrollPosition = recyclerView.ComputeHorizontalScrollOffset();

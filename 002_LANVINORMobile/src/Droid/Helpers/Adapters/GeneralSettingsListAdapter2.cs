@@ -447,13 +447,14 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 }
 
                 /// <summary>
-                /// On finger up, the horizontal offset of the nested list is saved per widget and
-                /// row so it can be restored later. ShouldUpdate is set to true only then and
-                /// cleared during any other touch action, so refreshes wait until the gesture ends.
+                /// On finger up, or a cancel when the parent list takes the gesture, the horizontal
+                /// offset of the nested list is saved per widget and row so it can be restored
+                /// later. ShouldUpdate is set to true only then and cleared during any other touch
+                /// action, so refreshes wait until the gesture ends.
                 /// </summary>
                 public bool OnTouch(View v, MotionEvent e)
                 {
-                    if (e.Action == MotionEventActions.Up)
+                    if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel)
                     {
                         RecyclerView recyclerView = v as RecyclerView;
 
