@@ -73,17 +73,17 @@ namespace LANVINOR.Mobile.Tests
         }
 
         [Fact]
-        public void ValuesOfATableWithoutHeadings_OpenTheirWriteUnderTheRowsName()
+        public void ValuesPastATablesHeadings_OpenTheirWriteUnderTheRowsName()
         {
             using (Phone phone = SitesTests.OpenPage(1, 7, "\"Wash Steps\""))
             {
                 phone.Tap("value1Tv");
-                Assert.Contains("WriteTitle TextView \"Rinse\"", phone.Screen());
+                Assert.Contains("WriteTitle TextView \"Rate - Rinse\"", phone.Screen());
                 phone.Dialog("CANCEL");
                 phone.Tap("value2Tv");
                 Assert.Contains("WriteTitle TextView \"Rinse\"", phone.Screen());
                 phone.Dialog("CANCEL");
-                phone.TapRow("multivalueRecyclerView", 0, "value");
+                phone.TapRow("multivalueRecyclerView", 2, "value");
                 Assert.Contains("WriteTitle TextView \"Main wash\"", phone.Screen());
             }
         }

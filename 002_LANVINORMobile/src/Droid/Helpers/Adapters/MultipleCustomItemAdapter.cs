@@ -50,8 +50,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
         }
 
         /// <summary>
-        /// Only Items decides the count, so Headings, when non-empty, must have at least as many
-        /// entries or the Headings[position] lookup in binding throws.
+        /// Only Items decides the count; a cell past the last heading shows an empty heading.
         /// </summary>
         public override int ItemCount
         {
@@ -68,11 +67,11 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             var item = Items[position];
 
             // Headings is treated as all-or-nothing: any heading at all means every cell shows
-            // one, and an empty list hides them all.
+            // one (empty past the last heading), and an empty list hides them all.
             if (Headings.Count > 0)
             {
                 viewHolder.Header.Visibility = ViewStates.Visible;
-                viewHolder.Header.Text = Headings[position];
+                viewHolder.Header.Text = position < Headings.Count ? Headings[position] : "";
 
                 var parmas = viewHolder.ValueContainer.LayoutParameters as LinearLayout.LayoutParams;
 
