@@ -179,14 +179,17 @@ namespace Android.Support.V7.Widget
 
         internal void Bind()
         {
+            var laidOut = Holders.ToList();
             RemoveAllViews();
             Holders.Clear();
             for (int i = 0; adapter != null && i < adapter.ItemCount; i++)
             {
-                var h = adapter.OnCreateViewHolder(this, adapter.GetItemViewType(i));
-                // A real list rebinds holders it has laid out; each here is new, so it is measured first.
+                int type = adapter.GetItemViewType(i);
+                // A real list rebinds the holder it has laid out in a row when the row keeps its type.
+                var h = i < laidOut.Count && laidOut[i].ItemViewType == type ? laidOut[i] : adapter.OnCreateViewHolder(this, type);
                 h.ItemView.Find(v => { v.Measure(0, 0); return false; });
                 h.AdapterPosition = i;
+                h.ItemViewType = type;
                 Holders.Add(h);
                 adapter.OnBindViewHolder(h, i);
                 if (h.ItemView.Parent == null) AddView(h.ItemView);
@@ -213,6 +216,7 @@ namespace Android.Support.V7.Widget
             protected ViewHolder(global::Android.Views.View itemView) { ItemView = itemView; }
             public global::Android.Views.View ItemView { get; }
             public int AdapterPosition { get; internal set; } = -1;
+            public int ItemViewType { get; internal set; }
         }
     }
 

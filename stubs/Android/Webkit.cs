@@ -30,6 +30,8 @@ namespace Android.Webkit
         public WebSettings Settings { get; } = new WebSettings();
         /// <summary>The URL last loaded, for the phone's screen.</summary>
         internal string Url;
+        /// <summary>The script last run on the page, for the phone's screen.</summary>
+        internal string Script;
         public void SetWebViewClient(WebViewClient c) => client = c;
         public void SetWebChromeClient(WebChromeClient c) => chrome = c;
 
@@ -37,8 +39,9 @@ namespace Android.Webkit
         /// script on the page loaded, which stays.</summary>
         public void LoadUrl(string url)
         {
-            if (url.StartsWith("javascript:")) return;
+            if (url.StartsWith("javascript:")) { Script = url.Substring("javascript:".Length); return; }
             Url = url;
+            Script = null;
             Runtime.Device.Ui.Post(() =>
             {
                 chrome?.OnProgressChanged(this, 100);

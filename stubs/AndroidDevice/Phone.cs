@@ -257,7 +257,7 @@ namespace AndroidDevice
             if (text != null) s.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
             if (v is ImageView i && i.ImageResource != 0) s.Append(" src=").Append(Name(i.ImageResource));
             if (v is ImageView b && b.Bitmap != null) s.Append(" bitmap ").Append(b.Bitmap.Width).Append('x').Append(b.Bitmap.Height);
-            if (v is Android.Webkit.WebView w) s.Append(" url=").Append(w.Url);
+            if (v is Android.Webkit.WebView w) s.Append(" url=").Append(w.Url).Append(w.Script == null ? "" : " script=" + w.Script);
             if (v is TimePicker tp) s.Append(' ').Append(tp.Hour.ToString("00")).Append(':').Append(tp.Minute.ToString("00"));
             if (v is DatePicker dp) s.Append(' ').Append(dp.Year).Append('-').Append((dp.Month + 1).ToString("00")).Append('-').Append(dp.DayOfMonth.ToString("00"));
             if (v.BackgroundResource != 0) s.Append(" bg=").Append(Name(v.BackgroundResource));

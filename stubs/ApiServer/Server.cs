@@ -40,6 +40,7 @@ namespace LANVINOR.ApiServer
             var tokens = new Dictionary<string, JsonObject>(); // request token -> user it was validated for (null before)
             var sessions = new Dictionary<string, Session>();
             var writes = new Dictionary<string, string>();     // write request id -> when it was written
+            var refused = new Dictionary<string, string>();    // write request id -> why the controller refused it
             var gate = new SemaphoreSlim(1);
 
             WebApplicationBuilder builder = WebApplication.CreateBuilder();
@@ -173,14 +174,18 @@ namespace LANVINOR.ApiServer
                 if (point == null) return Results.NotFound();
                 // An offline site's controller cannot be reached: its write stays pending.
                 bool online = data["sites_connection_status"].AsArray().Any(c => (int)c["siteId"] == s && (bool)c["status"]);
-                if (online) point["value"] = Written(point, (string)body["value"]);
+                // The controller refuses a value its point cannot hold: an integer that is not a whole 32-bit number.
+                bool refuse = (string)point["type"] == "integer" && !int.TryParse((string)body["value"], out _);
+                if (online && !refuse) point["value"] = Written(point, (string)body["value"]);
                 string id = Guid.NewGuid().ToString();
+                if (refuse) refused[id] = "The value is out of range for this point.";
                 writes[id] = online ? Timestamp(DateTimeOffset.UtcNow.ToUnixTimeSeconds()) : null;
                 return Ok(new JsonObject { ["write_request_id"] = id });
             });
             api.MapGet("site/{s}/web_points/writeresults/{p}/{id}", (string id) => !writes.TryGetValue(id, out string written) ? Results.NotFound()
                 : written == null ? Ok(new JsonObject { ["write_status"] = "pending" })
-                : Ok(new JsonObject { ["write_status"] = "completed", ["write_timestamp"] = written, ["write_result"] = new JsonObject { ["status"] = "success", ["error_message"] = "" } }));
+                : Ok(new JsonObject { ["write_status"] = "completed", ["write_timestamp"] = written, ["write_result"] = refused.TryGetValue(id, out string why)
+                    ? new JsonObject { ["status"] = "failed", ["error_message"] = why } : new JsonObject { ["status"] = "success", ["error_message"] = "" } }));
             api.MapDelete("site/{s}/web_points/writeresults/{p}/{id}", (string id) => writes.Remove(id) ? Ok() : Results.NotFound());
 
             api.MapGet("site/{s}/web_transformed_values/settings", (int s) => Ok(new JsonObject { ["web_transformed_values"] = Pick(List(s, "web_transformed_values"), "id", "type", "settings") }));

@@ -68,5 +68,25 @@ namespace LANVINOR.Mobile.Tests
                 }
             }
         }
+
+        [Fact]
+        public void RealView_ZoomsItsPageToTheCard_AndOpensOnceAfterTheCardIsBoundAgain()
+        {
+            using (Phone phone = OpenCameras())
+            {
+                // The 1080 px card shows the real view's 800 px page.
+                Assert.True(phone.WaitFor("script=document.body.style.zoom = 1.35;"));
+
+                // Back from the Ubiquiti camera, the list binds its cards again.
+                phone.Tap("camera_layout");
+                Assert.True(phone.WaitFor("imageView1 ImageView bitmap"));
+                phone.Back();
+                Assert.True(phone.WaitFor("\"Calf Shed\""));
+                phone.Tap("RealViewWebView", 0);
+                Assert.True(phone.WaitFor("[RealViewGeneralActivity] Shed Layout"));
+                phone.Back();
+                Assert.True(phone.WaitFor("\"Calf Shed\""));
+            }
+        }
     }
 }

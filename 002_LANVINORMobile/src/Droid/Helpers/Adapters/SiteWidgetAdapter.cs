@@ -404,8 +404,10 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
                         // Only the finger-up action counts as a click, so a single tap opens the
                         // camera once. AdapterPosition is read at touch time, so it follows moved
-                        // items.
-                        daHolder.WebView.Touch += (object s, View.TouchEventArgs e) =>
+                        // items. The previous bind's handler is removed, so a rebound holder
+                        // keeps one.
+                        daHolder.WebView.Touch -= daHolder.TouchHandler;
+                        daHolder.TouchHandler = (object s, View.TouchEventArgs e) =>
                         {
                             var motionEvent = e.Event;
                             if (motionEvent.Action == MotionEventActions.Up)
@@ -413,6 +415,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 OnDahuaFixedCameraClick(daHolder.AdapterPosition);
                             }
                         };
+                        daHolder.WebView.Touch += daHolder.TouchHandler;
 
                         var screenWidth = m_context.Resources.DisplayMetrics.WidthPixels;
 
@@ -449,7 +452,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                         ptzHolder.WebView.Settings.LoadWithOverviewMode = true;
                         ptzHolder.WebView.Settings.UseWideViewPort = true;
 
-                        ptzHolder.WebView.Touch += (object s, View.TouchEventArgs e) =>
+                        ptzHolder.WebView.Touch -= ptzHolder.TouchHandler;
+                        ptzHolder.TouchHandler = (object s, View.TouchEventArgs e) =>
                         {
                             var motionEvent = e.Event;
                             if (motionEvent.Action == MotionEventActions.Up)
@@ -457,6 +461,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 OnDahuaPTZCameraClick(ptzHolder.AdapterPosition);
                             }
                         };
+                        ptzHolder.WebView.Touch += ptzHolder.TouchHandler;
 
                         var PTZscreenWidth = m_context.Resources.DisplayMetrics.WidthPixels;
 
@@ -507,7 +512,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                         // The cache is turned off so each load fetches the current real view page.
                         realHolder.WebView.Settings.CacheMode = CacheModes.NoCache;
 
-                        realHolder.WebView.Touch += (object s, View.TouchEventArgs e) =>
+                        realHolder.WebView.Touch -= realHolder.TouchHandler;
+                        realHolder.TouchHandler = (object s, View.TouchEventArgs e) =>
                         {
                             var motionEvent = e.Event;
                             if (motionEvent.Action == MotionEventActions.Up)
@@ -515,6 +521,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 OnRealViewGeneralClick(realHolder.AdapterPosition);
                             }
                         };
+                        realHolder.WebView.Touch += realHolder.TouchHandler;
 
                         Task.Factory.StartNew(() =>
                         {
@@ -585,8 +592,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                         string backArrow = "◀";
                         string forwardArrow = "▶";
 
-                        // The 24-hour menu item starts out checked on every bind.
-                        quickHolder.timelineMenuID = Resource.Id.quick_graph_last_24_hours;
+                        // The menu item is reset on every bind, so the popup checks the default
+                        // for the graph's type.
+                        quickHolder.timelineMenuID = -1;
                         switch (quickGraphSettings.Type)
                         {
                             // SpanType is a span code that GlobalHelperMethods turns into a time
@@ -613,9 +621,6 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                         // The first window ends now, so Next stays disabled after this load.
                         quickHolder.nextShouldStayDisabled = true;
                         LoadDataChart(quickHolder, quickGraphSettings, then, now);
-
-                        quickHolder.Previous.Text = backArrow + " Back 1 Day";
-                        quickHolder.Next.Text = "Forward 1 Day " + forwardArrow;
 
                         // Old handlers are removed before new ones are added. A recycled holder
                         // would otherwise fire the previous widget's handlers as well.
@@ -662,7 +667,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                     break;
                             }
 
-                            // This fallback only runs when timelineMenuID was never set. It picks
+                            // This fallback runs until a range is chosen after the bind. It picks
                             // the same default as the first load.
                             if (quickHolder.timelineMenuID == -1)
                             {
@@ -1236,9 +1241,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                     day = DateTime.Now.Day;
                                 }
 
-                                // Building the date throws if the combined parts do not form a
-                                // real day, such as a stored Day 31 with a month that has 30 days.
-                                CreateDateWrite((m_context as SiteActivity).SiteID, pointWidget.WebPointID, title, new DateTime(year, month, day));
+                                // The day is kept within the month, so a stored Day 31 with a month
+                                // that has 30 days gives the 30th.
+                                CreateDateWrite((m_context as SiteActivity).SiteID, pointWidget.WebPointID, title, new DateTime(year, month, Math.Min(day, DateTime.DaysInMonth(year, month))));
                                 break;
                             case enWebPointType.TimeString:
                                 TimeStringWebPointSettings timeStringPointSettings = (TimeStringWebPointSettings)webPointSettings;
@@ -1295,6 +1300,10 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 });
 
                                 AlertDialog alertSet = alert.Create();
+                                alertSet.CancelEvent += (s, e) =>
+                                {
+                                    StartUpdateTimer();
+                                };
                                 alertSet.Show();
                                 break;
                         }
@@ -1525,10 +1534,10 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     msString = milliseconds.Text;
                 }
 
-                // Builds H:M:S.ms with a trailing "0" appended after the milliseconds text. For
-                // example, hours "01", minutes "30", seconds "05" and ms "12" give "01:30:05.120".
+                // Builds H:M:S.ms with the milliseconds text padded to three digits. For example,
+                // hours "01", minutes "30", seconds "05" and ms "12" give "01:30:05.012".
                 // Units that are switched off stay "00".
-                string val = String.Format("{0}:{1}:{2}.{3}0", hourString, minString, secString, msString);
+                string val = String.Format("{0}:{1}:{2}.{3}", hourString, minString, secString, msString.PadLeft(3, '0'));
                 SetPointValue(siteID, pointID, val);
             });
 
@@ -1725,6 +1734,10 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     });
 
                     AlertDialog alert2 = inValidAlert.Create();
+                    alert2.CancelEvent += (s, e) =>
+                    {
+                        StartUpdateTimer();
+                    };
                     alert2.Show();
                 }
             });
@@ -1788,7 +1801,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                             {
                                 Controller.GetWebPointWriteResult(siteID, pointID, requestID, out WebPointWriteResult response);
 
-                                if (response.Status == WebPointWriteResult.enWriteStatus.Completed)
+                                // A failed poll gives no response and counts as still pending.
+                                if (response?.Status == WebPointWriteResult.enWriteStatus.Completed)
                                 {
                                     success = response.Result == true;
                                     errorMessage = response.ErrorMessage;
@@ -2032,7 +2046,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             private Android.Util.DisplayMetrics metrics;
             /// <summary>
             /// Holds the most recent scale reported by OnScaleChanged, and OnPageFinished reads it.
-            /// It is 0 until the first scale change arrives.
+            /// It is the scale passed in until the first scale change arrives.
             /// </summary>
             private float latestScale;
 
@@ -2042,6 +2056,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 this.x = x;
                 this.y = y;
                 this.scale = scale;
+                latestScale = scale;
                 layout = loading;
                 bar = loadingBar;
             }
@@ -2077,7 +2092,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 // divided by the widget's own width. For example, a 1080 px view at scale 1.0
                 // showing a 1920-wide widget gives 1080 / 1 / 1920 = 0.5625, which shrinks the
                 // page body to fit the card. If OnScaleChanged has not fired yet, latestScale is
-                // still 0 and the division gives infinity.
+                // still the scale passed in.
                 float zoom = this.x / latestScale / this.y;
                 // Applying zoom through injected script only has an effect because
                 // JavaScriptEnabled is turned on before this client is attached in the real view
@@ -2626,8 +2641,11 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 ClearSeries();
 
                 // The current height is saved before it is set to 0, so Show can restore it on a
-                // later bind of the same holder.
-                backupHeight = base.ItemView.LayoutParameters.Height;
+                // later bind of the same holder. A holder already hidden keeps the height it saved.
+                if (!isHidden)
+                {
+                    backupHeight = base.ItemView.LayoutParameters.Height;
+                }
 
                 base.ItemView.LayoutParameters.Height = 0;
                 base.ItemView.RequestLayout();
@@ -2763,6 +2781,11 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             public TextView Title;
 
             /// <summary>
+            /// The touch handler of the web view, kept so the next bind can remove it.
+            /// </summary>
+            public EventHandler<View.TouchEventArgs> TouchHandler;
+
+            /// <summary>
             /// The loading layout of this holder.
             /// </summary>
             public LinearLayout LoadingLayout;
@@ -2806,6 +2829,11 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             /// The title of this holder.
             /// </summary>
             public TextView Title;
+
+            /// <summary>
+            /// The touch handler of the web view, kept so the next bind can remove it.
+            /// </summary>
+            public EventHandler<View.TouchEventArgs> TouchHandler;
 
             /// <summary>
             /// Initializes a new instance of <see cref="T:LANVINOR.Mobile.Droid.Helpers.Adapters.SiteWidgetAdapter+DahuaFixedCameraViewHolder"/> class.
