@@ -595,6 +595,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                         // The menu item is reset on every bind, so the popup checks the default
                         // for the graph's type.
                         quickHolder.timelineMenuID = -1;
+                        // One day is the labels' default; the switch sets each type's own.
+                        quickHolder.Previous.Text = backArrow + " Back 1 Day";
+                        quickHolder.Next.Text = "Forward 1 Day " + forwardArrow;
                         switch (quickGraphSettings.Type)
                         {
                             // SpanType is a span code that GlobalHelperMethods turns into a time
