@@ -276,8 +276,13 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             {
                 System.Console.WriteLine(exeption.Message);
             } finally {
-                if (m_updateConnectionStatusTimer != null)
-                    m_updateConnectionStatusTimer.Start();
+                // The check and restart run on the UI thread, where OnPause and LoadSiteItems
+                // dispose and null the timer.
+                Activity?.RunOnUiThread(() =>
+                {
+                    if (m_updateConnectionStatusTimer != null)
+                        m_updateConnectionStatusTimer.Start();
+                });
             }
 
            

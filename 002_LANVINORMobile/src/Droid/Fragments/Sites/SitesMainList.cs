@@ -230,10 +230,15 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             }
             finally
             {
-                if(m_updateConnectionStatusTimer != null)
+                // The check and restart run on the UI thread, where OnPause and LoadSites dispose
+                // and null the timer.
+                Activity?.RunOnUiThread(() =>
                 {
-                    m_updateConnectionStatusTimer.Start();
-                }
+                    if(m_updateConnectionStatusTimer != null)
+                    {
+                        m_updateConnectionStatusTimer.Start();
+                    }
+                });
             }
         }
 
