@@ -1,5 +1,5 @@
 // Stand-in for the remote API server, which commands the sites' controllers and cannot be had here.
-// It serves the REST calls of 001_LANVINORBackend's Controller (see docs/api.md) and the app's own
+// It serves the REST calls of LANVINOR.Backend's Controller (see docs/api.md) and the app's own
 // (reports, events, timeline), and the snapshots of the cameras behind the sites' remote units, on
 // 127.0.0.1, from memory, seeded from data.json beside it.
 using System.Globalization;
