@@ -204,7 +204,7 @@ namespace LANVINOR.ApiServer
             api.MapGet("site/{s}/packhouse/packrun_reports/{id}", (int s, Guid id) =>
                 List(s, "packrun_reports").FirstOrDefault(r => Guid.Parse((string)r["id"]) == id) is JsonNode report ? Ok(new JsonObject { ["packrun_report"] = report.DeepClone() }) : Results.NotFound());
 
-            // The app's own calls (002_LANVINORMobile's SharedBackend): reports, events and the timeline.
+            // The app's own calls (LANVINOR.Mobile's SharedBackend): reports, events and the timeline.
             api.MapGet("reports", () => Ok(new JsonObject { ["report_types"] = data["report_types"].DeepClone() }));
             api.MapGet("events", () => Ok(new JsonObject { ["events"] = data["events"].DeepClone() }));
             // The newest items at or before `before` (Unix seconds), newest first, at most `max`.
