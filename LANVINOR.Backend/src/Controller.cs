@@ -99,7 +99,7 @@ namespace LANVINOR.Backend
 		private static Dictionary<int/*SiteID*/, Dictionary<string/*Category-Identifier*/, DateTime?>> m_lastWebTransformedValuesUpdate;
 		private static object m_lastWebTransformedValuesUpdateLock = new object();
 
-		private static Dictionary<int/*SiteID*/, Dictionary<int/*WebTransformedValueID*/, WebQuickGraphSettings>> m_webQuickGraphSettings;
+		private static Dictionary<int/*SiteID*/, Dictionary<int/*WebQuickGraphID*/, WebQuickGraphSettings>> m_webQuickGraphSettings;
 		private static object m_webQuickGraphSettingsLock = new object();
 
 		private static Dictionary<int/*SiteID*/, DateTime?> m_lastWebQuickGraphSettingsUpdate;
