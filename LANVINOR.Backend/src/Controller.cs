@@ -700,8 +700,6 @@ namespace LANVINOR.Backend
 
 			if (IsSessionReady)
 			{
-				result = enResult.GeneralFailure;
-
 				result = getSitesConnectionStatus(out sitesConnectionStatus);
 
 				if (result == enResult.Success)
@@ -1609,8 +1607,6 @@ namespace LANVINOR.Backend
 
 			if (IsSessionReady)
 			{
-				result = enResult.GeneralFailure;
-
 				result = getWebQuickGraphData(siteid, graphid, maximumpoints, null, null, out webquickgraph);
 			}
 
@@ -1628,8 +1624,6 @@ namespace LANVINOR.Backend
 
 			if (IsSessionReady)
 			{
-				result = enResult.GeneralFailure;
-
 				result = getWebQuickGraphData(siteid, graphid, maximumpoints, start, end, out webquickgraph);
 			}
 
@@ -1876,8 +1870,6 @@ namespace LANVINOR.Backend
 
 			if (IsSessionReady)
 			{
-				result = enResult.GeneralFailure;
-
 				result = getPackhousePackrunReport(siteid, packrunId, out packrunreport);				
 			}
 
