@@ -123,7 +123,7 @@ namespace LANVINOR.Backend.Objects.WebQuickGraphs
         {
             m_id = id;
 
-            if (data != null && data != null && data.Count >= 1)
+            if (data != null && data.Count >= 1)
             {
                 if (data["min_resolution"] != null && data["min_resolution"] is JValue)
                 {
