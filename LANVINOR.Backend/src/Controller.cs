@@ -1774,7 +1774,7 @@ namespace LANVINOR.Backend
         {
             readpoint = null;
             List<int> pointids = new List<int>() { pointid };
-            Dictionary<int, ReadPoint> temppoints = new Dictionary<int, ReadPoint>();
+            Dictionary<int, ReadPoint> temppoints;
 
             enResult result = GetReadPoints(siteid, pointids, force, out temppoints);
 
