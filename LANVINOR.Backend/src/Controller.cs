@@ -63,7 +63,7 @@ namespace LANVINOR.Backend
 		/// </summary>
 		private static Dictionary<int/*SiteID*/, Dictionary<string/*Category-Identifier*/, WebPage>> m_webPages;
 		private static Dictionary<int/*SiteID*/, Dictionary<string/*Category*/, WebPageCategory>> m_webPageCategories;
-		private static object m_webPageLocks = new object();
+		private static object m_webPagesLock = new object();
 		private static object m_webPageCategoriesLock = new object();
 
 		private static Dictionary<int/*SiteID*/, DateTime?> m_lastWebPagesUpdate;
@@ -831,7 +831,7 @@ namespace LANVINOR.Backend
 							m_lastWebPagesUpdate[siteid] = DateTime.Now;
 						}
 
-						lock (m_webPageLocks)
+						lock (m_webPagesLock)
 						{
 							if (m_webPages.ContainsKey(siteid))
 							{
@@ -857,7 +857,7 @@ namespace LANVINOR.Backend
 					}
 					else
 					{
-						lock (m_webPageLocks)
+						lock (m_webPagesLock)
 						{
 							if (m_webPages.ContainsKey(siteid))
 							{
@@ -876,7 +876,7 @@ namespace LANVINOR.Backend
 				}
 				else
 				{
-					lock (m_webPageLocks)
+					lock (m_webPagesLock)
 					{
 						if (m_webPages.ContainsKey(siteid))
 						{
@@ -954,7 +954,7 @@ namespace LANVINOR.Backend
 							m_lastWebPageWidgetsUpdate[siteid][category + "-" + identifier] = DateTime.Now;
 						}
 
-						lock (m_webPageLocks)
+						lock (m_webPagesLock)
 						{
 							// Only a page already known from GetWebPages is replaced. A page
 							// fetched here for an unknown key is returned to the caller but not
@@ -982,7 +982,7 @@ namespace LANVINOR.Backend
 					}
 					else
 					{
-						lock (m_webPageLocks)
+						lock (m_webPagesLock)
 						{
 							if (m_webPages.ContainsKey(siteid) && m_webPages[siteid].ContainsKey(category + "-" + identifier))
 							{
@@ -1001,7 +1001,7 @@ namespace LANVINOR.Backend
 				}
 				else
 				{
-					lock (m_webPageLocks)
+					lock (m_webPagesLock)
 					{
 						if (m_webPages.ContainsKey(siteid) && m_webPages[siteid].ContainsKey(category + "-" + identifier))
 						{
@@ -1906,7 +1906,7 @@ namespace LANVINOR.Backend
 				m_lastSitesUpdate = DateTime.MinValue;
 			}
 
-			lock (m_webPageLocks)
+			lock (m_webPagesLock)
 			{
 				m_webPages = new Dictionary<int, Dictionary<string, WebPage>>();
 			}
