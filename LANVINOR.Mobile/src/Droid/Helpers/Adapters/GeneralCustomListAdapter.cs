@@ -282,7 +282,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
                 // Html.FromHtml with flags exists only from API 24; older devices use the
                 // single-argument overload.
-                if ((int)global::Android.OS.Build.VERSION.SdkInt >= 24)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     buttonHolder.ButtonValue.TextFormatted = Html.FromHtml(value, FromHtmlOptions.ModeLegacy);
                 }
@@ -341,7 +341,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 }
                 textHolder.Value.SetTextColor(color);
 
-                if ((int)global::Android.OS.Build.VERSION.SdkInt >= 24)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     textHolder.ValueBG.TextFormatted = Html.FromHtml(value, FromHtmlOptions.ModeLegacy);
                     textHolder.Value.TextFormatted = Html.FromHtml(value, FromHtmlOptions.ModeLegacy);
@@ -366,7 +366,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             WidgetHelper.GetWidgetValueItem(element, m_context, m_adapter, siteWidgets, out value, out isClickable, out color, out flagDrawable);
 
             button.SetTextColor(color);
-            if ((int)global::Android.OS.Build.VERSION.SdkInt >= 24)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
             {
                 button.TextFormatted = Html.FromHtml(value, FromHtmlOptions.ModeLegacy);
             }
@@ -714,7 +714,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
                 
 
-                if ((int)global::Android.OS.Build.VERSION.SdkInt >= 24)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     bgTextView.TextFormatted = Html.FromHtml(value, FromHtmlOptions.ModeLegacy);
                     mainTextView.TextFormatted = Html.FromHtml(value, FromHtmlOptions.ModeLegacy);

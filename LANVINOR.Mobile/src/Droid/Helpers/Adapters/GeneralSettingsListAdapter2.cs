@@ -416,7 +416,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
                 mainTextView.SetTextColor(TextColor);
 
-                if ((int)Build.VERSION.SdkInt >= 24)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     bgTextView.TextFormatted = Html.FromHtml(Value, FromHtmlOptions.ModeLegacy);
                     mainTextView.TextFormatted = Html.FromHtml(Value, FromHtmlOptions.ModeLegacy);

@@ -184,7 +184,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
             // From API 24 on, Html.FromHtml takes a mode flag; ModeLegacy gives the same parsing
             // as the older overload used below that level.
-            if ((int)Build.VERSION.SdkInt >= 24)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
             {
                 // The same text goes into the value view, the background view and the white view,
                 // which are assumed to be layered so they line up.
