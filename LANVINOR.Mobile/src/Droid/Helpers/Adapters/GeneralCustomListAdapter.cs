@@ -410,9 +410,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 case 0:
                     View emptyWeb = m_context.LayoutInflater.Inflate(Resource.Layout.row_site_widget_webpoint_single_empty_layout, parent, false);
                     return new SiteWidgetBasicItemsAdapter.EmptyWebPointViewHolder(emptyWeb);
-                case 5:
-                case 6:
-                case 7:
+                case (int)enWebPointType.SetButton:
+                case (int)enWebPointType.ResetButton:
+                case (int)enWebPointType.IntegerButton:
                     View buttonView = m_context.LayoutInflater.Inflate(Resource.Layout.row_site_action_list_items, parent, false);
                     return new SiteWidgetBasicItemsAdapter.ButtonViewHolder(buttonView, OnSinglePointItemClick);
                 default:
