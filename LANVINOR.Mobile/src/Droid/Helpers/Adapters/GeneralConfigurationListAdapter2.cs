@@ -647,7 +647,6 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     {
                         RecyclerView view = v as RecyclerView;
                         int horizontalScrollOffset = view.ComputeHorizontalScrollOffset();
-                        int scrollX = view.ScrollX;
                         // SavedConfigWidgetScrollPositions must already have an entry for this
                         // widget and setting index, or this indexing fails.
                         adapter.SavedConfigWidgetScrollPositions[widgetIndex][index] = horizontalScrollOffset;

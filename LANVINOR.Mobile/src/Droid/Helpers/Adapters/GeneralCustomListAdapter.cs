@@ -753,7 +753,6 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     {
                         RecyclerView recyclerView = v as RecyclerView;
                         int scrollPosition = recyclerView.ComputeHorizontalScrollOffset();
-                        int scrollOffset = recyclerView.ScrollX;
 
                         adapter.SavedCustomWidgetScrollPositions[widgetIndex][index] = scrollPosition;
                         siteWidgets.ShouldUpdate = true;

@@ -459,7 +459,6 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                         RecyclerView recyclerView = v as RecyclerView;
 
                         int positionFinal = recyclerView.ComputeHorizontalScrollOffset();
-                        int scrollX = recyclerView.ScrollX;
 
                         // Both indexes must already exist in SavedSettingsWidgetScrollPositions,
                         // otherwise this throws.
