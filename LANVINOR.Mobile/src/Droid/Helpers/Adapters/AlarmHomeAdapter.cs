@@ -75,8 +75,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
         {
             // The type depends only on whether the list is empty, not on position: 0 for the empty
             // view and 1 for an event row.
-            int result = this.Items.Count == 0 ? 0 : 1;
-            return result;
+            return this.Items.Count == 0 ? 0 : 1;
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

@@ -195,8 +195,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             // Tables with one column map to -1 and two columns to -2; three or more all share -3,
             // which uses the horizontally scrolling layout. A row with zero columns yields 0,
             // which OnCreateViewHolder treats like an empty web point.
-            var type = table.ColumnItems.Count > 2 ? -3 : -1 * table.ColumnItems.Count;
-            return type;
+            return table.ColumnItems.Count > 2 ? -3 : -1 * table.ColumnItems.Count;
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

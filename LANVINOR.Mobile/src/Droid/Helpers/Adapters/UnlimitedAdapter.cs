@@ -60,12 +60,10 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 var view = context.LayoutInflater.Inflate(Resource.Layout.item_timeline, parent, false);
                 // The holder receives the click callbacks rather than a position, because
                 // positions shift as pages and the loader row are added.
-                RecyclerView.ViewHolder holder = new MainItemViewHolder(context, view, OnClick, OnCommentsClick, this);
-                return holder;
+                return new MainItemViewHolder(context, view, OnClick, OnCommentsClick, this);
             } else {
                 var view = context.LayoutInflater.Inflate(Resource.Layout.loader, parent, false);
-                RecyclerView.ViewHolder holder = new LoadingViewHolder(context, view);
-                return holder;
+                return new LoadingViewHolder(context, view);
             }
         }
 
@@ -76,8 +74,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             if (holder is MainItemViewHolder) {
                 MainItemViewHolder MainHolder = holder as MainItemViewHolder;
                 var item = Items[position];
-                var titleTextvalue = item.Site + " - " + GlobalHelperMethods.GetTimeAgo(item.Time);
-                MainHolder.Title.Text = titleTextvalue;
+                MainHolder.Title.Text = item.Site + " - " + GlobalHelperMethods.GetTimeAgo(item.Time);
                 MainHolder.TimelineItemId = item.Id;
 
                 DataTypes.PublicEnums.TimelineType timelineType = Items[position].TimelineType;
