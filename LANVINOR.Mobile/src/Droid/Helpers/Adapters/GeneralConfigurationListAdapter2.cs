@@ -297,13 +297,13 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
             int controlCount = Controls == null ? 0 : Controls.Count;
             for(int i = 0; i < cachedForUpdate.Length; i++)
             {
-                bool cachedForUpdateIfValue = false;
+                bool updated = false;
                 if(cachedForUpdate[i] != null)
                 {
-                    cachedForUpdateIfValue = cachedForUpdate[i].UpdateHorizontalItems();
+                    updated = cachedForUpdate[i].UpdateHorizontalItems();
                 }
 
-                if (!cachedForUpdateIfValue)
+                if (!updated)
                 {
                     // An empty slot or a row without an inner adapter gets a normal item change,
                     // offset by the control count to give its adapter position.
@@ -502,9 +502,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                             // A new inner adapter is built on every bind, and its click lambda
                             // captures this itemHelper, so a tap always writes the setting shown
                             // at that moment.
-                            var adapterA = new MultipleConfigItemAdapter(context, siteAdapter, itemHelper.SettingItems, itemHelper.HeadingNames, siteWidgets);
+                            var multipleConfigItemAdapter = new MultipleConfigItemAdapter(context, siteAdapter, itemHelper.SettingItems, itemHelper.HeadingNames, siteWidgets);
 
-                            adapterA.ValueClick += (s, e) =>
+                            multipleConfigItemAdapter.ValueClick += (s, e) =>
                             {
                                 if (itemHelper.SettingItems[e] != null && itemHelper.SettingItems[e].Setting != null)
                                 {
@@ -513,7 +513,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                     siteAdapter.WriteValue(itemHelper.SettingItems[e].Setting, itemHelper.HeadingNames[e] + " - " + itemHelper.SettingsName);
                                 }
                             };
-                            RecyclerView.SetAdapter(adapterA);
+                            RecyclerView.SetAdapter(multipleConfigItemAdapter);
                             break;
                         }
                 }
