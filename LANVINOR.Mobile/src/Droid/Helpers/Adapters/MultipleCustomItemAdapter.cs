@@ -118,7 +118,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 var webPointSettings = siteWidgets.webPointSettings[webPointWidgetElement.WebPointID];
                 var webPoint = siteWidgets.webPoints[webPointWidgetElement.WebPointID];
 
-                // Description and string point types are shown bold and in capitals; every other
+                // Boolean, String and IntegerList points are shown bold and in capitals; every other
                 // type is reset to normal weight, because recycled views keep the style from their
                 // previous binding.
                 if (webPointSettings.Type == Backend.enWebPointType.Boolean ||
