@@ -981,7 +981,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 // LoadDataChart runs it inside a task.
                 result = Controller.GetWebQuickGraphData((m_context as SiteActivity).SiteID, quickGraphSettings.ID, 500, startTimeStamp, endTimeStamp, out WebQuickGraphData outGraphData);
 
-                if ((int)result == 200)
+                if (result == enResult.Success)
                 {
                     // The holder's window is taken from the server's returned timestamps, not the
                     // requested ones. Next and Previous step from what was actually shown.
@@ -1785,13 +1785,13 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
                 // requestID starts as Guid.Empty, since new Guid() is all zeros, and only the out
                 // call fills it in. An empty id after a 200 result is treated like a failed write.
-                if ((int)setPointResult == 200 && requestID != System.Guid.Empty)
+                if (setPointResult == enResult.Success && requestID != System.Guid.Empty)
                 {
                     enResult pointWriteResult = Controller.GetWebPointWriteResult(siteID, pointID, requestID, out WebPointWriteResult outWriteResult);
 
                     // A write-result reply only counts when it echoes the same request id. Any
                     // other reply falls through to the error branch.
-                    if ((int)pointWriteResult == 200 && outWriteResult != null && outWriteResult.RequestID == requestID)
+                    if (pointWriteResult == enResult.Success && outWriteResult != null && outWriteResult.RequestID == requestID)
                     {
                         // A pending write is polled until it completes or until 10 seconds have
                         // passed. A completed write whose result is not true has failed.
@@ -1878,7 +1878,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                     StartUpdateTimer();
                                 });
 
-                                if ((int)pointResult == 200 && (int)webTransformedValueResult == 200)
+                                if (pointResult == enResult.Success && webTransformedValueResult == enResult.Success)
                                 {
                                     m_context.RunOnUiThread(() =>
                                     {
@@ -1941,7 +1941,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 StartUpdateTimer();
                             });
 
-                            if ((int)pointResult == 200 && (int)webTransformedValueResult == 200)
+                            if (pointResult == enResult.Success && webTransformedValueResult == enResult.Success)
                             {
                                 m_context.RunOnUiThread(() =>
                                 {
@@ -1992,7 +1992,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                         // outcome. A failed delete is shown as its own error after the main
                         // outcome.
                         enResult deletePointResult = Controller.DeleteWebPointWriteResult(siteID, pointID, requestID);
-                        if ((int)deletePointResult != 200)
+                        if (deletePointResult != enResult.Success)
                         {
                             m_context.RunOnUiThread(() =>
                             {
