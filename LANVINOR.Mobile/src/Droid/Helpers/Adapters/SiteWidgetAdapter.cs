@@ -2161,9 +2161,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
                 TimePickerDialog timeDialog = new TimePickerDialog(Activity, this, hour, minute, false);
                 timeDialog.SetTitle(title);
-                // -2 is the dialog's negative button id. The fragment resumes updates on the page
+                // CANCEL is the dialog's negative button. The fragment resumes updates on the page
                 // itself because it can outlive the adapter's dialog methods.
-                timeDialog.SetButton(-2, "CANCEL", (s, e) =>
+                timeDialog.SetButton((int)DialogButtonType.Negative, "CANCEL", (s, e) =>
                 {
                     Console.WriteLine("UPDATE RESUMED AGAIN");
                     siteWidgetPage.ShouldUpdate = true;
@@ -2258,7 +2258,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                 // Create a new instance of DatePickerDialog and return it
                 DatePickerDialog dateDialog = new DatePickerDialog(Activity, this, year, month, day);
                 dateDialog.SetTitle(title);
-                dateDialog.SetButton(-2, "CANCEL", (s, e) =>
+                dateDialog.SetButton((int)DialogButtonType.Negative, "CANCEL", (s, e) =>
                 {
                     Console.WriteLine("UPDATE RESUMED AGAIN");
                     siteWidgetPage.ShouldUpdate = true;
