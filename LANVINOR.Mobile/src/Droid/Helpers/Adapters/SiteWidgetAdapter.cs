@@ -955,17 +955,14 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
         /// Callback for when a quickgraph needs to load new data and recreate the graph. This is a task thread, as it
         /// downloads data from the server.
         /// </summary>
-        /// <param name="quickHoldera">The holder whose graph needs updating.</param>
-        /// <param name="quickGraphSettingsa">The settings of the graph.</param>
+        /// <param name="quickHolder">The holder whose graph needs updating.</param>
+        /// <param name="quickGraphSettings">The settings of the graph.</param>
         /// <param name="startTimeStamp">The starting timestamp the graph must show.</param>
         /// <param name="endTimeStamp">The last timestamp the graph must show</param>
-        public void LoadDataChart(GeneralQuickGraphViewHolder quickHoldera, WebQuickGraphSettings quickGraphSettingsa, DateTime startTimeStamp, DateTime endTimeStamp)
+        public void LoadDataChart(GeneralQuickGraphViewHolder quickHolder, WebQuickGraphSettings quickGraphSettings, DateTime startTimeStamp, DateTime endTimeStamp)
         {
             Task.Factory.StartNew(() =>
             {
-                GeneralQuickGraphViewHolder quickHolder = quickHoldera;
-                WebQuickGraphSettings quickGraphSettings = quickGraphSettingsa;
-
                 // The loading state is shown and the old chart removed before the fetch, so the
                 // buttons cannot start a second load while this one is running.
                 m_context.RunOnUiThread(() =>
