@@ -1711,13 +1711,13 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
             alert.SetPositiveButton("SAVE", (ss, ee) =>
             {
-                float a;
+                float value;
                 // Only text that parses as a float is written. The written value is the parsed
                 // float's ToString, not the raw input, so "007" is sent as "7".
-                if (float.TryParse(numberInput.Text, out a))
+                if (float.TryParse(numberInput.Text, out value))
                 {
                     (ss as AlertDialog).Dismiss();
-                    SetPointValue(siteID, pointID, a.ToString());
+                    SetPointValue(siteID, pointID, value.ToString());
                 }
                 else
                 {
