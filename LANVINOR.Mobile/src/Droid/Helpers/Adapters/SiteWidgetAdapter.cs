@@ -417,8 +417,6 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                         };
                         daHolder.WebView.Touch += daHolder.TouchHandler;
 
-                        var screenWidth = m_context.Resources.DisplayMetrics.WidthPixels;
-
                         // MeasuredWidth is read after a 200 ms pause so the view has gone through
                         // layout. Reading it at bind time can give 0.
                         Task.Factory.StartNew(() =>
@@ -462,8 +460,6 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                             }
                         };
                         ptzHolder.WebView.Touch += ptzHolder.TouchHandler;
-
-                        var PTZscreenWidth = m_context.Resources.DisplayMetrics.WidthPixels;
 
                         Task.Factory.StartNew(() =>
                         {
@@ -542,7 +538,6 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                 realHolder.LoadingLayout.Visibility = ViewStates.Visible;
                                 realHolder.LoadingProgress.Visibility = ViewStates.Visible;
                                 realHolder.LoadingLayout.BringToFront();
-                                var scaler = (float)m_context.Resources.DisplayMetrics.WidthPixels / (float)width;
                                 // The client gets the view width and the widget's own width, and
                                 // computes the zoom from them once the page has loaded.
                                 realHolder.WebView.SetWebViewClient(new CustomWebViewClient(width / m_context.Resources.DisplayMetrics.WidthPixels, realHolder.LoadingLayout, realHolder.LoadingProgress, width, realWidget.Width, m_context.Resources.DisplayMetrics));
