@@ -738,7 +738,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                                         int graphID = graphInfo.WebQuickGraphID;
 
                                         Intent intent = new Intent(m_context, typeof(QuickGraphFullscreenActivity));
-                                        intent.PutExtra("title", ((Widget)quickWidget).Title + " - " + Page.Name);
+                                        intent.PutExtra("title", quickWidget.Title + " - " + Page.Name);
                                         intent.PutExtra("siteID", (m_context as SiteActivity).SiteID);
                                         intent.PutExtra("graphID", graphID);
                                         m_context.StartActivity(intent);
