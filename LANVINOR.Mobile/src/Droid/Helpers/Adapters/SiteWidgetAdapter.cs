@@ -331,7 +331,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     case enWidgetType.GeneralValuesList:
                         GeneralValuesListWidget vlw = (GeneralValuesListWidget)Items[position];
 
-                        vh.Header.Text = (vlw).Title;
+                        vh.Header.Text = vlw.Title;
                         (vh.Adapter as GeneralValuesListWidgetAdapter).ClearDelegates();
                         (vh.Adapter as GeneralValuesListWidgetAdapter).ValueItems = vlw.Values;
                         vh.Adapter.NotifyDataSetChanged();
@@ -357,7 +357,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     case enWidgetType.GeneralAlarmsList:
                         GeneralAlarmsListWidget al = (GeneralAlarmsListWidget)Items[position];
 
-                        vh.Header.Text = (al).Title;
+                        vh.Header.Text = al.Title;
                         (vh.Adapter as SiteWidgetAlarmItemsAdapter).Items = al.Alarms;
                         (vh.Adapter as SiteWidgetAlarmItemsAdapter).ResetButton = al.ResetButton;
 
@@ -880,7 +880,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
 
                         customAdapter.UpdateItems(customWidget, position);
 
-                        cusvh.Header.Text = (customWidget).Title;
+                        cusvh.Header.Text = customWidget.Title;
 
                         customAdapter.ClearDelegates();
 
@@ -910,7 +910,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                         }
 
                         configurationAdapter.UpdateItems(configWidget, position);
-                        configHolder.Header.Text = (configWidget).Title;
+                        configHolder.Header.Text = configWidget.Title;
                         configurationAdapter.ClearDelegates();
 
                         configurationAdapter.ControlItemClick += (object s, int e) =>
@@ -925,7 +925,7 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
                     case enWidgetType.GeneralLargeSummary:
                         GeneralLargeSummaryWidget sw = (GeneralLargeSummaryWidget)Items[position];
 
-                        vh.Header.Text = (sw).Title;
+                        vh.Header.Text = sw.Title;
                         (vh.Adapter as LargeSummaryAdapter).Items = sw.Values;
                         vh.Adapter.NotifyDataSetChanged();
                         break;
