@@ -523,7 +523,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                     AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
                     builder.SetTitle("Change Scale");
 
-                    View contentView = ((Activity)Activity).LayoutInflater.Inflate(Resource.Layout.destructive_scaling_dialog, null, false);
+                    View contentView = Activity.LayoutInflater.Inflate(Resource.Layout.destructive_scaling_dialog, null, false);
                     EditText upperValue = contentView.FindViewById<EditText>(Resource.Id.upperValue);
                     EditText lowerValue = contentView.FindViewById<EditText>(Resource.Id.lowerValue);
 
