@@ -92,8 +92,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
 
             WebView.SetBackgroundColor(Color.ParseColor("#FAFAFA"));
             var layout = WebView.LayoutParameters as FrameLayout.LayoutParams;
-            // -1 equals MATCH_PARENT, so the web view fills its parent's height.
-            layout.Height = -1;
+            // The web view fills its parent's height.
+            layout.Height = ViewGroup.LayoutParams.MatchParent;
             WebView.LayoutParameters = layout;
             WebView.RequestLayout();
 
