@@ -315,10 +315,10 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                         // into UTC, then into the device's local time. The call throws if the
                         // platform has no zone with that ID.
                         DateTime newTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(dataItem.Timestamp, "NZ", "UTC");
-                        DateTime test1 = newTime.ToLocalTime();
+                        DateTime localTime = newTime.ToLocalTime();
 
                         //add datahere
-                        lSeriesDataItem[l].Add(new SeriesDataItem(test1, dataItem.Values[l].Value));
+                        lSeriesDataItem[l].Add(new SeriesDataItem(localTime, dataItem.Values[l].Value));
                     }
                 }
             }
@@ -570,7 +570,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                 // applies to every series at that timestamp. It throws under the same missing-zone
                 // condition as the column chart.
                 DateTime newTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(dataItem.Timestamp, "NZ", "UTC");
-                DateTime test1 = newTime.ToLocalTime();
+                DateTime localTime = newTime.ToLocalTime();
 
                 //adds series value if it has a valid value
                 for (int l = 0; l < lSeriesDataItem.Count; l++)
@@ -579,7 +579,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
                     // FastLineSeries joins its neighbours across the gap.
                     if (dataItem.Values[l].HasValue)
                     {
-                        lSeriesDataItem[l].Add(new SeriesDataItem(test1, dataItem.Values[l].Value));
+                        lSeriesDataItem[l].Add(new SeriesDataItem(localTime, dataItem.Values[l].Value));
                     }
                 }
             }
