@@ -598,8 +598,6 @@ namespace LANVINOR.Mobile.Droid.Fragments.Sites
             DateTime date = new DateTime();
             string existingLabel;
 
-            DateTimeAxis ax = sender as DateTimeAxis;
-
             try
             {
                 existingLabel = e.AxisLabel.LabelContent.ToString();
