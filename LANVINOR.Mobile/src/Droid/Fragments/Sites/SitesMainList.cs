@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Support.Design.Widget;
-using Android.Support.Design.Widget;
 using LANVINOR.Backend;
 using LANVINOR.Mobile.Droid.Activities;
 using LANVINOR.Mobile.Droid.Helpers;
