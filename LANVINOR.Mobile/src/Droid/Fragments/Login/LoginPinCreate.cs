@@ -255,7 +255,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
         /// Sends both entries to the backend, which decides whether they match. A null result is
         /// treated as a mismatch.
         /// </summary>
-        private void CheckPinEntry(string a, string b)
+        private void CheckPinEntry(string first, string second)
         {
             // Show Loading Dialog
             ProgressDialog dialog = ProgressDialog.Show(Activity, "", "Creating PIN...", true);
@@ -265,7 +265,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
             Task.Factory.StartNew(() =>
             {
                 // Attempt to create a pin code is set
-                enResult? result = SharedBackend.Instance.CreatePIN(a, b);
+                enResult? result = SharedBackend.Instance.CreatePIN(first, second);
 
                 return result;
             }).ContinueWith(task =>
