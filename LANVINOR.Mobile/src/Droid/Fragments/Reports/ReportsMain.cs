@@ -178,7 +178,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Reports
                         refined.Add(filtered[i]);
                     }
                 }).ContinueWith((task) => {
-                    (Activity as Activity).RunOnUiThread(() => { m_adapter.Items = refined; m_adapter.NotifyDataSetChanged(); isRunning = false; if (lastQuery != query) UpdateAdapterFromSearchQuery(lastQuery); });
+                    Activity.RunOnUiThread(() => { m_adapter.Items = refined; m_adapter.NotifyDataSetChanged(); isRunning = false; if (lastQuery != query) UpdateAdapterFromSearchQuery(lastQuery); });
                 });
             }
         }
@@ -256,7 +256,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Reports
             Task.Factory
                 .StartNew(() => SharedBackend.Instance.GetReportsDroid(out reports))
                 .ContinueWith((Task<enResult> task) => {
-                    (Activity as Activity)?.RunOnUiThread(() =>
+                    Activity?.RunOnUiThread(() =>
                     {
                         // Reading Result inside ContinueWith does not block, because the task has
                         // already finished.
