@@ -184,7 +184,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Wall
             AlertDialog.Builder dialogBuilder = new AlertDialog.Builder(Activity);
 
             AlertDialog dialog = null;
-            var commentView = ((Activity)Activity).LayoutInflater.Inflate(Resource.Layout.dialog_comment, null);
+            var commentView = Activity.LayoutInflater.Inflate(Resource.Layout.dialog_comment, null);
             var data = m_adapter.Items[e];
 
             AutofitRecyclerView recyclerView = commentView.FindViewById<AutofitRecyclerView>(Resource.Id.commentsRecycler);
