@@ -68,7 +68,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Reports
             switch (ReportContainer.ReportType.Type)
             {
                 // Type 1 means the report is ready to approve.
-                case 1: //Ready To Approve Means the Approve FAB Action Button should be shown
+                case (int)PublicEnums.ReportStatus.NOT_APPROVED: //Ready To Approve Means the Approve FAB Action Button should be shown
                     var builderApprove = new Android.Support.V7.App.AlertDialog.Builder(Activity);
                     builderApprove.SetTitle("Confirmation");
                     builderApprove.SetMessage("Are you sure wish to Approve this Report?");
