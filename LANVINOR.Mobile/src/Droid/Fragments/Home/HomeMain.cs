@@ -164,7 +164,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Home
 
                 HttpWebRequest httpWReq = (HttpWebRequest)WebRequest.Create(queryString);
                 HttpWebResponse response = (HttpWebResponse)httpWReq.GetResponse();
-                if ((int)response.StatusCode == 200)
+                if (response.StatusCode == HttpStatusCode.OK)
                 {
                     Stream resStream = response.GetResponseStream();
                     StreamReader sr = null;
