@@ -36,8 +36,7 @@ namespace LANVINOR.Mobile.Droid
             //Get login credentials from UserPrefs.
             Task.Factory.StartNew(() =>
             {
-                // Mode 0 opens the preferences as private to this app.
-                var prefs = GetSharedPreferences("login_prefs", 0);
+                var prefs = GetSharedPreferences("login_prefs", FileCreationMode.Private);
                 // A missing saved session gives null for both IDs, and those nulls are passed to
                 // Controller.Initialize.
                 var sessionID = prefs.GetString("sessionID", null);
