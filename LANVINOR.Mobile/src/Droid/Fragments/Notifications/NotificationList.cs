@@ -169,8 +169,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
                             //notify all those items were added
                             m_adapter.NotifyItemRangeInserted(startPosition, newItems.Count);
         
-                            // Must run after the loading row is removed, because
-                            // CalculateUnreadNumber fails on null items.
+                            // Runs after the new items are added, so the count
+                            // includes them.
                             UpdateUnreadCounter();
         
                             //set loading to false in order to keep listening for more events
@@ -229,7 +229,7 @@ namespace LANVINOR.Mobile.Droid.Fragments.Notifications
 
             UpdateUnreadCounter();
         
-            //start timeline information activity
+            //start notification information activity
             Activity.StartActivity(typeof(NotificationInformationActivity));
         }
         
