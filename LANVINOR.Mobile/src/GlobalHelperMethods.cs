@@ -335,7 +335,7 @@ namespace LANVINOR.Mobile
 						}
 						break;
 					}
-				// Collection graphs snap the result to a boundary after stepping: to the hour for
+				// Column graphs snap the result to a boundary after stepping: to the hour for
 				// span 1, to midnight for spans 2 to 5, and to the first of the month for span 6.
 				case Backend.enWebQuickGraphType.Column:
 					{
