@@ -84,8 +84,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
                 // count are filled.
                 for (int i = 1; i <= m_numberOfPIN; i++)
                 {
-                    var m_pin = m_view.FindViewWithTag("pin" + i.ToString()) as ImageView;
-                    m_pin?.SetBackgroundResource(Resource.Drawable.circle_dark);
+                    var dot = m_view.FindViewWithTag("pin" + i.ToString()) as ImageView;
+                    dot?.SetBackgroundResource(Resource.Drawable.circle_dark);
                 }
 
                 // Set after m_numberOfPIN has been restored; a restored text of five digits
@@ -274,8 +274,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
             {
                 m_numberOfPIN++;
 
-                var m_pin = m_view.FindViewWithTag("pin" + m_numberOfPIN.ToString()) as ImageView;
-                m_pin?.SetBackgroundResource(Resource.Drawable.circle_dark);
+                var dot = m_view.FindViewWithTag("pin" + m_numberOfPIN.ToString()) as ImageView;
+                dot?.SetBackgroundResource(Resource.Drawable.circle_dark);
             }
         }
 
@@ -296,8 +296,8 @@ namespace LANVINOR.Mobile.Droid.Fragments.Login
             {
                 // Clears the highest filled dot before the count is decreased; the tag index
                 // matches the count.
-                var m_pin = m_view.FindViewWithTag("pin" + m_numberOfPIN.ToString()) as ImageView;
-                m_pin?.SetBackgroundResource(Resource.Drawable.circle_grey);
+                var dot = m_view.FindViewWithTag("pin" + m_numberOfPIN.ToString()) as ImageView;
+                dot?.SetBackgroundResource(Resource.Drawable.circle_grey);
                 m_numberOfPIN--;
             }
         }
