@@ -1351,11 +1351,8 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
         {
             TimePickerFragment timeFragment = TimePickerFragment.NewInstance(delegate (DateTime time)
             {
-                int hourApos = time.Hour;
-                int minutesApos = time.Minute;
-
-                string hoursString = hourApos.ToString().PadLeft(2, '0');
-                string minString = minutesApos.ToString().PadLeft(2, '0');
+                string hoursString = time.Hour.ToString().PadLeft(2, '0');
+                string minString = time.Minute.ToString().PadLeft(2, '0');
 
                 // Time is sent as zero-padded HH:mm with ":00" appended. For example, 7:05 is sent
                 // as "07:05:00".
@@ -1382,13 +1379,9 @@ namespace LANVINOR.Mobile.Droid.Helpers.Adapters
         {
             DatePickerFragment dateFragment = DatePickerFragment.NewInstance(delegate (DateTime time)
             {
-                int monthApos = time.Month;
-                int yearApos = time.Year;
-                int dayApos = time.Day;
-
-                string yearString = yearApos.ToString().PadLeft(4, '0');
-                string monthString = monthApos.ToString().PadLeft(2, '0');
-                string dayString = dayApos.ToString().PadLeft(2, '0');
+                string yearString = time.Year.ToString().PadLeft(4, '0');
+                string monthString = time.Month.ToString().PadLeft(2, '0');
+                string dayString = time.Day.ToString().PadLeft(2, '0');
 
                 // Date is sent as yyyy-MM-dd. The year is padded to four digits, so year 987
                 // becomes "0987".
