@@ -741,7 +741,7 @@ namespace LANVINOR.Backend.Objects.Packhouse
         {
             // The whole report must sit under a "packrun_report" object; a root that carries only
             // "packrun_report" is enough. A null root returns null.
-            if (json != null && json.Count >= 1 && json["packrun_report"] != null)
+            if (json != null && json["packrun_report"] != null)
             {
                 JObject packrun = json["packrun_report"] as JObject;
                 // Only "id" is tested before the initializer, yet season_id, line_id, packrun_code
