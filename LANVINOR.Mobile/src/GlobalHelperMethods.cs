@@ -244,7 +244,7 @@ namespace LANVINOR.Mobile
 			// The span is taken as its length, so a date slightly in the future (clock skew) falls
 			// into an "ago" bucket with positive counts, as the thresholds below test.
 			var span = new TimeSpan(dateNow.Ticks - oldDate.Ticks).Duration();
-			var seconds = Math.Abs(span.TotalSeconds);
+			var seconds = span.TotalSeconds;
 
 			if (seconds < 60)
 			{
